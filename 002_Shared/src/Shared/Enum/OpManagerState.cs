@@ -1,0 +1,13 @@
+using System;
+
+namespace Shared
+{
+    public enum OpManagerState
+    {
+        Ready,
+        Progress,
+        Activated,
+        Done,
+        Error
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared
+{
+    public enum PerceptPreset
+    {
+        A,
+        B,
+        C
+    }
+}

@@ -1,0 +1,9 @@
+namespace Shared
+{
+    public enum PerceptRange
+    {
+        Large,
+        Regular,
+        Narrow,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Shared
+{
+    public enum PinAuxAD
+    {
+        NONE,
+        Volt,
+        Curr,
+        Temp
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace CommonDefLibrary
+{
+    public enum GetRTBlockInfoMan
+    {
+    }
+}

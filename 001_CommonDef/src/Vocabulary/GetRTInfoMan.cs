@@ -1,0 +1,9 @@
+using System;
+
+namespace CommonDefLibrary
+{
+    public enum GetRTInfoMan
+    {
+        MODE_INFO = 0
+    }
+}

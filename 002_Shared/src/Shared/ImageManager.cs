@@ -7,9 +7,6 @@ using System.Security.AccessControl;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Shapes;
 
 namespace Shared
 {

@@ -94,8 +94,10 @@ namespace Shared
 	public enum AvailablePerceptBlock
 	{
 		None	= 0,
+		NOT_AVAILABLE = None,
 		Input	= 1,
 		Output	= 2,
+		PERCEPT = Output,
 		InOut	= Input | Output,
 
 		AdvInput	= 32 + Input,

@@ -862,9 +862,7 @@ namespace Shared
         }
         public static ulong ForwardBits(byte[] data, int start, int size)
         {
-            CommonDef.ForwardBits(data, start, size);
-
-            return new ulong();
+            return CommonDef.ForwardBits(data, start, size);
         }
         public static double GetHeadroom(double gain, double volt, double out_lvl)
         {

@@ -1,8 +1,7 @@
 using System;
 using System.IO;
 
-using DSP;
-using LogManager;
+using static Shared.LogManager;
 using CommonDefLibrary;
 
 namespace Shared

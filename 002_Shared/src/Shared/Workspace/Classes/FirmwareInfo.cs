@@ -1,7 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using CommonDefLibrary;
-using LogManager;
+using static Shared.LogManager;
 
 namespace Shared
 {

@@ -682,9 +682,9 @@ namespace Shared
 
 						// Limiti di memoria
 						a = nodo_mock.SelectSingleNode("NumPreset");
-						file_cam_entry.fwInfo.num_preset = Shared.XMLUtility.GetXMLInt(a, "val", (uint)CommonDefLibrary.Constr.NUM_PREC_MEM);
+						file_cam_entry.fwInfo.num_preset = Shared.XMLUtility.GetXMLInt(a, "val", (int)CommonDefLibrary.Constr.NUM_PREC_MEM);
 						a = nodo_mock.SelectSingleNode("NumLiveMem");
-						file_cam_entry.fwInfo.num_livemem = Shared.XMLUtility.GetXMLInt(a, "val", (uint)CommonDefLibrary.Constr.NUM_LIVE_MEM);
+						file_cam_entry.fwInfo.num_livemem = Shared.XMLUtility.GetXMLInt(a, "val", (int)CommonDefLibrary.Constr.NUM_LIVE_MEM);
 						
 						// Filtri FIR
 						a = nodo_mock.SelectSingleNode("FirOrderMax");
@@ -794,7 +794,7 @@ namespace Shared
 			if (src_item.fwInfo.num_livemem > 0)
 				dstinfo.fwInfo.num_livemem = src_item.fwInfo.num_livemem; // Mock=> CAM memory simulata
 			else
-				dstinfo.fwInfo.num_livemem = (uint)CommonDefLibrary.Constr.NUM_LIVE_MEM; // CAM Memory real 6, al posto di 3
+				dstinfo.fwInfo.num_livemem = (int)CommonDefLibrary.Constr.NUM_LIVE_MEM; // CAM Memory real 6, al posto di 3
 		
 			// Impongo un set di funzioni utilizzabili -> Contenute nel FW
 			dstinfo.fwInfo.bLiveDataPreset = true;

@@ -1,6 +1,5 @@
 using System;
-using DSP_Library;
-using LogManager;
+using static Shared.LogManager;
 
 namespace Shared
 {

@@ -1,7 +1,6 @@
 using System;
 using CommonDefLibrary;
-using DSP_Library;
-using LogManager;
+using static Shared.LogManager;
 
 namespace Shared
 {

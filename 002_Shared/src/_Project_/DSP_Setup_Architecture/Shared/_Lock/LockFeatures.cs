@@ -1,10 +1,9 @@
 using System;
 using System.Linq.Expressions;
-using LogManager;
+using static Shared.LogManager;
 using CommonDefLibrary;
 
 using System.IO;
-using DSP_Library;
 
 namespace Shared
 {

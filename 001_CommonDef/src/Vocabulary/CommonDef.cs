@@ -13,7 +13,7 @@ namespace CommonDefLibrary
 
         public const int NUMBAND_PEQ5 = 5;
         public const int NUMBAND_PEQ10 = 10;
-        public const int NUMBAND_PhEQ = 10;
+        public const int NUMBAND_PhEQ = 6;
         public const int NUMBAND_GEQ30 = 30;
         public const int NUMBAND_EQDSP = 32;
         public const int NUMBAND_PEQGROUP = 5;

@@ -130,6 +130,7 @@ namespace Shared
             if(tot>0)
             {
                 byte[] data = new byte[(Int32)tot];
+                Array.Copy(BitConverter.GetBytes(counter), 0, data, 0, 4);
 
                 Int32 idx = 4;
 

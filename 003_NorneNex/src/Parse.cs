@@ -1,8 +1,6 @@
-using AccessTool;
 using CommonDefLibrary;
 using NUCoreCommunication;
 using Shared;
-using Shared.DataStructures;
 using System;
 
 namespace veltaVik

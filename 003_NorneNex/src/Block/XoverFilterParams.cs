@@ -2,7 +2,6 @@ using Shared;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 using System.IO;
 using System.Xml;
 using DSPComponent;

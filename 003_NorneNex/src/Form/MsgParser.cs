@@ -7,7 +7,7 @@ namespace veltaVik
     /// <summary>
     /// Parse response of Get command.
     /// </summary>
-    public class MsgParser
+    public partial class MsgParser
     {
         public static ErrorLog Parse_GetZoneParam(uint rev, byte[] ret_data, int len, ref ZoneParams param)
         {

@@ -1,5 +1,4 @@
 using CommonDefLibrary;
-using CustomControlLibrary;
 using CommonMsg;
 using Microsoft.Win32;
 using NUCoreCommunication;

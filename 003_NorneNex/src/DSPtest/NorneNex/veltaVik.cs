@@ -6,7 +6,7 @@ using Shared;
 namespace veltaVik
 {
 
-    public class MsgFactory
+    public partial class MsgFactory
     {
         public static ErrorLog Create_GetDebugData(byte[] data, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using CommonDefLibrary;
 using Shared;
-using Shared.XmlData.OS;
 using ChannelBlockControl.ModuleControl_New;
 using System.Windows;
 

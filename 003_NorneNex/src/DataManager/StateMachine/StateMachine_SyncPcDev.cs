@@ -4,7 +4,6 @@ using System.Linq;
 using CommonDefLibrary;
 using CommonMsgManager;
 using System.Windows.Threading;
-using File_Preset_Manager;
 
 using veltaVik.DataBlocks;
 namespace veltaVik.DataManager.StateMachine

@@ -1,4 +1,3 @@
-using veltaVik.System.Logging;
 using CommonDefLibrary;
 using NUCoreCommunication;
 using Shared;

@@ -4,7 +4,6 @@ using System.Text;
 using CommonDefLibrary;
 using Shared;
 
-using PreAmp = Shared.PreAmp;
 
 namespace veltaVik
 {

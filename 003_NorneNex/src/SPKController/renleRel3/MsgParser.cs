@@ -7,7 +7,7 @@ using Shared;
 
 namespace veltaVik
 {
-    public class MsgParser
+    public partial class MsgParser
     {
         public static ErrorLog Parse_GetTestReport(UInt32 rev, byte[] ret_data, int len, TestReport data)
         {

@@ -3,14 +3,9 @@ using System.Net.NetworkInformation;
 using System.Text;
 
 using Shared;
-using CustomControlLibrary;
 
 using CommonDefLibrary;
 
-using Telerik.Windows;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Data;
 
 using NUCoreCommunication;
 

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Windows;
 
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.TreeListView;
 
 using NUCoreCommunication;
 using Shared;

@@ -5,7 +5,7 @@ using System;
 
 namespace veltaVik
 {
-    public class MsgParser
+    public partial class MsgParser
     {
         #region EXTERNAL
         public static ErrorLog Parse_GetInModuleExternalChange(uint rev, FWType fw_type, byte[] ret_data, int len, ref ParseInMod_TmpData tmp_data, MixerMap xoinmap)

@@ -6,7 +6,7 @@ using Shared;
 
 namespace veltaVik
 { 
-    public class MsgParser
+    public partial class MsgParser
     {
 
         #region Device level

@@ -1,7 +1,5 @@
 using System;
 using System.Windows;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Data;
 using Shared;
 
 namespace veltaVik

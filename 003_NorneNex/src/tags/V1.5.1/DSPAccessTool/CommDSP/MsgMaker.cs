@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using CommonDefLibrary;
-using CommProtocol;
 using Shared;
 
 namespace veltaVik

@@ -3,8 +3,6 @@ using System.Collections.Concurrent;
 using System.Windows;
 using System.Windows.Controls;
 using System.Net.Sockets;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
 
 namespace veltaVik
 {

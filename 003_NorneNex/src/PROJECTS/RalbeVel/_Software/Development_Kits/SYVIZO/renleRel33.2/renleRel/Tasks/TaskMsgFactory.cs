@@ -11,7 +11,7 @@ using CommonDefLibrary;
 
 namespace veltaVik
 {
-    public class MsgFactory
+    public partial class MsgFactory
     {
         /// <summary>
         /// message: master live params

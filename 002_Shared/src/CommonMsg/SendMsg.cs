@@ -1,0 +1,21 @@
+using System;
+using CommonDefLibrary;
+
+namespace CommonMsg
+{
+    // a request to a device: the device it goes to (href), the state machine waiting for it, what it carries
+    public class SendMsg
+    {
+        public int href;
+        public uint statemachineref;
+        public uint coderef;
+        public PayloadVerMan payload_ver;
+        public int lv_curr;
+        public int ch_curr;
+        public ulong devID;
+        public int len_rcvd;
+        public int timeout_ms;
+        public AsyncModeMan async;
+        public MsgBuffer msg = new MsgBuffer();
+    }
+}

@@ -1,0 +1,71 @@
+// Stand-in for the native communication core (RalriRex.RenmeRelCommClass, decompiled in 004) and the devices
+// on the network behind it. It takes the program's messages, handles them in order on its own thread, answers
+// them the way a device would, and raises every answer through CoreEvent.
+using System;
+using System.Linq;
+using System.Collections.Concurrent;
+using System.Threading;
+using Shared;
+
+namespace NUCoreCommunication
+{
+    public delegate void CoreEventHandler(GUIMessage e);
+
+    public partial class NUCoreCommClass : IDisposable
+    {
+        public event CoreEventHandler CoreEvent;
+
+        private readonly BlockingCollection<GUIMessage> queue = new BlockingCollection<GUIMessage>();
+        private readonly Thread worker;
+
+        public NUCoreCommClass()
+        {
+            worker = new Thread(Run) { IsBackground = true, Name = "NUCoreComm" };
+            worker.Start();
+        }
+
+        public bool Post(GUIMessage msg)
+        {
+            if (msg == null || queue.IsAddingCompleted)
+                return false;
+            queue.Add(msg);
+            return true;
+        }
+
+        private void Run()
+        {
+            foreach (GUIMessage msg in queue.GetConsumingEnumerable())
+                Handle(msg);
+        }
+
+        private void Raise(GUIMessage e)
+        {
+            CoreEvent?.Invoke(e);
+        }
+
+        public void Dispose()
+        {
+            queue.CompleteAdding();
+            if (Thread.CurrentThread != worker)
+                worker.Join(5000);
+        }
+
+        // true if this machine has the address on one of its interfaces
+        public static bool PingIP_wrapper(byte[] ip)
+        {
+            foreach (var nic in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+                foreach (var addr in nic.GetIPProperties().UnicastAddresses)
+                    if (addr.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork && ((System.Collections.Generic.IEnumerable<byte>)addr.Address.GetAddressBytes()).SequenceEqual(ip))
+                        return true;
+            return false;
+        }
+
+        public static bool FindDataInVect_wrapper(uint data, uint[] vect, int n)
+        {
+            for (int i = 0; i < n && i < vect.Length; i++)
+                if (vect[i] == data)
+                    return true;
+            return false;
+        }
+    }
+}

@@ -44,8 +44,17 @@ namespace CommonDefLibrary
         public const int DEV_BROADCAST_ADDRESS = 0xFFFF;
 
         // gain offsets (dB) and thresholds of the compressor and limiter parameters
-        public const int COMPPARAM_48KLIMIT = 48000;
-        public const int LIMITPARAM_48KLIMIT = 48000;
+        // highest corner frequency of the compressor and the limiter at 48 kHz
+        public static class COMPPARAM_48KLIMIT
+        {
+            public const float FC_MAX = 20000;
+        }
+
+        public static class LIMITPARAM_48KLIMIT
+        {
+            public const float FC_MAX = 20000;
+        }
+
         public const int HF_ADD_COMP = 3;
         public const int HF_ADD_LIM = 3;
         public const int INOUT_ADD_LIM = 6;

@@ -12,7 +12,10 @@ namespace Shared
     {
         Phantom = 0,
         PhRed = 1,
-        PhGain = 2
+        PhGain = 2,
+        PHANTOM = Phantom,
+        PHGAIN = PhGain,
+        PHRED = PhRed
     }
 
     public enum VUMeterRange
@@ -76,7 +79,17 @@ namespace Shared
         //V3.3.4.0163 of DB
                 GetHWFixFunctList_Ext = 140,
         //V1.0.3.01 of SXXX Server
-                SendInquiryDevEmail_Ext = 194
+                SendInquiryDevEmail_Ext = 194,
+        FWLOG_UPDATE = 195,
+        GET_HW_FIX = 196,
+        GetDSPConfigFileUrl = 197,
+        GetFileFromURL = 198,
+        PRODUCT_INFO_REQ = 199,
+        PRODUCT_READ_DEVPARAM = 200,
+        PRODUCT_WRITEONLY_DEVPARAM_VERSION = 201,
+        REQ_UPLOAD_CONF_DEVICE = 202,
+        Speaker_UpdateFWVersion = 203,
+        UPLOAD_DEVICE_FILE = 204
     }
 
 		//STATI ANDATI AVANTI SE TEST/INIT PASSATI
@@ -136,7 +149,14 @@ namespace Shared
         NULLPOINTER = 0X0005,
         INVALWND = 0X0006,
         NULLXMLLIST = 0X0007,
-        CHECKSUM = 0X0008
+        CHECKSUM = 0X0008,
+        BAD_CRYPTO_CHECKSUM = 9,
+        BAD_FILE_CORRUPTED = 10,
+        BAD_FILE_SEARCH = 11,
+        BAD_XOR_NODE = 12,
+        NO_ERROR = 13,
+        READ_FILE_ERROR = 14,
+        UNEXPECTED = 15
     }
 
     public enum RightsCheckEnum
@@ -154,7 +174,17 @@ namespace Shared
         mode_All_butGeneric = 4,
         mode_SpeakerBlock = 5,
         mode_HWPreset = 6,
-        mode_All_butName = 7
+        mode_All_butName = 7,
+        ALL_LIVEMEM_AUDIO = 8,
+        AUTHENTICATION = 9,
+        DEV_TO_PC = 10,
+        DSP_FROM_LOCAL = 11,
+        FROM_FLASH_TO_PC = 12,
+        LIVE_AUDIO = 13,
+        POWERCYCLE = 14,
+        PRESET_RESTORE = 15,
+        SAVE_PRESET_FROM_LOAD = 16,
+        SYNCMODE_PRESET_ONLY = 17
     }
 
     public enum PinAuxType
@@ -238,7 +268,11 @@ namespace Shared
         meter,
         feet,
         samples,
-        unknown = -1
+        unknown = -1,
+        MS = 5,
+        SAMPLE = 6,
+        milli_sec = 7,
+        sec = 8
     }
 
     public enum UMDist
@@ -259,7 +293,13 @@ namespace Shared
         OnlyDaughter,
         All,
         Daughter_n_CoreBrdInfo,
-        None
+        None,
+        BOARDINFO_SETMEM_ONLY_INIT = 5,
+        PART = 6,
+        SETBOARDINFO = 7,
+        SETBOARDINFOCLICK = 8,
+        SETLICENCEARRAY = 9,
+        SETMIC = 10
     }
 
     public enum SNGenMode
@@ -279,6 +319,11 @@ namespace Shared
         Nope = 0,
         SetFix = 1,
         Check_n_setfix = 2,
+        CHECKHWFIX_MPDSP_QUEST = 3,
+        CHECK_THROUGH_DEVICE = 4,
+        CHECK_THROUGH_SERVER = 5,
+        ChangeHWFix = 6,
+        NoCheck = 7
     }
 
     public enum UpdateFW_UpgradeRuleEnum
@@ -286,6 +331,11 @@ namespace Shared
         Nope = 0,
         OnlyUpgrade = 1,      
         ifVerDifferent = 2,
+        NONE = 3,
+        PERMIT_ONLY_DOWNGRADE = 4,
+        PERMIT_ONLY_UPGRADE = 5,
+        UPGRADE_DOWNGRADE_FWTYPE = 6,
+        UPGRADE_DOWNGRADE_FWTYPE_WITH_HWSYNCTO = 7
     }
 
     public enum ZoomOrMoveEnum
@@ -348,8 +398,12 @@ namespace Shared
         Ext5LpR = 0x58,
         Ext6LpR = 0x59,
         Ext7LpR = 0x5A,
-        Ext8LpR = 0x5B
-
+        Ext8LpR = 0x5B,
+        APPLIED_TO_NONE = 92,
+        INDEX_MASK = 93,
+        MON0 = 94,
+        SIDE_INDIVIDUAL = 95,
+        TYPE_MASK = 96
     }
 
     public enum ZoneXoverType
@@ -362,7 +416,9 @@ namespace Shared
         Shaker = 5,
         SpeakerPreset = 6,
         Custom = 14,
-        Unknown = 15
+        Unknown = 15,
+        APPLIED_TO_NONE = 16,
+        XZONE_MASK = 17
     }
 
     public enum SpeakerTypeEnum
@@ -386,7 +442,9 @@ namespace Shared
     {
         Off,
         On,
-        Disable
+        Disable,
+        NA = 3,
+        UNSET = 4
     }
 
     public enum TestType

@@ -5,7 +5,19 @@ namespace Shared
         Warning = 0,
         Error,
         Information,
-        Question
+        Question,
+        CONFIRMATION = 4,
+        Confirmation = 5,
+        ERROR = Error,
+        ERROR_MESSAGE = 6,
+        INFORMATION = Information,
+        Info = 7,
+        MB_ERROR = 8,
+        NORMAL = 9,
+        OK = 10,
+        Question2 = 11,
+        SUCCESS = 12,
+        WARNING_MESSAGE = 13
     }
 
     public enum MsgHelpID
@@ -347,6 +359,11 @@ namespace Shared
         Finalize,
         Update,
         Standby,
+        OnlineFirmwareUpdate = 5,
+        SWITCH_ONLY = 6,
+        SWITCH_led = 7,
+        SWITCH_sleep = 8,
+        SWITCH_update = 9
     }
 
     public enum LogoIconState
@@ -377,7 +394,12 @@ namespace Shared
     public enum LockType
     {
         Unlocked = 0,
-        FullLocked = 1
+        FullLocked = 1,
+        NONE = 2,
+        USER_EDITABLE = 3,
+        __NULL = 4,
+        locked = 5,
+        unlocked = Unlocked
     }
 
     public enum LimiterSetParams
@@ -408,7 +430,8 @@ namespace Shared
         Ampl, //(Amplifier)
         ADC, //(A/D Converter)
         DAC, //(D/A Converter)
-        PREMIC
+        PREMIC,
+        AMPLIFIER = 4
     }
 
     public enum MixerMatrixType

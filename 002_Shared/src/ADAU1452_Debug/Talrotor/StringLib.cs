@@ -12,6 +12,13 @@ namespace Shared
         PhRed,
         PhGain,
         BalUnbal,
+        BALUNBAL = BalUnbal,
+        GAIN = Gain,
+        LIMITER = 8,
+        PHANTOM = Phantom,
+        PHGAIN = PhGain,
+        PHRED = PhRed,
+        TYP = 9
     }
 
     public enum ANCMixerChannelType
@@ -72,6 +79,29 @@ namespace Shared
         Gain,
         VoltRange,
         Impedance,
+        CLIP = Clip,
+        CURR = Curr,
+        ENABLE = Enable,
+        GAIN = Gain,
+        INZ = 14,
+        MONITOR_AMPLIFIER_CLIP = 15,
+        MONITOR_AMPLIFIER_OVERTEMPERATURE = 16,
+        MONITOR_AMPLIFIER_PROTECTION = 17,
+        MONITOR_AMPLIFIER_TEMPERATURE = 18,
+        MONITOR_SPEAKER_CURRENT = 19,
+        MONITOR_SPEAKER_OVERCURRENT = 20,
+        MONITOR_SPEAKER_VOLTAGE = 21,
+        MUTE = 22,
+        OVERCURR = 23,
+        OVERTEMP = OverTemp,
+        POWER = Power,
+        POWER_DOWN = 24,
+        POWER_MUTE = 25,
+        PROTECT = 26,
+        SLEEP = Sleep,
+        TEMP = Temp,
+        VMIN = 27,
+        VOLT = Volt
     }
 
     public struct AtomicMsg
@@ -244,6 +274,9 @@ namespace Shared
 		PWM,
         Bluetooth,
         Dante,
+		ANALOG = Analog,
+		BLUETOOTH = Bluetooth,
+		DANTE = Dante
     }
 
     public enum CodecUMEnum
@@ -291,12 +324,22 @@ namespace Shared
         SPDIF,
         Gain,
         BalUnbal,
+        BALUNBAL = BalUnbal,
+        GAIN = Gain,
+        TYP = 4
     }
 
     public enum DatabaseEnum
     {
         Talrotor_Internal = 0,
         Talrotor_forSOLNEREX_External,
+        AUDIOPROCESSING = 2,
+        HDD_AMP_SP2 = 3,
+        HEDDFW = 4,
+        LocalDatabase = 5,
+        MAIN = 6,
+        UPLOAD_DEVICE_FILE = 7,
+        XML = 8
     }
 
     public enum DebugDevType
@@ -314,6 +357,34 @@ namespace Shared
         Real,
         Inconsistent,
         AdminDevice,
+        ANALOG = 4,
+        AUTODISCOVERY_TLR = 5,
+        AdminView = 6,
+        BOUND = 7,
+        BoardInstance = 8,
+        COAX = 9,
+        DUT = 10,
+        DeviceGender_INVALID = 11,
+        EBU = 12,
+        GENDER_INCONSISTENT_ALL_INPUTS = 13,
+        GENDER_INCONSISTENT_HAS_MORE_NUMMODIN = 14,
+        GENDER_MALE_CONN = 15,
+        GENDER_MALE_LEGACY = 16,
+        GENDER_UNKNOWN = 17,
+        GENERIC = 18,
+        GhostDevice = 19,
+        IncompatibleFW = 20,
+        MICRO = 21,
+        NONE = 22,
+        REAL = Real,
+        SMARTBOX = 23,
+        SPRING = 24,
+        Transcoder = 25,
+        UNKNOWN = 26,
+        USB = 27,
+        WAITINGFORID = 28,
+        YOURS = 29,
+        autonomous = 30
     }
 
     public enum DeviceLockStateIcon
@@ -328,6 +399,15 @@ namespace Shared
         Nope,
         Pause,
         Pause_n_Sleep,
+        DO_NOT_PAUSE = Nope,
+        KEEP_STREAMING = Nope,
+        NO = Nope,
+        NONE = Nope,
+        PAUSE_OFF = Nope,
+        PAUSE_ALL = Pause,
+        NOT_SUPPORT = 3,
+        NO_RESTART = 4,
+        RESTART = 5
     }
 
     public enum DeviceStateIcon
@@ -343,6 +423,11 @@ namespace Shared
         Virtual,
         FastDiscovery,
         AdminDev,
+        ERROR = 11,
+        GoldenV_Inconsistent = 12,
+        Orange_Inconsistent = 13,
+        Red_Inconsistent = 14,
+        Yellow_Inconsistent = 15
     }
 
     public enum DiscoveryWith
@@ -375,6 +460,16 @@ namespace Shared
         Butterworth = 0,
         Chebyshev1,
         Undefined = 0x03,
+        BUTTER = 4,
+        BUTTERWORTH = Butterworth,
+        CHEBY = 5,
+        FIXED = 6,
+        NOTSET = 7,
+        PROT_BUTTERWORTH = 8,
+        PROT_MASK = 9,
+        UNSPECIFIED = 10,
+        iir = 11,
+        undefined = Undefined
     }
 
     public enum EditPhase
@@ -441,6 +536,88 @@ namespace Shared
         BOARDFAMILY,
         FIXHWREVISION,
         BOARDSN = 48,
+        CHECK_OK = 49,
+        DIFFERENT_BLUETOOTH = 50,
+        DIFFERENT_ETHERNET = 51,
+        DIFFERENT_RS232 = 52,
+        DIFFERENT_RS485 = 53,
+        DIFFERENT_USB = 54,
+        WRONG_BOARD_FAMILY = 55,
+        WRONG_BOARD_VER = 56,
+        WRONG_BT_MODEL = 57,
+        WRONG_CLOCK = 58,
+        WRONG_CORE_VER = 59,
+        WRONG_DAUGHTER_SN = 60,
+        WRONG_DSP_MODEL = 61,
+        WRONG_FLASH_MODEL = 62,
+        WRONG_HWFIX_REVISION = 63,
+        WRONG_MANUFACTURER_ID = 64,
+        WRONG_MCU_MODEL = 65,
+        WRONG_NUM_AUX_AD = 66,
+        WRONG_NUM_AUX_IN = 67,
+        WRONG_NUM_AUX_OUT = 68,
+        WRONG_NUM_HW_IN = 69,
+        WRONG_NUM_HW_OUT = 70,
+        WRONG_PIN_ADC_CH = 71,
+        WRONG_PIN_ADC_DEV = 72,
+        WRONG_PIN_ADC_IDTYPE = 73,
+        WRONG_PIN_AMPLI_CH = 74,
+        WRONG_PIN_AMPLI_DEV = 75,
+        WRONG_PIN_AMPLI_IDTYPE = 76,
+        WRONG_PIN_AUX_AD_CH = 77,
+        WRONG_PIN_AUX_AD_IDTYPE = 78,
+        WRONG_PIN_AUX_IN_CH = 79,
+        WRONG_PIN_AUX_IN_IDTYPE = 80,
+        WRONG_PIN_AUX_OUT_CH = 81,
+        WRONG_PIN_AUX_OUT_IDTYPE = 82,
+        WRONG_PIN_DAC_CH = 83,
+        WRONG_PIN_DAC_DEV = 84,
+        WRONG_PIN_DAC_IDTYPE = 85,
+        WRONG_PIN_GPIO = 86,
+        WRONG_PIN_PREMIC_CH = 87,
+        WRONG_PIN_PREMIC_DEV = 88,
+        WRONG_PIN_PREMIC_IDTYPE = 89,
+        WRONG_SN = 90,
+        cert_expired = 91,
+        cons_checksumfile = 92,
+        cons_preinstalliteration = 93,
+        cons_updatefilename = 94,
+        cons_updatestructure = 95,
+        cons_validayT60 = 96,
+        cons_validity = 97,
+        htmlfile_params_different = 98,
+        htmlfile_unexpectederrior = 99,
+        install_generic = 100,
+        install_newcertificterror = 101,
+        install_target = 102,
+        loadcert_download = 103,
+        loadcert_parse = 104,
+        loadupd_download_filenotaccessible = 105,
+        loadupd_filenotexist = 106,
+        loadupd_internaldelete = 107,
+        loadupd_internalinit = 108,
+        none = 109,
+        update_different = 110,
+        update_different_not_permitted = 111,
+        update_different_sameconfig = 112,
+        update_folder_orphan = 113,
+        update_samefw_wconfig = 114,
+        updatefilempty = 115,
+        upddata_read_header = 116,
+        upddata_read_maccpuappl = 117,
+        upddata_read_macdsp = 118,
+        upddata_read_macsigmaval = 119,
+        upddata_read_sigmaval = 120,
+        upddata_read_sigmavallite = 121,
+        upddata_read_targetconf = 122,
+        upddata_read_targetrequest = 123,
+        upddata_read_updatefilename = 124,
+        upddata_read_updateiteration = 125,
+        upddata_read_updatepathfw = 126,
+        upddata_read_updfileheader = 127,
+        upddata_read_validitydata = 128,
+        upddata_read_verspc = 129,
+        upprocerror_lite = 130
     }
 
     public enum ExtServerStatus
@@ -464,7 +641,33 @@ namespace Shared
         _2 = 2,
         _4 = 4,
         _8 = 8,
-        _16 = 16
+        _16 = 16,
+        DEC1 = 17,
+        DEC16 = 18,
+        DEC2 = 19,
+        DEC3 = 20,
+        DEC4 = 21,
+        DEC8 = 22,
+        DECF_MUL16 = 23,
+        DECF_MUL2 = 24,
+        DECF_MUL4 = 25,
+        DECF_MUL8 = 26,
+        DECF_NONE = 27,
+        NONE = 28,
+        X16 = 29,
+        X2 = 30,
+        X4 = 31,
+        X8 = 32,
+        _X1 = 33,
+        _X16 = 34,
+        _X2 = 35,
+        _X4 = 36,
+        _X8 = 37,
+        f1 = 38,
+        f16 = 39,
+        f2 = 40,
+        f4 = 41,
+        f8 = 42
     };
 
     public enum FIRFilterLen
@@ -479,6 +682,10 @@ namespace Shared
         _8192 = 8192,
         _16384 = 16384,
         _32768 = 32768,
+        LEN1024 = 32769,
+        LEN512 = 32770,
+        LEN64 = 32771,
+        n1024 = 32772
     };
 
     public enum FIRLoadType
@@ -494,6 +701,17 @@ namespace Shared
     {
         Enum = 0,
         RealVal,
+        CURRENT = 2,
+        DEVICE = 3,
+        DSP = 4,
+        FSSR_INTERNAL = 5,
+        FS_DEVSET = 6,
+        LIVE = 7,
+        LIVEMEM = 8,
+        MASTER_SR = 9,
+        PROJECT = 10,
+        RCLOCK = 11,
+        SR_48k = 12
     }
 
     public enum FWSwitch
@@ -505,6 +723,26 @@ namespace Shared
         gotoSecondFW = 4,
         SetBoot = 5,
         RestartCurrent = 6,
+        BOOTLOADER = 7,
+        FW_ALLCH = 8,
+        FW_DEACTIVATED = 9,
+        FW_LOCKED = 10,
+        FW_MAIN = 11,
+        FW_RECOVERY = 12,
+        FW_SWUPD = 13,
+        MODE_BACKUP = 14,
+        MODE_HASH2 = 15,
+        MODE_MAIN = 16,
+        MODE_MULTIFW_BACKUP = 17,
+        MODE_MULTIFW_PRIMARY = 18,
+        MODE_MULTIFW_SWITCH = 19,
+        ReqSwitchFirmware = 20,
+        ReqSwitchFirmwareBackup = 21,
+        ReqSwitchFirmwareForce = 22,
+        SWP_SWITCH_TO_TARGET_ALWAYS = 23,
+        TARGET = 24,
+        TO_BOOTLOADER = 25,
+        TO_TARGET = 26
     }
 
     public enum FilterShapeCtrlState
@@ -527,6 +765,7 @@ namespace Shared
         _36dBoct = 36,
         _42dBoct = 42,
         _48dBoct = 48,
+        NORMAL = 49
     };
 
     public enum FrameSizeEnum
@@ -542,6 +781,8 @@ namespace Shared
         _256 = 1,
         _512 = 2,
         NUMITEMS = 10,
+        SAMPLES_128 = 11,
+        SAMPLES_64 = 12
     }
 
     public enum GPIOType
@@ -550,7 +791,11 @@ namespace Shared
 		GPI,
 		GPO,
 		GPIO,
-		NotDef = 0xFF
+		NotDef = 0xFF,
+		GPIO_NON = 256,
+		GPIO_NONE = 257,
+		INPUT = 258,
+		OUTPUT = 259
     }
 
     public enum GPInType
@@ -695,6 +940,10 @@ namespace Shared
         Mute = 0,
         Codec,
         TestSign,
+        CROSSPIN = 3,
+        LINEARPIN = 4,
+        MUTED = 5,
+        SINE = 6
     }
 
     public enum GenerateType
@@ -710,6 +959,9 @@ namespace Shared
         PureTone_100 = 1001,
         PureTone_1k,
         PureTone_10k,
+        HOLD = 1004,
+        OFF = 1005,
+        PINKNOISE = PinkNoise
     }
 
     public enum SOLNEREXBassRange
@@ -752,7 +1004,46 @@ namespace Shared
         Type07,
         Type20,
         Type30,
-        Unknown = -1
+        Unknown = -1,
+        A_AN = 6,
+        A_PRECISION = 7,
+        A_PRO = 8,
+        A_THEATER = 9,
+        DC100 = 10,
+        DC102 = 11,
+        DC104 = 12,
+        DC108 = 13,
+        DC116 = 14,
+        GEN1_JAPAN = 15,
+        GEN1_STD = 16,
+        GEN2_JAPAN = 17,
+        GEN2_STD = 18,
+        GEN3_JAPAN = 19,
+        GEN3_STD = 20,
+        HD4 = 21,
+        N12 = 22,
+        N5 = 23,
+        NA805M07 = 24,
+        NA805M30 = 25,
+        NA805NC07 = 26,
+        NA805NC30 = 27,
+        NA807N = 28,
+        NA807NC = 29,
+        NONE = 30,
+        None = 31,
+        Port1 = 32,
+        Port1_XL = 33,
+        Port4 = 34,
+        Port4_XL = 35,
+        Port8_0 = 36,
+        Port8_1 = 37,
+        SLA_none = 38,
+        SOLNEREX12 = 39,
+        SOLNEREX23 = 40,
+        SOLNEREX36 = 41,
+        SOLNEREX46 = 42,
+        SOLNEREX49 = 43,
+        UNKNOWN = Unknown
     }
 
     public enum SOLNEREXStatus
@@ -844,6 +1135,48 @@ namespace Shared
         Protection,
         TCPBusy,
         SNduplicate,
+        ALLCONFIG = 20,
+        BoardBusy = 21,
+        CONNECTION_LOST = ConnectionLost,
+        EmptyPlant = 22,
+        INCOMPATIBLE = 23,
+        INCONSISTENT_CLASS = 24,
+        INCONSISTENT_CONFWIZ_ISENABLED = 25,
+        INCONSISTENT_CONFWIZ_NEEDINIT = 26,
+        INCONSISTENT_CONFWIZ_NODATA = 27,
+        INCONSISTENT_DISCONNECTED = 28,
+        INCONSISTENT_ENABLE_FAIL = 29,
+        INCONSISTENT_FW_VERSION_S = 30,
+        INCONSISTENT_MODULE = 31,
+        INCONSISTENT_MULTIMODIN_DEVSTATEINTEGRITY_ERROR = 32,
+        INCONSISTENT_NEWDATA = 33,
+        INCONSISTENT_NOERROR = 34,
+        INCONSISTENT_OUTPORT = 35,
+        INCONSISTENT_SET_IP_FAIL = 36,
+        INCONSISTENT_UNSET_FWVER = 37,
+        INCONSISTENT_VIRTUAL_FW = 38,
+        INCONSISTENT_VIRTUAL_NUMMODIN = 39,
+        INCON_DEVID_MISMATCH = 40,
+        INCON_VENDOR_MISMATCH = 41,
+        IncompatibleDevice = 42,
+        IncompatibleFW_BUSY = 43,
+        IncompatibleFW_FAST = 44,
+        IncompatibleFW_INTERNALERROR = 45,
+        IncompatibleFW_MMIMNOTFOUND = 46,
+        IncompatibleFW_MSIMNOTFOUND = 47,
+        IncompatibleFW_PROTECTION = 48,
+        IncompatibleFW_RESCUEMODE = 49,
+        IncompatibleFW_SMIMNOTFOUND = 50,
+        IncompatibleFW_SSIMNOTFOUND = 51,
+        IncompatibleFW_STANDBY = 52,
+        NA = 53,
+        NA_ID_default = 54,
+        NONE = 55,
+        Nope = 56,
+        OFFLINE = 57,
+        RECOVERY_MODE = 58,
+        SNIPwrong = 59,
+        WrongFW = 60
     }
     
     public enum KeepAliveErrorManagerRet
@@ -851,6 +1184,8 @@ namespace Shared
         Continue = 0,
         ChangeInterval,
         Error,
+        CONNECTION_LOST = 3,
+        RESET = 4
     }
 
     public enum KeepAliveOpcode

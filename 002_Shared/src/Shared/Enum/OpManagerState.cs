@@ -8,6 +8,9 @@ namespace Shared
         Progress,
         Activated,
         Done,
-        Error
+        Error,
+        DONE_ERROR = Error,
+        DONE_OK = Done,
+        INPROGRESS = Progress
     }
 }

@@ -26,6 +26,11 @@ namespace Shared
     public class DeviceCommInfo
     {
         public byte[] Address = new byte[(int)Connection.TCP_IP_DIMADD];
+        public byte[] subnetmask = new byte[(int)Connection.TCP_IP_DIMADD];
+        public byte[] gateway = new byte[(int)Connection.TCP_IP_DIMADD];
+        public byte[] macaddress = new byte[6];
+        public bool bUseDHCP;
+        public UIntPtr handle;
     }
 
     // the device's password and the locks of its functions at each level

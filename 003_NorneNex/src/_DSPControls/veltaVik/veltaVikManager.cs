@@ -6,7 +6,6 @@ using System.Windows;
 using NUCoreCommunication;
 using Shared;
 using CommonMsg;
-using CommonMsg.Errors;
 using CommonDefLibrary;
 using DSPComponent;
 using veltaVik.DataBlocks;

@@ -9,7 +9,6 @@ using CommonDefLibrary;
 using CommonMsg;
 using veltaVik.DataManager.StateMachine;
 using veltaVik.DataBlocks;
-using NorneNex.HWUSBCMD;
 using System.Windows.Threading;
 using System.IO.Compression;
 

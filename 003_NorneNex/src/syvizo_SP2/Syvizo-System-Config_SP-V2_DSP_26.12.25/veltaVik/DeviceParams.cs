@@ -7,7 +7,6 @@ using CommonDefLibrary;
 using NUCoreCommunication;
 using CommonMsg;
 
-using veltaVik.DataManager.DataUpdater;
 using veltaVik.DataManager.StateMachine;
 using Shared;
 using DSPComponent;

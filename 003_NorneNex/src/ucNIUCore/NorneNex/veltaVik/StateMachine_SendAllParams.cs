@@ -625,7 +625,7 @@ namespace veltaVik
                         byte[] _msg = null;
                         int _len = 0;
                         int _len_payload = 0;
-                        CommonMsgManager.MsgFactoryWrap.Create_SendCurrLiveMem(device.Protocol, device.FWRevision, nucore.CurrLiveAudio, idx_lv, out _msg, out _len, out _len_payload);
+                        CommonMsgManager.MsgFactoryWrap.Create_SendCurrLiveMem(device.Protocol, device.FWRevision, nucore.CurrLiveAudio, idx_lv, ref _msg, ref _len, ref _len_payload);
                         nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), -1, -1, Shared.DevicePauseStreaming.NONE);
                     }
                     else
@@ -743,7 +743,7 @@ namespace veltaVik
                         byte[] _msg = null;
                         int _len = 0;
                         int _len_payload = 0;
-                        CommonMsgManager.MsgFactoryWrap.Create_SendCurrLiveMem(device.Protocol, device.FWRevision, nucore.CurrLiveAudio, nucore.CurrLiveMem, out _msg, out _len, out _len_payload);
+                        CommonMsgManager.MsgFactoryWrap.Create_SendCurrLiveMem(device.Protocol, device.FWRevision, nucore.CurrLiveAudio, nucore.CurrLiveMem, ref _msg, ref _len, ref _len_payload);
                         nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), -1, -1, Shared.DevicePauseStreaming.NONE);
                     }
                     break;
@@ -884,7 +884,7 @@ namespace veltaVik
                         byte[] _msg = null;
                         int _len = 0;
                         int _len_payload = 0;
-                        CommonMsgManager.MsgFactoryWrap.Create_SendCurrLiveMem(device.Protocol, device.FWRevision, nucore.CurrLiveAudio, nucore.CurrLiveMem, out _msg, out _len, out _len_payload);
+                        CommonMsgManager.MsgFactoryWrap.Create_SendCurrLiveMem(device.Protocol, device.FWRevision, nucore.CurrLiveAudio, nucore.CurrLiveMem, ref _msg, ref _len, ref _len_payload);
                         nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), -1, -1, Shared.DevicePauseStreaming.NONE);
                     }
                     break;

@@ -1,0 +1,12 @@
+using System;
+
+namespace Shared
+{
+    // a device's Bluetooth: on, visible, and its pin code
+    public class BluetoothInfo
+    {
+        public bool bEnable;
+        public bool bAutoVisible;
+        public uint pincode;
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows;
+
+namespace veltaVik
+{
+    // the splash screen shown on its own thread while the program loads
+    public partial class SplashScreenView : Window
+    {
+        public SplashScreenView()
+        {
+            InitializeComponent();
+            DataContext = new SplashScreenViewModel();
+        }
+    }
+}

@@ -16,6 +16,7 @@ namespace CommonMsg
         public int len_rcvd;
         public int timeout_ms;
         public AsyncModeMan async;
+        public byte[] dstIP;
         public MsgBuffer msg = new MsgBuffer();
     }
 }

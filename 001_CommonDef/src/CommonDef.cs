@@ -2096,5 +2096,85 @@ namespace CommonDefLibrary
             this.Dispose(true);
             GC.SuppressFinalize(this);
         }
+    
+        public static Byte ANC_SET_ENABLE
+        {
+            get
+            {
+                return Module1.op_anc_set_enable();
+            }
+        }
+
+        public static Byte AUDIO3D_SET_ENABLE
+        {
+            get
+            {
+                return Module1.op_audio3d_set_enable();
+            }
+        }
+
+        public static Byte IIR_SET_ENABLE
+        {
+            get
+            {
+                return Module1.op_iir_set_enable();
+            }
+        }
+
+        public static Byte MODULE_SET_ENABLE
+        {
+            get
+            {
+                return Module1.op_module_set_enable();
+            }
+        }
+
+        public static Byte NOISEMASKING_SET_ENABLE
+        {
+            get
+            {
+                return Module1.op_noisemasking_set_enable();
+            }
+        }
+
+        public static Byte VIRTUALBASS_SET_ENABLE
+        {
+            get
+            {
+                return Module1.op_virtualbass_set_enable();
+            }
+        }
+
+        public static Byte LIVE_SET_CHCONF_REVERT
+        {
+            get
+            {
+                return Module1.op_live_set_chconf_revert();
+            }
+        }
+
+        public static Byte OUTMOD_SET_MIXER_MAP
+        {
+            get
+            {
+                return Module1.op_outmod_set_mixer_map();
+            }
+        }
+
+        public static Byte OUTMOD_SET_MIXER_MAP_VALID
+        {
+            get
+            {
+                return Module1.op_outmod_set_mixer_map_valid();
+            }
+        }
+
+        public static Byte BROADCAST_ACK_ETHINFO
+        {
+            get
+            {
+                return Module1.op_broadcast_ack_ethinfo();
+            }
+        }
     }
 }

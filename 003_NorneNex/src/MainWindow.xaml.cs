@@ -33,7 +33,7 @@ namespace veltaVik
         public bool ManProdTestUI_IsVisible { get { return false; } }
         public bool ProductionTestUI_IsVisible { get { return false; } }
         public bool WizardBoardSwapUI_IsVisible { get { return false; } }
-        public bool NeedBassWarning { get { return false; } }
+        public bool NeedBassWarning { get; set; }
 
         private NUCoreApp nucore { get { return ((App)Application.Current).nucore; } }
 

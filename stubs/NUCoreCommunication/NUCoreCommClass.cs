@@ -60,7 +60,7 @@ namespace NUCoreCommunication
             return false;
         }
 
-        public static bool FindDataInVect_wrapper(uint data, uint[] vect, int n)
+        public static bool FindDataInVect_wrapper(int data, int[] vect, int n)
         {
             for (int i = 0; i < n && i < vect.Length; i++)
                 if (vect[i] == data)

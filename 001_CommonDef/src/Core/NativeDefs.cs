@@ -637,5 +637,15 @@ namespace CommonDefLibrary
         public static byte pb() { return 0xAE; } // DevOpcode.BROADCAST_SEND_WHOISTHERE
         public static byte pa() { return 0xAF; } // DevOpcode.BROADCAST_ACK_WHOISTHERE
         public static byte oz() { return 0xB0; } // DevOpcode.BROADCAST_SET_ETHINFO
+        public static byte op_anc_set_enable() { return 0xB1; } // DevOpcode.ANC_SET_ENABLE
+        public static byte op_audio3d_set_enable() { return 0xB2; } // DevOpcode.AUDIO3D_SET_ENABLE
+        public static byte op_iir_set_enable() { return 0xB3; } // DevOpcode.IIR_SET_ENABLE
+        public static byte op_module_set_enable() { return 0xB4; } // DevOpcode.MODULE_SET_ENABLE
+        public static byte op_noisemasking_set_enable() { return 0xB5; } // DevOpcode.NOISEMASKING_SET_ENABLE
+        public static byte op_virtualbass_set_enable() { return 0xB6; } // DevOpcode.VIRTUALBASS_SET_ENABLE
+        public static byte op_live_set_chconf_revert() { return 0xB7; } // DevOpcode.LIVE_SET_CHCONF_REVERT
+        public static byte op_outmod_set_mixer_map() { return 0xB8; } // DevOpcode.OUTMOD_SET_MIXER_MAP
+        public static byte op_outmod_set_mixer_map_valid() { return 0xB9; } // DevOpcode.OUTMOD_SET_MIXER_MAP_VALID
+        public static byte op_broadcast_ack_ethinfo() { return 0xBA; } // DevOpcode.BROADCAST_ACK_ETHINFO
     }
 }

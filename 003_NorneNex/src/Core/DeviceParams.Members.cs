@@ -69,7 +69,7 @@ namespace veltaVik
         internal StateMachine_ManProductTest sm_ManProductTest;
         internal StateMachine_UpdateFirmware_wExport sm_UpdateFW_wExport;
 
-        private int count_msg;
+        public int count_msg;
         private bool bCurrent;
         private bool bValidated;
         private bool bSelected;
@@ -88,7 +88,7 @@ namespace veltaVik
             devinfo.Gender = gender;
             devinfo.boardInfo.SN = SN;
             sources = new SourcesDataManager(obj, this);
-            extHWctr = new ExternalHWControl();
+            extHWctr = new ExternalHWControl(0, 0);
             gpio = new GPIOManager(CommonDef.NUMCHSW_MAX);
 
             sm_list.Add(sm_GetInfo = new StateMachine_GetInitInfo(obj, this, 0xE001));
@@ -212,7 +212,7 @@ namespace veltaVik
         // the default parameters of the external hardware controls
         public void DefaultParams()
         {
-            extHWctr = new ExternalHWControl();
+            extHWctr = new ExternalHWControl(NumModIn, NumModOut);
         }
     }
 
@@ -255,7 +255,7 @@ namespace veltaVik
     public class DeviceNewParams
     {
         public bool bValid;
-        public bool bFIR;
+        public bool? bFIR;
         public bool bFIR_onDevice;
         public bool bStandby;
         public bool bStandbyDefParams;
@@ -266,7 +266,8 @@ namespace veltaVik
 
         public void ResetFlag()
         {
-            bValid = bFIR = bFIR_onDevice = bStandby = bStandbyDefParams = bStandbyDefParams_onDevice = bOutCodecGainOK = bLimiterSWBypass = false;
+            bFIR = null;
+            bValid = bFIR_onDevice = bStandby = bStandbyDefParams = bStandbyDefParams_onDevice = bOutCodecGainOK = bLimiterSWBypass = false;
         }
     }
 

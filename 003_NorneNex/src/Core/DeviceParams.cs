@@ -456,7 +456,7 @@ namespace veltaVik
                                     "\nID = " + ID +
                                     "\nCode = 0x" + DevOpcode.MISC_GET_REALTIMEINFO.ToString("X4") +
                                     "\nError = 0x" + info.err.ToString("X2");
-                                nucore.ShowMessageBox(MessageBoxType.ERROR, MessageBoxButton.OK, msg, null);
+                                nucore.ShowMessageBox(MessageBoxType.ERROR, MessageBoxButton.OK, msg, (string)null);
                             }
                         }
                     }

@@ -92,8 +92,8 @@ namespace veltaVik
                                 {
                                     int chdsp = p.id;
                                     int apt = chdsp / CommonDef.NUMCHDSP_MAX;
-                                    int ch = chdsp % CommonDef.NUMCHDSP_MAX;
-                                    p.bON = ((ret_data[68 + apt] >> ch) & 1) == 1;
+                                    int bit = chdsp % CommonDef.NUMCHDSP_MAX;
+                                    p.bON = ((ret_data[68 + apt] >> bit) & 1) == 1;
                                     p.priority = ret_data[73 + chdsp];
                                 }
                             }
@@ -172,8 +172,8 @@ namespace veltaVik
                                         continue;
 
                                     int apt = id_mat / CommonDef.NUMCHDSP_MAX;
-                                    int ch = id_mat % CommonDef.NUMCHDSP_MAX;
-                                    p.bON = ((ret_data[83 + apt] >> ch) & 1) == 1;
+                                    int bit = id_mat % CommonDef.NUMCHDSP_MAX;
+                                    p.bON = ((ret_data[83 + apt] >> bit) & 1) == 1;
                                     p.priority = BitConverter.ToInt16(ret_data, 88 + 2 * id_mat);
                                 }
                             }

@@ -201,7 +201,7 @@ namespace veltaVik
                 if (rev >= RevChange.HWPRESET)
                 {
                     bool bEditChecked = (br.ReadInt32() == 1) ? true : false;
-                    SetHWLimiterAlignment(bEditChecked);
+                    SetHWLimiterAlignment(bEditChecked, false);
                 }
                 if (rev >= RevChange.MOVEGAINAMPLI)
                 {

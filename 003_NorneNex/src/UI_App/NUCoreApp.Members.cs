@@ -134,7 +134,7 @@ namespace veltaVik
 
         // posts a request built by MsgFactory to a device; its reply comes back to the device's state machine sm_opcode
         public bool EnqueueMsg(DeviceParams device, uint sm_opcode, PayloadVerMan ver, byte[] msg, int len_send, int len_rcvd, int devID,
-            AsyncModeMan async, int pg = -1, int lv = -1, DevicePauseStreaming pause = DevicePauseStreaming.NONE, int timeout_ms = CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS)
+            AsyncModeMan async, int pg = -1, int lv = -1, DevicePauseStreaming pause = DevicePauseStreaming.NONE, uint timeout_ms = CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS)
         {
             if (nucom == null || device == null || msg == null) return false;
             SendMsg snd = new SendMsg();
@@ -146,7 +146,7 @@ namespace veltaVik
             snd.ch_curr = pg;
             snd.devID = (ulong)devID;
             snd.len_rcvd = len_rcvd;
-            snd.timeout_ms = timeout_ms;
+            snd.timeout_ms = (int)timeout_ms;
             snd.async = async;
             snd.msg.len = Math.Min(len_send, msg.Length);
             snd.msg.data = new byte[snd.msg.len];

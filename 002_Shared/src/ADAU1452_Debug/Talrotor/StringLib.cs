@@ -792,10 +792,10 @@ namespace Shared
 		GPO,
 		GPIO,
 		NotDef = 0xFF,
-		GPIO_NON = 256,
-		GPIO_NONE = 257,
-		INPUT = 258,
-		OUTPUT = 259
+		GPIO_NON = None,
+		GPIO_NONE = None,
+		INPUT = GPI,
+		OUTPUT = GPO
     }
 
     public enum GPInType

@@ -7,6 +7,13 @@ namespace Shared
     {
         public bool bEnable;
         public bool bAutoVisible;
-        public uint pincode;
+        public int pincode;
+
+        public void Copy(BluetoothInfo src)
+        {
+            bEnable = src.bEnable;
+            bAutoVisible = src.bAutoVisible;
+            pincode = src.pincode;
+        }
     }
 }

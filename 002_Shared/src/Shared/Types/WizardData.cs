@@ -14,7 +14,7 @@ namespace Shared
         public bool bCheckNoisyEnv;
         public double SNR;
         public int gainmax;
-        public byte[][] zone = NewArray<byte>(6, 3);
+        public int[][] zone = NewArray<int>(6, 3);
         public sbyte[][] pinin_idx = NewArray<sbyte>(CommonDef.NUMCHDSP_MAX, 2);
         public sbyte[] pinout_idx = new sbyte[CommonDef.NUMCHDSP_MAX];
         public sbyte[] inmod_info_zone = new sbyte[CommonDef.NUMCHDSP_MAX];

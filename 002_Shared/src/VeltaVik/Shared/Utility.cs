@@ -10,6 +10,7 @@ namespace Shared
 {
     public class Utility
     {
+        public const int BITSINUINT = 32;
         public static bool IsValidPath(string path)
         {
             if (path == string.Empty) return false;

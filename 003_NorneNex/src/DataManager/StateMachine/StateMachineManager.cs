@@ -12,6 +12,10 @@ namespace veltaVik.DataManager.StateMachine
         public int state;
         public DeviceParams dev;
 
+        public StateMachineReturnState() : this(0, 0, null)
+        {
+        }
+
         public StateMachineReturnState(uint _opcode, int _state, DeviceParams _dev)
         {
             opcode = _opcode;
@@ -34,7 +38,7 @@ namespace veltaVik.DataManager.StateMachine
         public NUCoreApp nucore;
         public DeviceParams device;
         public uint opcode;
-        public int state;
+        public long state;
         public bool bProcess;
         public StateMachineReturnState retstate;
         public Window ref_hWnd;

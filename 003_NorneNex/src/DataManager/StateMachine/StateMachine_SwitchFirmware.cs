@@ -267,7 +267,7 @@ namespace veltaVik.DataManager.StateMachine
                         if (device.NumPinIn == 0) device.devinfo.fwInfo.num_pinin = device.devinfo.boardInfo.num_HW_in;
                         if (device.NumPinOut == 0) device.devinfo.fwInfo.num_pinout = device.devinfo.boardInfo.num_HW_out;
                         bool bchk = Utility.IsDeviceIDCompatible(device.FWType,
-                                device.devinfo.boardInfo.manufacturer_id, nucore.man.ID);
+                                device.devinfo.boardInfo.manufacturer_id, nucore.man.ID, false);
                         if (!bchk) End(ErrorLog.SOLNEREX_UI_MFG_ID_ERROR);
                         else
                         {

@@ -317,7 +317,7 @@ namespace veltaVik.DataManager.StateMachine
 						{
 							bool[] modified = new bool[6] { true, false, false, false, false, false };
 							byte[] msg = null; int msg_len = 0, noack = 0;
-							MsgFactory.Create_InitSync(device.Protocol, device.FWRevision, modified, nucore.CurrLiveMem, ref msg, ref msg_len, ref noack);
+							MsgFactory.Create_InitSync(device.Protocol, device.FWRevision, modified, nucore.CurrLiveMem, out msg, out msg_len, out noack);
 							nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg));
 						}
 					}
@@ -343,7 +343,7 @@ namespace veltaVik.DataManager.StateMachine
 						copy.IsWizardDataValid = false;
 						byte[] msg = null; int msg_len = 0, noack = 0;
 						int lv = (init_data.dsplv == -1) ? idx_lv : init_data.dsplv;
-						MsgFactory.Create_SendCurrentLiveMemInfo(device.Protocol, device.FWRevision, lv, copy, ref msg, ref msg_len, ref noack);
+						MsgFactory.Create_SendCurrentLiveMemInfo(device.Protocol, device.FWRevision, lv, copy, out msg, out msg_len, out noack);
 						nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg));
 					}
 					else GoToNextStep();
@@ -390,7 +390,7 @@ namespace veltaVik.DataManager.StateMachine
 						int ich = i_ch % CommonDef.NUMCHDSP_MAX_HL;
 						int pg = 4 * (i_ch / CommonDef.NUMCHDSP_MAX_HL);
 
-						MsgFactory.Create_SendSourceSettings(device.Protocol, ich, p, false, ref msg, ref msg_len, ref noack);
+						MsgFactory.Create_SendSourceSettings(device.Protocol, ich, p, false, out msg, out msg_len, out noack);
 						nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), pg, -1);
 					}
 					else
@@ -472,8 +472,8 @@ namespace veltaVik.DataManager.StateMachine
 							byte[] msg = null; int msg_len = 0, noack = 0; PayloadVerMan wildcard = 0;
 							MsgFactory.Create_SendInputPinSettings(device.Protocol, device.FWRevision, device.count_msg, i_lv, i_ch, ch_mod,
 							device.pin_input[i_lv][i_ch],
-							ref msg, ref msg_len, ref noack,
-							ref wildcard);
+							out msg, out msg_len, out noack,
+							out wildcard);
 							if(ch_mod != 0) N_AD_DA = -1;
 							nucore.EnqueueMsg(device, opcode, wildcard, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), N_AD_DA, -1);
 					}
@@ -485,7 +485,7 @@ namespace veltaVik.DataManager.StateMachine
 							int i_ch = idx_ch;
 							byte[] msg = null; int msg_len = 0, noack = 0;
 							MsgFactory.Create_SendPinLabel(device.Protocol, 0, i_lv, ch_mod, device.pin_input[i_lv][i_ch].label.ToCharArray(),
-								ref msg, ref msg_len, ref noack);
+								out msg, out msg_len, out noack);
 							nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg));
 						
 					}
@@ -512,7 +512,7 @@ namespace veltaVik.DataManager.StateMachine
 								i_lv, ch_mod, device.pin_input[i_lv][i_ch].codec,
 								 adc_p.gain.UMsec == 1 ? true : false,
 								 mic_preamplifier_use == 1 ? true : false,
-								 ref msg, ref msg_len, ref noack);
+								 out msg, out msg_len, out noack);
 								nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg));
 							}
 							else GoToNextStep();
@@ -542,7 +542,7 @@ namespace veltaVik.DataManager.StateMachine
 								int ch = idx_pg * CommonDef.NUMCHDSP_MAX + i;
 								in_map[i] = new Shared.MixerMap(device.NumPinIn, null);
 								Shared.MixerMap tmp = device.GetMixerMap(lv, ch);
-								if (tmp != null) in_map[i].Copy(tmp);
+								if (tmp != null) in_map[i].Copy(tmp, false);
 							}
 							byte[] msg = null; int msg_len = 0, noack = 0;
 							MsgFactory.Create_SendInModuleSettings(device.Protocol, device.FWRevision, idx_pg, in_map, device.module_input[lv], ref msg, ref msg_len, ref noack);
@@ -583,7 +583,7 @@ namespace veltaVik.DataManager.StateMachine
 							}
 							bool[] phantom_mute = new bool[CommonDef.NUMCHDSP_MAX];
 							device.GetOutModuleMuteDueToSolo(lv, phantom_mute, CommonDef.NUMCHDSP_MAX, idx_pg * CommonDef.NUMCHDSP_MAX);
-							MsgFactory.Create_SendOutModuleSettings(device.Protocol, device.FWRevision, xo_map, phantom_mute, idx_pg, ref msg, ref msg_len, ref noack);
+							MsgFactory.Create_SendOutModuleSettings(device.Protocol, device.FWRevision, xo_map, phantom_mute, idx_pg, out msg, out msg_len, out noack);
 							nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), idx_pg, -1);
 						break;
 					}
@@ -615,8 +615,8 @@ namespace veltaVik.DataManager.StateMachine
 							i_lv, ch_mod, i_ch,
 							device.pin_output[i_lv][i_ch],
 							device.pin_amplifier[i_ch],
-							ref msg, ref msg_len, ref noack,
-							ref wildcard);
+							out msg, out msg_len, out noack,
+							out wildcard);
 							if (ch_mod != 0) N_AD_DA = -1;
 							nucore.EnqueueMsg(device, opcode, wildcard, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), N_AD_DA, -1);
 					}
@@ -629,7 +629,7 @@ namespace veltaVik.DataManager.StateMachine
 							byte[] msg = null; int msg_len = 0, noack = 0;
 							MsgFactory.Create_SendPinLabel(device.Protocol, 1, i_lv, ch_mod,
 							device.pin_output[i_lv][i_ch].label.ToCharArray(),
-								ref msg, ref msg_len, ref noack);
+								out msg, out msg_len, out noack);
 							nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg));
 					}
 					break;
@@ -644,7 +644,7 @@ namespace veltaVik.DataManager.StateMachine
 							{
 								byte[] msg = null; int msg_len = 0, noack = 0;
 								MsgFactory.Create_SendOutputCodecData(device.Protocol, device.FWRevision, i_lv, ch_mod, device.pin_output[i_lv][i_ch].codec,
-									 ref msg, ref msg_len, ref noack);
+									 out msg, out msg_len, out noack);
 								nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg));
 							}
 							else GoToNextStep();						
@@ -659,7 +659,7 @@ namespace veltaVik.DataManager.StateMachine
 							PayloadVerMan wildcard = 0;
 							MsgFactory.Create_SendOutputHWLimiter(device.Protocol, device.FWRevision, device.count_msg,
 							idx_ch, device.pin_output[i_lv][i_ch].ampl.limiter,
-							ref msg, ref msg_len, ref noack, ref wildcard);
+							out msg, out msg_len, out noack, out wildcard);
 							nucore.EnqueueMsg(device, opcode, wildcard, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg));
 						
 					}
@@ -706,8 +706,8 @@ namespace veltaVik.DataManager.StateMachine
 							MsgFactory.Create_SendPinAmpliConfig(device.Protocol, device.FWRevision, device.count_msg,
 							false, false, i_ch, ch_mod,
 							device.pin_amplifier[i_ch],
-							ref msg, ref msg_len, ref noack,
-							ref wildcard);
+							out msg, out msg_len, out noack,
+							out wildcard);
 							nucore.EnqueueMsg(device, opcode, wildcard, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), i_N_AD_DA, -1);	
 					}
 					break;
@@ -758,7 +758,7 @@ namespace veltaVik.DataManager.StateMachine
 						MsgFactory.Create_SendDeviceMasterGain(
 							device.Protocol,
 							device.devinfo.master_gain,
-							ref msg, ref msg_len, ref noack);
+							out msg, out msg_len, out noack);
 						nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg));	
 					}
 					else GoToNextStep();
@@ -770,7 +770,7 @@ namespace veltaVik.DataManager.StateMachine
 						MsgFactory.Create_SendLCDPassword(
 							device.Protocol,
 							device.devinfo.security.LCDpswd,
-							ref msg, ref msg_len, ref noack);
+							out msg, out msg_len, out noack);
 						nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg));
 					}
 					else GoToNextStep();
@@ -784,7 +784,7 @@ namespace veltaVik.DataManager.StateMachine
 							device.FWRevision,
 							device.bluetooth,
 							false,
-							ref msg, ref msg_len, ref noack);
+							out msg, out msg_len, out noack);
 						nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg));
 					}
 					else GoToNextStep();
@@ -907,7 +907,7 @@ namespace veltaVik.DataManager.StateMachine
 							//Se il device è stato resettato via software questo flag non viene abbassato e contiene sempre il valore true.
 							//Imposto il flag modified a true per mandare il nome di tutte le live memory dopo un cancella impostazioni
 							device.devinfo.live_info[lv].bModified = true;
-							MsgFactory.Create_SendCurrentLiveMemInfo(device.Protocol, device.FWRevision, lv, device.devinfo.live_info[lv], ref msg, ref msg_len, ref noack);
+							MsgFactory.Create_SendCurrentLiveMemInfo(device.Protocol, device.FWRevision, lv, device.devinfo.live_info[lv], out msg, out msg_len, out noack);
 							nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg, msg_len, noack, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg));
 					}
 					break;

@@ -29,8 +29,8 @@ namespace veltaVik
             ErrorLog e = ErrorLog.NORMAL;
             opcode = ret_data[7];  // v1.3
             sec_opcode = ret_data[8];  // v1.3
-            bFromDSP = Utility.Int2Bool(ret_data[9] >> 0 & 1);
-            bAutoACK = Utility.Int2Bool(ret_data[9] >> 1 & 1);
+            bFromDSP = Utility.Int2Bool(ret_data[9] >> 0 & 1) == true;
+            bAutoACK = Utility.Int2Bool(ret_data[9] >> 1 & 1) == true;
             return e;
         }
 
@@ -59,16 +59,16 @@ namespace veltaVik
             {
                 ushort n;
                 n = System.BitConverter.ToUInt16(ret_data, 1);
-                info.version.Revision = (int)n;
+                info.version.Revision = n;
 
                 n = System.BitConverter.ToUInt16(ret_data, 3);
-                info.version.Build = (int)n;
+                info.version.Build = n;
 
                 n = System.BitConverter.ToUInt16(ret_data, 5);
-                info.version.Minor = (int)n;
+                info.version.Minor = n;
 
                 n = System.BitConverter.ToUInt16(ret_data, 7);
-                info.version.Major = (int)n;
+                info.version.Major = n;
 
                 // FIRMWARE TYPE
                 if( info.version.Revision < CommonDef.GetFWRevChange(RevChange.HWPRESET) )
@@ -117,14 +117,14 @@ namespace veltaVik
 				Array.Clear(info.availableSR, 0, info.availableSR.Length);
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.FRAMESIZE))
                 {
-					info.availableSR[0] = Utility.Int2Bool(ret_data[17] >> 4 & 1);
-					info.availableSR[1] = Utility.Int2Bool(ret_data[17] >> 5 & 1);
-					info.availableSR[2] = Utility.Int2Bool(ret_data[48] >> 0 & 1);
-					info.availableSR[3] = Utility.Int2Bool(ret_data[48] >> 1 & 1);
-					info.availableSR[4] = Utility.Int2Bool(ret_data[48] >> 2 & 1);
-					info.availableSR[5] = Utility.Int2Bool(ret_data[48] >> 3 & 1);
-					info.availableSR[6] = Utility.Int2Bool(ret_data[18] >> 1 & 1);
-					info.availableSR[7] = Utility.Int2Bool(ret_data[48] >> 6 & 1);
+					info.availableSR[0] = Utility.Int2Bool(ret_data[17] >> 4 & 1) == true;
+					info.availableSR[1] = Utility.Int2Bool(ret_data[17] >> 5 & 1) == true;
+					info.availableSR[2] = Utility.Int2Bool(ret_data[48] >> 0 & 1) == true;
+					info.availableSR[3] = Utility.Int2Bool(ret_data[48] >> 1 & 1) == true;
+					info.availableSR[4] = Utility.Int2Bool(ret_data[48] >> 2 & 1) == true;
+					info.availableSR[5] = Utility.Int2Bool(ret_data[48] >> 3 & 1) == true;
+					info.availableSR[6] = Utility.Int2Bool(ret_data[18] >> 1 & 1) == true;
+					info.availableSR[7] = Utility.Int2Bool(ret_data[48] >> 6 & 1) == true;
 				}
 				else
 				{
@@ -134,23 +134,23 @@ namespace veltaVik
                 Array.Clear(info.availableFS, 0, info.availableFS.Length);
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.FRAMESIZE))
                 {
-					info.availableFS[3] = Utility.Int2Bool(ret_data[19] >> 0 & 1);
-					info.availableFS[4] = Utility.Int2Bool(ret_data[19] >> 1 & 1);
-					info.availableFS[5] = Utility.Int2Bool(ret_data[19] >> 2 & 1);
-					info.availableFS[6] = Utility.Int2Bool(ret_data[19] >> 3 & 1);
-					info.availableFS[7] = Utility.Int2Bool(ret_data[19] >> 4 & 1);
-					info.availableFS[8] = Utility.Int2Bool(ret_data[19] >> 5 & 1);
-					info.availableFS[9] = Utility.Int2Bool(ret_data[19] >> 6 & 1);
-					info.availableFS[0] = Utility.Int2Bool(ret_data[19] >> 7 & 1);
-					info.availableFS[1] = Utility.Int2Bool(ret_data[20] >> 0 & 1);
-					info.availableFS[2] = Utility.Int2Bool(ret_data[20] >> 1 & 1);
+					info.availableFS[3] = Utility.Int2Bool(ret_data[19] >> 0 & 1) == true;
+					info.availableFS[4] = Utility.Int2Bool(ret_data[19] >> 1 & 1) == true;
+					info.availableFS[5] = Utility.Int2Bool(ret_data[19] >> 2 & 1) == true;
+					info.availableFS[6] = Utility.Int2Bool(ret_data[19] >> 3 & 1) == true;
+					info.availableFS[7] = Utility.Int2Bool(ret_data[19] >> 4 & 1) == true;
+					info.availableFS[8] = Utility.Int2Bool(ret_data[19] >> 5 & 1) == true;
+					info.availableFS[9] = Utility.Int2Bool(ret_data[19] >> 6 & 1) == true;
+					info.availableFS[0] = Utility.Int2Bool(ret_data[19] >> 7 & 1) == true;
+					info.availableFS[1] = Utility.Int2Bool(ret_data[20] >> 0 & 1) == true;
+					info.availableFS[2] = Utility.Int2Bool(ret_data[20] >> 1 & 1) == true;
 				}
 				else
 				{
 					info.availableFS[0] = true;
 				}
 
-                info.available_LCD = Utility.Int2Bool(ret_data[17] >> 6 & 1);
+                info.available_LCD = Utility.Int2Bool(ret_data[17] >> 6 & 1) == true;
 
                 n = System.BitConverter.ToUInt16(ret_data, 21);
                 info.dspclock = n;
@@ -158,22 +158,22 @@ namespace veltaVik
                 if (info.version.Revision < CommonDef.GetFWRevChange(RevChange.CODECLOCK)) //codecclock deprecated
                 {
                     info.lock_features = new LockFeatures();
-                    if (Utility.Int2Bool(ret_data[23] >> 0 & 1)) info.lock_features.mixerConnection = LockType.USER_EDITABLE;
-                    if (Utility.Int2Bool(ret_data[23] >> 1 & 1)) info.lock_features.xoInConnection = LockType.USER_EDITABLE;
+                    if (Utility.Int2Bool(ret_data[23] >> 0 & 1) == true) info.lock_features.mixerConnection = LockType.USER_EDITABLE;
+                    if (Utility.Int2Bool(ret_data[23] >> 1 & 1) == true) info.lock_features.xoInConnection = LockType.USER_EDITABLE;
 
                     if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.LOCKSOURCEMAN_phase2))
                     {
-                        if (Utility.Int2Bool(ret_data[20] >> 3 & 1)) info.lock_features.sourcesMan_pinassign = LockType.USER_EDITABLE;
-                        if (Utility.Int2Bool(ret_data[20] >> 4 & 1)) info.lock_features.sourcesMan_create = LockType.USER_EDITABLE;
+                        if (Utility.Int2Bool(ret_data[20] >> 3 & 1) == true) info.lock_features.sourcesMan_pinassign = LockType.USER_EDITABLE;
+                        if (Utility.Int2Bool(ret_data[20] >> 4 & 1) == true) info.lock_features.sourcesMan_create = LockType.USER_EDITABLE;
                     }
 
                     if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.ARCHCUSTOM))
                     {
-                        if (Utility.Int2Bool(ret_data[48] >> 6 & 1)) info.lock_features.speakerBlock = LockType.USER_EDITABLE;
+                        if (Utility.Int2Bool(ret_data[48] >> 6 & 1) == true) info.lock_features.speakerBlock = LockType.USER_EDITABLE;
                     }
                     if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.MATRIX_MOD))
                     {
-                        if (Utility.Int2Bool(ret_data[48] >> 5 & 1)) info.lock_features.splitOutConnection = LockType.USER_EDITABLE;
+                        if (Utility.Int2Bool(ret_data[48] >> 5 & 1) == true) info.lock_features.splitOutConnection = LockType.USER_EDITABLE;
                     }
                 }
 
@@ -182,19 +182,19 @@ namespace veltaVik
                 else info.num_livemem = 6;
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.IMPORTEXPORTPRESET))
-                    info.bLiveDataPreset = Utility.Int2Bool(ret_data[23] >> 3 & 1);
+                    info.bLiveDataPreset = Utility.Int2Bool(ret_data[23] >> 3 & 1) == true;
                 else info.bLiveDataPreset = false;
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.ADMINMANLEVEL))
-                    info.bFactoryDefaultPreset = Utility.Int2Bool(ret_data[23] >> 2 & 1);
+                    info.bFactoryDefaultPreset = Utility.Int2Bool(ret_data[23] >> 2 & 1) == true;
                 else info.bFactoryDefaultPreset = false;
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.LINKBLOCK))
-                    info.bLinkBlockManPreset = Utility.Int2Bool(ret_data[23] >> 1 & 1);
+                    info.bLinkBlockManPreset = Utility.Int2Bool(ret_data[23] >> 1 & 1) == true;
                 else info.bLinkBlockManPreset = false;
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.FIR_UPDATING))
-                    info.bFirEditorPreset = Utility.Int2Bool(ret_data[23] >> 0 & 1);
+                    info.bFirEditorPreset = Utility.Int2Bool(ret_data[23] >> 0 & 1) == true;
                 else info.bFirEditorPreset = false;
 
                 info.multifw = new MultiFWInfo();
@@ -211,7 +211,7 @@ namespace veltaVik
                 }
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.DEVICEBITCHANGE))
-                    info.bExternalChange = Utility.Int2Bool(ret_data[20] >> 2 & 1) ? false : true;
+                    info.bExternalChange = Utility.Int2Bool(ret_data[20] >> 2 & 1) == true ? false : true;
                 else info.bExternalChange = true;
 
 
@@ -228,7 +228,7 @@ namespace veltaVik
                 {
 
                     n = System.BitConverter.ToUInt16(ret_data, 24);
-                    info.target[0].rev = (int)n;
+                    info.target[0].rev = n;
 
                     if (info.version.Revision < CommonDef.GetFWRevChange(RevChange.HWPRESET))
 					{
@@ -269,7 +269,7 @@ namespace veltaVik
                 if (info.multifw.bPresent && info.version.Revision >= CommonDef.GetFWRevChange(RevChange.MULTIFW))
                 {
                     n = System.BitConverter.ToUInt16(ret_data, 39);
-                    info.target[1].rev = (int)n;
+                    info.target[1].rev = n;
 
                     if (info.version.Revision < CommonDef.GetFWRevChange(RevChange.HWPRESET))
 					{
@@ -321,10 +321,10 @@ namespace veltaVik
                 n = System.BitConverter.ToUInt16(ret_data, 33);
                 info.minSW_rev = n;
 
-                info.available_standBy_manual = Utility.Int2Bool(ret_data[17] >> 7 & 1);
-                info.available_standBy_auto = Utility.Int2Bool(ret_data[18] >> 6 & 1);
-                info.available_thermalMonitor = Utility.Int2Bool(ret_data[18] >> 7 & 1);
-                info.available_amplistandBy_auto = Utility.Int2Bool(ret_data[18] >> 5 & 1);
+                info.available_standBy_manual = Utility.Int2Bool(ret_data[17] >> 7 & 1) == true;
+                info.available_standBy_auto = Utility.Int2Bool(ret_data[18] >> 6 & 1) == true;
+                info.available_thermalMonitor = Utility.Int2Bool(ret_data[18] >> 7 & 1) == true;
+                info.available_amplistandBy_auto = Utility.Int2Bool(ret_data[18] >> 5 & 1) == true;
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.M22COMPATIBILITY))
                 {
@@ -341,13 +341,13 @@ namespace veltaVik
                 }
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.RTINFOLOWPOWER))
-                    info.available_LowPowerRTInfo = Utility.Int2Bool(ret_data[48] >> 7 & 1);
+                    info.available_LowPowerRTInfo = Utility.Int2Bool(ret_data[48] >> 7 & 1) == true;
                 else info.available_LowPowerRTInfo = false;
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.MICFRONTREAR))
                 {
-                    info.bPathMicFrontRear = Utility.Int2Bool(ret_data[18] >> 0 & 1);
-                    info.bSRDante = Utility.Int2Bool(ret_data[48] >> 4 & 1);
+                    info.bPathMicFrontRear = Utility.Int2Bool(ret_data[18] >> 0 & 1) == true;
+                    info.bSRDante = Utility.Int2Bool(ret_data[48] >> 4 & 1) == true;
                 }
                 else
                 {
@@ -356,11 +356,11 @@ namespace veltaVik
                 }
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.IsDMAT_FLAG))
-                    info.IsDMAT32 = Utility.Int2Bool(ret_data[18] >> 2 & 1);
+                    info.IsDMAT32 = Utility.Int2Bool(ret_data[18] >> 2 & 1) == true;
                 else info.IsDMAT32 = false;
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.LOGDEVICEEVENT))
-                    info.available_logevent = Utility.Int2Bool(ret_data[18] >> 3 & 1);
+                    info.available_logevent = Utility.Int2Bool(ret_data[18] >> 3 & 1) == true;
                 else info.available_logevent = false;
 
                 int unit;
@@ -374,7 +374,7 @@ namespace veltaVik
                 }
                 else if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.PINDIAGNOSTICS))
                 {
-                    info.bPinDiagnostics = Utility.Int2Bool(ret_data[48] >> 5 & 1);
+                    info.bPinDiagnostics = Utility.Int2Bool(ret_data[48] >> 5 & 1) == true;
                     info.diagnostics_reclen = -1;
                 }
                 else
@@ -384,7 +384,7 @@ namespace veltaVik
                 }
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.PINRTA))
-                    info.bPinRTA = Utility.Int2Bool(ret_data[18] >> 4 & 1);
+                    info.bPinRTA = Utility.Int2Bool(ret_data[18] >> 4 & 1) == true;
                 else info.bPinRTA = false;
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.PERCEPTBLOCK))
@@ -398,7 +398,7 @@ namespace veltaVik
                 }
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.NEWPROTOCOL))
-                    info.available_HLProtocol = Utility.Int2Bool(ret_data[49] >> 7 & 1);
+                    info.available_HLProtocol = Utility.Int2Bool(ret_data[49] >> 7 & 1) == true;
                 else info.available_HLProtocol = false;
 
                 if (info.version.Revision >= CommonDef.GetFWRevChange(RevChange.PERCEPT_SUBSWEEP))
@@ -469,11 +469,11 @@ namespace veltaVik
                 info.FlashModel = ret_data[7];        // v0.8.1   // v1.0.0
                 info.clock = ret_data[8];             //v1.3.7
                 info.BTModel = ret_data[161];   //v3.1.0
-                info.comm_interface.bRS232 = Utility.Int2Bool(ret_data[9] >> 0 & 1);    // v1.0.0
-                info.comm_interface.bRS485 = Utility.Int2Bool(ret_data[9] >> 1 & 1);    // v1.0.0
-                info.comm_interface.bEthernet = Utility.Int2Bool(ret_data[9] >> 2 & 1);    // v1.0.0
-                info.comm_interface.bUSB = Utility.Int2Bool(ret_data[9] >> 3 & 1);
-                info.comm_interface.bBluetooth = Utility.Int2Bool(ret_data[9] >> 4 & 1);    //v3.1.7
+                info.comm_interface.bRS232 = Utility.Int2Bool(ret_data[9] >> 0 & 1) == true;    // v1.0.0
+                info.comm_interface.bRS485 = Utility.Int2Bool(ret_data[9] >> 1 & 1) == true;    // v1.0.0
+                info.comm_interface.bEthernet = Utility.Int2Bool(ret_data[9] >> 2 & 1) == true;    // v1.0.0
+                info.comm_interface.bUSB = Utility.Int2Bool(ret_data[9] >> 3 & 1) == true;
+                info.comm_interface.bBluetooth = Utility.Int2Bool(ret_data[9] >> 4 & 1) == true;    //v3.1.7
                 if (info.comm_interface.bBluetooth==true && info.BTModel==0) //ex)fw=2.7.0, dsp v3.1.0 //bt_model==0: not supported by this source code version
                     info.BTModel = 1;   //bt_model==1: support 2.0, bt_model==2: support 4.0 LE
 

@@ -98,7 +98,7 @@ namespace veltaVik.DataManager.StateMachine
                     byte[] payload = null;
                     int payload_len = 0;
                     int payload_max = 0;
-                    MsgFactory.Create_SetDeviceBoardInfo(device.Protocol, device.devinfo.boardInfo, device.devinfo.lic_array[0], out payload, out payload_len, out payload_max);
+                    MsgFactory.Create_SetDeviceBoardInfo(device.Protocol, device.devinfo.boardInfo, device.devinfo.lic_array[0], ref payload, ref payload_len, ref payload_max);
                     nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_MANDATORY_MS);
                     break;
                 case SetBoardInfoState.ReqAdvPage0:
@@ -108,7 +108,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload = null;
                         payload_len = 0;
                         payload_max = 0;
-                        MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_1, out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_1, ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
                     }
                     else
@@ -120,7 +120,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload = null;
                         payload_len = 0;
                         payload_max = 0;
-                        MsgFactory.Create_SetDeviceAdvancedBoardInfo(device.Protocol, (uint)nucore.SWRevision, device.devinfo, rcvd, (byte)AdvancedBoardInfoEnums.PAGE_1, out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_SetDeviceAdvancedBoardInfo(device.Protocol, (uint)nucore.SWRevision, device.devinfo, rcvd, (byte)AdvancedBoardInfoEnums.PAGE_1, ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_MANDATORY_MS);
                     }
                     else
@@ -139,7 +139,7 @@ namespace veltaVik.DataManager.StateMachine
                             payload = null;
                             payload_len = 0;
                             payload_max = 0;
-                            MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_2, out payload, out payload_len, out payload_max);
+                            MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_2, ref payload, ref payload_len, ref payload_max);
                             nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
                         }
                         else
@@ -152,7 +152,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload = null;
                         payload_len = 0;
                         payload_max = 0;
-                        MsgFactory.Create_SetDeviceAdvancedBoardInfo(device.Protocol, (uint)nucore.SWRevision, device.devinfo, rcvd, (byte)AdvancedBoardInfoEnums.PAGE_2, out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_SetDeviceAdvancedBoardInfo(device.Protocol, (uint)nucore.SWRevision, device.devinfo, rcvd, (byte)AdvancedBoardInfoEnums.PAGE_2, ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_MANDATORY_MS);
                     }
                     else
@@ -164,7 +164,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload = null;
                         payload_len = 0;
                         payload_max = 0;
-                        MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_3, out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_3, ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
                     }
                     else
@@ -176,7 +176,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload = null;
                         payload_len = 0;
                         payload_max = 0;
-                        MsgFactory.Create_SetDeviceAdvancedBoardInfo(device.Protocol, (uint)nucore.SWRevision, device.devinfo, rcvd, (byte)AdvancedBoardInfoEnums.PAGE_3, out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_SetDeviceAdvancedBoardInfo(device.Protocol, (uint)nucore.SWRevision, device.devinfo, rcvd, (byte)AdvancedBoardInfoEnums.PAGE_3, ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode,PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_MANDATORY_MS);
                     }
                     else
@@ -188,7 +188,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload = null;
                         payload_len = 0;
                         payload_max = 0;
-                        MsgFactory.Create_GetDaughterBoardInfo(out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_GetDaughterBoardInfo(ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
                     }
                     else
@@ -201,7 +201,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload = null;
                         payload_len = 0;
                         payload_max = 0;
-                        MsgFactory.Create_SetDaughterBoardInfo(device.Protocol, (uint)nucore.SWRevision, device.devinfo.daughterInfo, rcvd, out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_SetDaughterBoardInfo(device.Protocol, (uint)nucore.SWRevision, device.devinfo.daughterInfo, rcvd, ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_MANDATORY_MS);
                     }
                     else
@@ -222,12 +222,12 @@ namespace veltaVik.DataManager.StateMachine
                             payload_max = 0;
                             if (device.Protocol == ProtocolTypeMan.HIGHLEVEL)
                             {
-                                MsgFactory.Create_SetDeviceIOInfo_HL(device.count_msg, device.devinfo.boardInfo, idx_pg, out payload, out payload_len, out payload_max);
+                                MsgFactory.Create_SetDeviceIOInfo_HL(device.count_msg, device.devinfo.boardInfo, idx_pg, ref payload, ref payload_len, ref payload_max);
                                 nucore.EnqueueMsg(device, opcode, PayloadVerMan.HIERARCHIC, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_MANDATORY_MS);
                             }
                             else
                             {
-                                MsgFactory.Create_SetDeviceIOInfo(device.devinfo.boardInfo, idx_pg, out payload, out payload_len, out payload_max);
+                                MsgFactory.Create_SetDeviceIOInfo(device.devinfo.boardInfo, idx_pg, ref payload, ref payload_len, ref payload_max);
                                 nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), idx_pg, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_MANDATORY_MS);
                             }
                         }
@@ -261,7 +261,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload_max = 0;
                         ulong[] licarray = new ulong[12];
                         Array.Copy(device.devinfo.lic_array, 1, licarray, 0, licarray.Length);
-                        MsgFactory.Create_SendLicenceArray(device.Protocol, device.SN, licarray, licarray.Length, out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_SendLicenceArray(device.Protocol, device.SN, licarray, licarray.Length, ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_MANDATORY_MS);
                     }
                     else
@@ -273,7 +273,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload = null;
                         payload_len = 0;
                         payload_max = 0;
-                        MsgFactory.Create_GetDeviceBoardInfo(device.FWRevision, nucore.SWRevision, nucore.man.ID, NativeUtility.GetNTPTimeStamp_Wrapper(), out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_GetDeviceBoardInfo(device.FWRevision, nucore.SWRevision, nucore.man.ID, NativeUtility.GetNTPTimeStamp_Wrapper(), ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, CommonDef.DEV_BROADCAST_ADDRESS, new AsyncModeMan(false, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
                     }
                     else
@@ -282,7 +282,7 @@ namespace veltaVik.DataManager.StateMachine
                 case SetBoardInfoState.ReturnBoardInfo:
                     if (rcvd != null && len > 0)
                     {
-                        MsgParser.Parse_GetDeviceBoardInfo(device.FWRevision, rcvd, len, out device.devinfo.boardInfo, out device.devinfo.lic_array[0]);
+                        MsgParser.Parse_GetDeviceBoardInfo(device.FWRevision, rcvd, len, ref device.devinfo.boardInfo, ref device.devinfo.lic_array[0]);
                         device.devinfo.bBoardInfoDone = true;
                         // NMCT-4852
                         if (device.FWRevision < CommonDef.GetFWRevChange(RevChange.FRAMESIZE))
@@ -310,12 +310,12 @@ namespace veltaVik.DataManager.StateMachine
                         payload_max = 0;
                         if (device.Protocol == ProtocolTypeMan.HIGHLEVEL)
                         {
-                            MsgFactory.Create_GetDeviceIOInfo_HL(device.count_msg, idx_pg, out payload, out payload_len, out payload_max);
+                            MsgFactory.Create_GetDeviceIOInfo_HL(device.count_msg, idx_pg, ref payload, ref payload_len, ref payload_max);
                             nucore.EnqueueMsg(device, opcode, PayloadVerMan.HIERARCHIC, payload, payload_len, payload_max, device.ID, new AsyncModeMan(false, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
                         }
                         else
                         {
-                            MsgFactory.Create_GetDeviceIOInfo(out payload, out payload_len, out payload_max);
+                            MsgFactory.Create_GetDeviceIOInfo(ref payload, ref payload_len, ref payload_max);
                             nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(false, device.devinfo.async.bMultiPkg), idx_pg, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
                         }
                     }
@@ -328,11 +328,11 @@ namespace veltaVik.DataManager.StateMachine
                     {                        
                         if (device.Protocol == ProtocolTypeMan.HIGHLEVEL)
                         {
-                            MsgParser.Parse_GetDeviceIOInfo_HL(rcvd, len, out device.devinfo.boardInfo);
+                            MsgParser.Parse_GetDeviceIOInfo_HL(rcvd, len, ref device.devinfo.boardInfo);
                         }
                         else
                         {
-                            MsgParser.Parse_GetDeviceIOInfo(rcvd, len, idx_pg, out device.devinfo.boardInfo);
+                            MsgParser.Parse_GetDeviceIOInfo(rcvd, len, idx_pg, ref device.devinfo.boardInfo);
                         }                        
                         idx_pg++;
                         int NoPageIO = (int)Math.Ceiling((double)(Math.Max(device.devinfo.boardInfo.num_HW_in, device.devinfo.boardInfo.num_HW_out)) / (double)(CommonDef.NUMCHDSP_MAX));
@@ -355,7 +355,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload = null;
                         payload_len = 0;
                         payload_max = 0;
-                        MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_1, out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_1, ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(false, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
                     }
                     else
@@ -374,7 +374,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload = null;
                         payload_len = 0;
                         payload_max = 0;
-                        MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_2, out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_2, ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(false, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
                     }
                     else
@@ -393,7 +393,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload = null;
                         payload_len = 0;
                         payload_max = 0;
-                        MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_3, out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_3, ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(false, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
 
                     }
@@ -414,7 +414,7 @@ namespace veltaVik.DataManager.StateMachine
                         payload = null;
                         payload_len = 0;
                         payload_max = 0;
-                        MsgFactory.Create_GetDaughterBoardInfo(out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_GetDaughterBoardInfo(ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(false, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
                     }
                     else
@@ -441,7 +441,7 @@ namespace veltaVik.DataManager.StateMachine
                             payload = null;
                             payload_len = 0;
                             payload_max = 0;
-                            MsgFactory.Create_GetLicenceArray(out payload, out payload_len, out payload_max);
+                            MsgFactory.Create_GetLicenceArray(ref payload, ref payload_len, ref payload_max);
                             nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(false, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
                         }
                         else

@@ -82,7 +82,7 @@ namespace veltaVik.DataManager.StateMachine
                         byte[] payload = null;
                         int payload_len = 0;
                         int payload_max = 0;
-                        MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_2, out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_GetDeviceAdvancedBoardInfo((byte)AdvancedBoardInfoEnums.PAGE_2, ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_CLASSIC_MS);
                     }
                     else
@@ -94,7 +94,7 @@ namespace veltaVik.DataManager.StateMachine
                         byte[] payload = null;
                         int payload_len = 0;
                         int payload_max = 0;
-                        MsgFactory.Create_SetDeviceAdvancedBoardInfo(device.Protocol, (uint)nucore.SWRevision, device.devinfo, rcvd, (byte)AdvancedBoardInfoEnums.PAGE_2, out payload, out payload_len, out payload_max);
+                        MsgFactory.Create_SetDeviceAdvancedBoardInfo(device.Protocol, (uint)nucore.SWRevision, device.devinfo, rcvd, (byte)AdvancedBoardInfoEnums.PAGE_2, ref payload, ref payload_len, ref payload_max);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, payload, payload_len, payload_max, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.DO_NOT_PAUSE, CommonDef.TIMEOUT_RESPONSE_MANDATORY_MS);
                     }
                     else

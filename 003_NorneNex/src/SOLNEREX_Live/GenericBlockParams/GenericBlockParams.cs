@@ -20,6 +20,7 @@ namespace veltaVik
         public NUCoreApp nucore;
         public DeviceParams device;
         public CommonDefLibrary.ApplicationTab my_tab;
+        public const int ALLCHANNELDEFINE = -1;
         public int direction; // 0-input, 1-output
         private int num_mod;//можно менять размерность 
         public int NumMod

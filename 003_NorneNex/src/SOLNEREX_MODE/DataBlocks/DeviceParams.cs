@@ -452,7 +452,7 @@ namespace veltaVik
 
         public bool IsConnected { get{ return (devinfo.comm_info.handle != UIntPtr.Zero) ? true : false; } }
 
-        public int GetSampleRate(Shared.FSSRGet type)
+        public int GetSampleRate(Shared.FSSRGet type = Shared.FSSRGet.CURRENT)
         {
             if (type == Shared.FSSRGet.FSSR_INTERNAL)
             {
@@ -503,7 +503,7 @@ namespace veltaVik
         }
 
         public bool SetBypass(ApplicationTab tab,
-                                int lv, int ch, bool bypass, bool bSendDSP, bool bUpdateUI)
+                                int lv, int ch, bool bypass, bool bSendDSP = true, bool bUpdateUI = true)
         {
             bool rev_changed = false;
 
@@ -524,7 +524,7 @@ namespace veltaVik
             if ((tab == ApplicationTab.TAB_GEQ || tab == ApplicationTab.TAB_LIGHT_LIMITER) 
                 && FWRevision < CommonDef.GetFWRevChange(RevChange.MULTILIMITER))
             {
-                if(bUpdateUI) nucore.ShowMessageBox(Shared.MessageBoxType.MB_ERROR, MessageBoxButton.OK, nucore.lang.GetMsg(Shared.MsgID.msgNotSupport), null);
+                if(bUpdateUI) nucore.ShowMessageBox(Shared.MessageBoxType.MB_ERROR, MessageBoxButton.OK, nucore.lang.GetMsg(Shared.MsgID.msgNotSupport), (string)null);
                 return false;
             }
 
@@ -534,7 +534,7 @@ namespace veltaVik
                 if (p != null && p.zone_id == -1)
                 {
                     if(bUpdateUI) nucore.ShowMessageBox(Shared.MessageBoxType.MB_ERROR, MessageBoxButton.OK,
-                        nucore.lang.GetMsg(Shared.MsgID.msgZoneNotAvailable), null);
+                        nucore.lang.GetMsg(Shared.MsgID.msgZoneNotAvailable), (string)null);
                     return false;
                 }
             }

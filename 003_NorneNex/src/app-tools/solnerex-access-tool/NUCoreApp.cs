@@ -768,7 +768,7 @@ namespace veltaVik
         {
             ErrorLog err = ErrorLog.ERRDEV_OLDFW_INVALID;
 
-            if (device.GetLockFuncts(false).features.updateFW != false)
+            if (device.GetLockFuncts(false).features.updateFW != LockType.Unlocked)
             {
                 ShowMessageBox(Shared.MessageBoxType.Information, MessageBoxButton.OK, lang.GetMsg(MsgID.MSG_ID_ERROR_DEVLOCK));
                 return err;

@@ -46,7 +46,7 @@ namespace veltaVik.DataManager.StateMachine
                 }
                 else
                 {
-                    Utility.EmptyFolder(nucore.logman.TmpLogPath, del_dircomplete: false);
+                    Utility.EmptyFolder(nucore.logman.TmpLogPath, bDelete: false);
                 }
             }
             catch (Exception ex)
@@ -94,7 +94,7 @@ namespace veltaVik.DataManager.StateMachine
                                 snref = deviceParams.SN;
                             }
                             string serverMsgArg_DSPName = string.Empty;
-                            Utility.CreateSNString(deviceParams.SN, ref serverMsgArg_DSPName, bConvert: false);
+                            Utility.CreateSNString(deviceParams.SN, ref serverMsgArg_DSPName, bServerFormat: false);
                             stat_info = new DevStatisticsInfo();
                             string str = "fwlog_" + serverMsgArg_DSPName + "_[" + log_date.ToString("yyyy_MM_dd_HH_mm_ss") + "].log";
                             str = Path.Combine(nucore.logman.TmpLogPath, str);
@@ -111,7 +111,7 @@ namespace veltaVik.DataManager.StateMachine
                     {
                         DeviceParams deviceParams2 = nucore.devices_list[idx_i];
                         string serverMsgArg_DSPName2 = string.Empty;
-                        Utility.CreateSNString(deviceParams2.SN, ref serverMsgArg_DSPName2, bConvert: false);
+                        Utility.CreateSNString(deviceParams2.SN, ref serverMsgArg_DSPName2, bServerFormat: false);
                         string text = log_date.ToString("yyyy_MM_dd_HH_mm_ss") + "_" + serverMsgArg_DSPName2 + ".xml";
                         text = Path.Combine(nucore.logman.TmpLogPath, text);
                         nucore.CreateDeviceStatisticsLog(deviceParams2, text, log_date, stat_info);
@@ -137,7 +137,7 @@ namespace veltaVik.DataManager.StateMachine
         public override ErrorLog End(ErrorLog err)
         {
             base.End(err);
-            nucore.CreateLogZipFile(log_date, bSilent: false, snref);
+            nucore.CreateLogZipFile(log_date, bAutoLog: false, snref);
             return ErrorLog.NO_ERROR;
         }
     }

@@ -77,7 +77,7 @@ namespace veltaVik.DataManager.StateMachine
                         }
                         if (flag)
                         {
-                            device.StateMachine_SyncDevPC_Init(SyncDevPCMode.FROM_FLASH_TO_PC, nucore.CurrLiveMem, nucore.CurrLiveMem, false, bUpdateFwAfter: true, bUpdateFirEq: true, showSyncErr: false, opcode, 1);
+                            device.StateMachine_SyncDevPC_Init(SyncDevPCMode.FROM_FLASH_TO_PC, nucore.CurrLiveMem, nucore.CurrLiveMem, false, true, true, false, opcode, 1);
                         }
                         else if (flag2)
                         {
@@ -103,7 +103,7 @@ namespace veltaVik.DataManager.StateMachine
                                 if (flag4)
                                 {
                                     string serverMsgArg_DSPName = string.Empty;
-                                    Utility.CreateSNString(device.SN, ref serverMsgArg_DSPName, bConvert: true);
+                                    Utility.CreateSNString(device.SN, ref serverMsgArg_DSPName, bServerFormat: true);
                                     string retMsgId = string.Empty;
                                     byte[] retMsgObj = null;
                                     object[] msgArgObjs = new object[1]

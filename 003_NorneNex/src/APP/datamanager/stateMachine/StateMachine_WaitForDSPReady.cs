@@ -80,7 +80,7 @@ namespace veltaVik.DataManager.StateMachine
                         int pkglen = 0;
                         int buflen_max = 0;
                         MsgFactory.Create_GetDevicePowerStatus(ref pkgbuf, ref pkglen, ref buflen_max);
-                        nucore.EnqueueMsg(device, opcode, PayloadVerMan.ZERO, pkgbuf, pkglen, buflen_max, CommonDef.DEV_BROADCAST_ADDRESS, new AsyncModeMan(bAllMsg: false, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.NO, 30000u);
+                        nucore.EnqueueMsg(device, opcode, PayloadVerMan.ZERO, pkgbuf, pkglen, buflen_max, CommonDef.DEV_BROADCAST_ADDRESS, new AsyncModeMan(false, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.NO, 30000u);
                     }
                     break;
 

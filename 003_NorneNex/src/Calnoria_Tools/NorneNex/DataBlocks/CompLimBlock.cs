@@ -216,9 +216,9 @@ namespace veltaVik.DataBlocks
             live[lv].channel[ch].xl_limit_class_mask = 1;
 
             // comp gain
-            live[lv].channel[ch].comp_gain = GetAppropriateCompGain(live[lv].channel[ch]);
+            live[lv].channel[ch].comp_gain = (float)GetAppropriateCompGain(live[lv].channel[ch]);
             // limit gain
-            live[lv].channel[ch].lim_gain = GetAppropriateLimGain(live[lv].channel[ch]);
+            live[lv].channel[ch].lim_gain = (float)GetAppropriateLimGain(live[lv].channel[ch]);
 
             live[lv].channel[ch].Copy((CompLimChannelParams)p, device.GetSampleRate(), bCompGain, bLimGain);
 
@@ -516,8 +516,8 @@ namespace veltaVik.DataBlocks
             {
                 for (int ch = 0; ch < NumMod; ch++)
                 {
-                    live[lv].channel[ch].comp_gain = GetAppropriateCompGain(live[lv].channel[ch]);
-                    live[lv].channel[ch].lim_gain = GetAppropriateLimGain(live[lv].channel[ch]);
+                    live[lv].channel[ch].comp_gain = (float)GetAppropriateCompGain(live[lv].channel[ch]);
+                    live[lv].channel[ch].lim_gain = (float)GetAppropriateLimGain(live[lv].channel[ch]);
                     live[lv].channel[ch].Copy((CompLimChannelParams)live[lv].channel[ch], NewVal, false, false);
                 }
             }
@@ -689,9 +689,9 @@ namespace veltaVik.DataBlocks
             hwpreset.channel[ch][hwpr].xl_limit_class_mask = 1;
 
             // comp gain
-            hwpreset.channel[ch][hwpr].comp_gain = GetAppropriateCompGain(hwpreset.channel[ch][hwpr]);
+            hwpreset.channel[ch][hwpr].comp_gain = (float)GetAppropriateCompGain(hwpreset.channel[ch][hwpr]);
             // limit gain
-            hwpreset.channel[ch][hwpr].lim_gain = GetAppropriateLimGain(hwpreset.channel[ch][hwpr]);
+            hwpreset.channel[ch][hwpr].lim_gain = (float)GetAppropriateLimGain(hwpreset.channel[ch][hwpr]);
 
             hwpreset.channel[ch][hwpr].Copy((CompLimChannelParams)p, device.GetSampleRate(), bCompGain, bLimGain);
         }

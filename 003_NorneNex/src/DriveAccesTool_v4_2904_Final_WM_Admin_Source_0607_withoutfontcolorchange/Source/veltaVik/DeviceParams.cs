@@ -38,7 +38,7 @@ namespace veltaVik
             }
             else if (Inconsistent == InconsistentState.INCONSISTENT_ENABLE_FAIL)
             {
-                StateMachine_ReconnectDevice_Init(true);
+                StateMachine_ReconnectDevice_Init(true, false);
                 return true;
             }
             else if (Inconsistent == InconsistentState.INCONSISTENT_SET_IP_FAIL)

@@ -208,11 +208,11 @@ namespace veltaVik.DataManager.StateMachine
                     if (device.IsReal && (!device.IsInRescueMode) && (device.FWRevision >= CommonDef.GetFWRevChange(RevChange.SWLOGonDEVICE) ))
                     {
                         byte[] data = new byte[8];
-                        Utility.CreateSWLogData_forDSP((uint)NUCoreApp.SWLogDialogFrom.SET_AMPLIFIER_CONFIG, 0, (retstate.opcode == 0) ? (int)opcode : (int)retstate.opcode, data);
+                        Utility.CreateSWLogData_forDSP((int)NUCoreApp.SWLogDialogFrom.SET_AMPLIFIER_CONFIG, 0, (retstate.opcode == 0) ? (int)opcode : (int)retstate.opcode, data);
 
                         byte[] swlogmsg = null;
                         int len1 = 0, stuffingBytes = 0;
-                        MsgFactory.Create_SendSWLog(device.Protocol, (uint)NUCoreApp.SWLogDialogFrom.SET_AMPLIFIER_CONFIG, data, ref swlogmsg, ref len1, ref stuffingBytes);
+                        MsgFactory.Create_SendSWLog(device.Protocol, (int)NUCoreApp.SWLogDialogFrom.SET_AMPLIFIER_CONFIG, data, ref swlogmsg, ref len1, ref stuffingBytes);
                         nucore.EnqueueMsg(device, this.opcode, CommonDefLibrary.PayloadVerMan.V2, swlogmsg, len1, stuffingBytes, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), -1, -1, DevicePauseStreaming.RESTART,
                                                                 5000);
                     }

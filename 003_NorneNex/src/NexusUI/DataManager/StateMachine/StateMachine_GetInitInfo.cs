@@ -583,7 +583,7 @@ namespace veltaVik.DataManager.StateMachine
                         int outlen = 0;
                         int len_tobe_allocated = 0;
 
-                        MsgFactory.Create_GetFIRFilter(device.FWRevision, 0, idx_lv, ich, ref payload, ref outlen, ref len_tobe_allocated);
+                        MsgFactory.Create_GetFIRFilter(device.FWRevision, 0, idx_lv, ich, out payload, out outlen, out len_tobe_allocated);
                         nucore.EnqueueMsg(device, opcode, PayloadVerMan.Unknown, payload, outlen, len_tobe_allocated, device.ID,
                           new AsyncModeMan(false, device.devinfo.async.bMultiPkg, false), iLoop, -1, DevicePauseStreaming.NONE, 5000);
                         break;
@@ -815,7 +815,7 @@ namespace veltaVik.DataManager.StateMachine
                 if (device.IsInRescueMode)
                     nucore.MainWin.UpdateGUI_onCheckNewFW(device);
                 else
-                    nucore.CheckNewFWVersion(device, true);
+                    nucore.CheckNewFWVersion(device, true, false);
 
 
                 nucore.CheckforIncompleteUpdate(device);

@@ -129,10 +129,10 @@ namespace veltaVik.DataManager.StateMachine
                     bool bSOLNEREX = device.devinfo.boardInfo.MCUModel > 0;
                     nucore.DSPSendCommand(0, false, ObjectCode.Management_Remove_Device, 0, 1, 0, 0, device);
 
-                    string msg = nucore.lang.GetMsg((int)MsgID.DEVICE_FACTORYDEFAULT_SILENT);
+                    string msg = nucore.lang.GetMsg(MsgID.DEVICE_FACTORYDEFAULT_SILENT);
                     if (bSOLNEREX)
                     {
-                        msg = nucore.lang.GetMsg((int)MsgID.MCU_DEVICE_FACTORYDEFAULT_SILENT);
+                        msg = nucore.lang.GetMsg(MsgID.MCU_DEVICE_FACTORYDEFAULT_SILENT);
                     }
                     MessageBoxResult result = MessageBoxResult.OK;
                     if (bLast)

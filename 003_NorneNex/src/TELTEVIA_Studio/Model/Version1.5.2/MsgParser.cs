@@ -366,7 +366,7 @@ namespace veltaVik
                 if (param != null)
                 {
                     ushort pin = BitConverter.ToUInt16(ret_data, 2);
-                    param.pincode = (uint)pin;
+                    param.pincode = (int)pin;
 
                     if (rev >= CommonDef.GetFWRevChange(RevChange.BLUETOOTHPARAMS))
                     {

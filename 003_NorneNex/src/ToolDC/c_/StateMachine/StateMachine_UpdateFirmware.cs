@@ -478,7 +478,7 @@ namespace veltaVik.DataManager.StateMachine
 								if (ufw_rev >= RevChange._16CHANNEL && ufw_rev < RevChange.AMPLI_PINAUX)
 									offset = 604;
 								//From previous version GUI, to trim source array. Deve essere fatto per caricare le informazioni qui sotto
-								int HeaderLen = (int)((int)ufw_rev >= RevChange._16CHANNEL) ? 4096 : 500;
+								int HeaderLen = ((int)ufw_rev >= RevChange._16CHANNEL) ? 4096 : 500;
 								if (ufw_rev >= RevChange._16CHANNEL && ufw_rev < RevChange.AMPLI_PINAUX)
 									HeaderLen = 1000;
 
@@ -1036,7 +1036,7 @@ namespace veltaVik.DataManager.StateMachine
 						//send the msg from the image
 						Byte[] buf = null; int size = 0; int len4 = 0;
 						PayloadVerMan pver = PayloadVerMan.V0;
-						MsgFactory.Create_SendAllPinMute(device.Protocol, device.FWRevision, device.count_msg, idx_pg / 8, 1, true, ref buf, ref size, ref len4, ref pver);
+						MsgFactory.Create_SendAllPinMute(device.Protocol, device.FWRevision, device.count_msg, idx_pg / 8, 1, true, out buf, out size, out len4, out pver);
 						nucore.EnqueueMsg(device, opcode, pver, buf, size, len4, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false));
 					}
 					else

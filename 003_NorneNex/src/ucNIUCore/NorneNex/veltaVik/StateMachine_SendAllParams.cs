@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using Shared;
+using CommonDefLibrary;
 
 namespace veltaVik
 {
@@ -139,7 +140,7 @@ namespace veltaVik
                                 device.genparams.bLimAlign,
                                 device.genparams.bLimHWAlign,
                                 device.genparams.source,
-                                out _msg, out _len, out _len_payload);
+                                ref _msg, ref _len, ref _len_payload);
 
                             nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE,
                                 _msg, _len, _len_payload,
@@ -241,7 +242,7 @@ namespace veltaVik
 
                         // backward compatible
                         bool[] bThresh = new bool[device.NumModOut]; for (int i = 0; i < bThresh.Length; i++) bThresh[i] = true;
-                        MsgFactory.Create_SendLimiterBypass(device.Protocol, device.FWRevision, device.count_msg, 0, bThresh, true, out _msg, out _len, out _len_payload, out _payload_ver);
+                        MsgFactory.Create_SendLimiterBypass(device.Protocol, device.FWRevision, device.count_msg, 0, bThresh, true, ref _msg, ref _len, ref _len_payload, ref _payload_ver);
                         nucore.EnqueueMsg(device, (uint)opcode, _payload_ver, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), -1, -1, Shared.DevicePauseStreaming.NONE);
 
                         break;
@@ -284,7 +285,7 @@ namespace veltaVik
                         int _len = 0;
                         int _len_payload = 0;
                         CommonDefLibrary.PayloadVerMan _payload_ver = CommonDefLibrary.PayloadVerMan.NONE;
-                        MsgFactory.Create_GetPinAmpliConfig(device.FWRevision, device.count_msg, _ch, idx_ch, out _msg, out _len, out _len_payload, out _payload_ver);
+                        MsgFactory.Create_GetPinAmpliConfig(device.FWRevision, device.count_msg, _ch, idx_ch, ref _msg, ref _len, ref _len_payload, ref _payload_ver);
 
                         if (_ch != 0) _lv = -1;
                         nucore.EnqueueMsg(device, (uint)opcode, _payload_ver, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(false, device.devinfo.async.bMultiPkg, false), _lv, -1, Shared.DevicePauseStreaming.NONE);
@@ -303,7 +304,7 @@ namespace veltaVik
                             CommonDefLibrary.PayloadVerMan _payload_ver = CommonDefLibrary.PayloadVerMan.NONE;
 
                             PinAmpliConfig _pac = new PinAmpliConfig();
-                            MsgParser.Parse_GetPinAmpliConfig(device.FWRevision, rcvd, len, out _pac);
+                            MsgParser.Parse_GetPinAmpliConfig(device.FWRevision, rcvd, len, ref _pac);
 
                             // always setup hw params
                             int _load = 0;
@@ -463,9 +464,9 @@ namespace veltaVik
                         bool _bHasXOVER2or3buses = false;
 
                         if (device.FWRevision < CommonDefLibrary.CommonDef.GetFWRevChange(CommonDefLibrary.RevChange.HLMSG))
-                            MsgParser.Parse_GetOutModuleDataFromDSP_deprecated(device.FWRevision, device.FWType, _lv, _ch, rcvd, len, ref _tmp, ref _xtmp, out _bHasXOVER2or3buses);
+                            MsgParser.Parse_GetOutModuleDataFromDSP_deprecated(device.FWRevision, device.FWType, _lv, _ch, rcvd, len, ref _tmp, ref _xtmp, ref _bHasXOVER2or3buses);
                         else
-                            MsgParser.Parse_GetOutModuleDataFromDSP(device.FWRevision, device.FWType, _lv, _ch, rcvd, len, ref _tmp, ref _xtmp, out _bHasXOVER2or3buses);
+                            MsgParser.Parse_GetOutModuleDataFromDSP(device.FWRevision, device.FWType, _lv, _ch, rcvd, len, ref _tmp, ref _xtmp, ref _bHasXOVER2or3buses);
 
                         // add 6dB for the compensation
                         _tmp.gain.param.gain += 6.0f;
@@ -473,7 +474,7 @@ namespace veltaVik
                         DataBlocks.GainParams _gp = (DataBlocks.GainParams)device.GetBlock(CommonDefLibrary.ApplicationTab.DIGITAL);
                         if ((_gp != null) && (_tmp.gain.bUse))
                         {
-                            _gp.LoadParams(_lv, _ch, 0, _tmp.gain.param);
+                            _gp.LoadParams(_lv, _ch, 0, _tmp.gain.param, false);
                         }
 
                         bool[] _bMute = new bool[CommonDefLibrary.CommonDef.NUMCHDSP_MAX];
@@ -488,7 +489,7 @@ namespace veltaVik
                         int _len = 0;
                         int _len_payload = 0;
                         MsgFactory.Create_SendGainDelay(device.Protocol, _bMute, CommonDefLibrary.CommonDef.NUMCHDSP_MAX, _gain, true, _gp.direction,
-                            out _msg, out _len, out _len_payload);
+                            ref _msg, ref _len, ref _len_payload);
                         nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), -1, -1, Shared.DevicePauseStreaming.NONE);
                         break;
                     }
@@ -554,9 +555,9 @@ namespace veltaVik
                         bool _bHasXOVER2or3buses = false;
 
                         if (device.FWRevision < CommonDefLibrary.CommonDef.GetFWRevChange(CommonDefLibrary.RevChange.HLMSG))
-                            MsgParser.Parse_GetOutModuleDataFromDSP_deprecated(device.FWRevision, device.FWType, _lv, _ch, rcvd, len, ref _tmp, ref _xtmp, out _bHasXOVER2or3buses);
+                            MsgParser.Parse_GetOutModuleDataFromDSP_deprecated(device.FWRevision, device.FWType, _lv, _ch, rcvd, len, ref _tmp, ref _xtmp, ref _bHasXOVER2or3buses);
                         else
-                            MsgParser.Parse_GetOutModuleDataFromDSP(device.FWRevision, device.FWType, _lv, _ch, rcvd, len, ref _tmp, ref _xtmp, out _bHasXOVER2or3buses);
+                            MsgParser.Parse_GetOutModuleDataFromDSP(device.FWRevision, device.FWType, _lv, _ch, rcvd, len, ref _tmp, ref _xtmp, ref _bHasXOVER2or3buses);
 
                         if (Math.Abs(_tmp.gain.param.gain - _gain) > 0.001)
                         {
@@ -566,7 +567,7 @@ namespace veltaVik
                             DataBlocks.GainParams _gp = (DataBlocks.GainParams)device.GetBlock(CommonDefLibrary.ApplicationTab.DIGITAL);
                             if ((_gp != null) && (_tmp.gain.bUse))
                             {
-                                _gp.LoadParams(_lv, _ch, 0, _tmp.gain.param);
+                                _gp.LoadParams(_lv, _ch, 0, _tmp.gain.param, false);
                             }
 
                             bool[] _bMute = new bool[CommonDefLibrary.CommonDef.NUMCHDSP_MAX];
@@ -581,7 +582,7 @@ namespace veltaVik
                             int _len = 0;
                             int _len_payload = 0;
                             MsgFactory.Create_SendGainDelay(device.Protocol, _bMute, CommonDefLibrary.CommonDef.NUMCHDSP_MAX, _gain0, true, _gp.direction,
-                                out _msg, out _len, out _len_payload);
+                                ref _msg, ref _len, ref _len_payload);
                             nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), -1, -1, Shared.DevicePauseStreaming.NONE);
                         }
                         else
@@ -651,7 +652,7 @@ namespace veltaVik
                             byte[] _msg = null;
                             int _len = 0;
                             int _len_payload = 0;
-                            MsgFactory.Create_SendFIRFilter(device.Protocol, device.FWRevision, 0, _bMute, CommonDefLibrary.CommonDef.NUMCHDSP_MAX, _fcp, out _msg, out _len, out _len_payload);
+                            MsgFactory.Create_SendFIRFilter(device.Protocol, device.FWRevision, 0, _bMute, CommonDefLibrary.CommonDef.NUMCHDSP_MAX, _fcp, ref _msg, ref _len, ref _len_payload);
                             if (_ch != 0) _lvs = -1;
                             nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), _lvs, -1, Shared.DevicePauseStreaming.NONE);
                         }
@@ -676,7 +677,7 @@ namespace veltaVik
                             byte[] _msg = null;
                             int _len = 0;
                             int _len_payload = 0;
-                            MsgFactory.Create_SendFIRCustom(device.FWRevision, 0, _ch, _fcp, out _msg, out _len, out _len_payload);
+                            MsgFactory.Create_SendFIRCustom(device.FWRevision, 0, _ch, _fcp, ref _msg, ref _len, ref _len_payload);
                             if (_ch != 0) _lvs = -1;
                             nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), _lvs, -1, Shared.DevicePauseStreaming.NONE);
                         }
@@ -692,7 +693,7 @@ namespace veltaVik
                         byte[] _msg = null;
                         int _len = 0;
                         int _len_payload = 0;
-                        MsgFactory.Create_SendSaveHWPreset(device.Protocol, device.FWRevision, hwpreset_curr_sel, _bFIR, null, null, null, null, null, out _msg, out _len, out _len_payload);
+                        MsgFactory.Create_SendSaveHWPreset(device.Protocol, device.FWRevision, hwpreset_curr_sel, _bFIR, null, null, null, null, null, ref _msg, ref _len, ref _len_payload);
                         nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), -1, -1, Shared.DevicePauseStreaming.NONE);
                         break;
                     }
@@ -762,7 +763,7 @@ namespace veltaVik
                         int _len = 0;
                         int _len_payload = 0;
                         // backward compatible for USB
-                        MsgFactory.Create_SendGainInBypass(device.Protocol, device.FWRevision, idx_ch, false, out _msg, out _len, out _len_payload);
+                        MsgFactory.Create_SendGainInBypass(device.Protocol, device.FWRevision, idx_ch, false, ref _msg, ref _len, ref _len_payload);
                         nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), -1, -1, Shared.DevicePauseStreaming.NONE);
                     }
                     else
@@ -777,7 +778,7 @@ namespace veltaVik
                     byte[] _msg1 = null;
                     int _len1 = 0;
                     int _len_payload1 = 0;
-                    CommonMsgManager.MsgFactoryWrap.Create_SendCurrLiveMem(device.Protocol, device.FWRevision, nucore.CurrLiveAudio, idx_lv, out _msg1, out _len1, out _len_payload1);
+                    CommonMsgManager.MsgFactoryWrap.Create_SendCurrLiveMem(device.Protocol, device.FWRevision, nucore.CurrLiveAudio, idx_lv, ref _msg1, ref _len1, ref _len_payload1);
                     nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE, _msg1, _len1, _len_payload1, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), -1, -1, Shared.DevicePauseStreaming.NONE);
                     break;
 
@@ -805,7 +806,7 @@ namespace veltaVik
                             int _len_payload = 0;
                             MsgFactory.Create_SendGainDelay(device.Protocol, _bMute, CommonDefLibrary.CommonDef.NUMCHDSP_MAX, _gain0, 
                                 true, // attenuation in hw
-                                0, out _msg, out _len, out _len_payload);
+                                0, ref _msg, ref _len, ref _len_payload);
                             _bSkipStep = false;
                             if (_ch != 0) _lvs = -1;
                             nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), _lvs, -1, Shared.DevicePauseStreaming.NONE);
@@ -827,7 +828,7 @@ namespace veltaVik
                         byte[] _msg = null;
                         int _len = 0;
                         int _len_payload = 0;
-                        MsgFactory.Create_SendSaveHWPreset(device.Protocol, device.FWRevision, hwpreset_curr_sel, null, null, null, null, _bGainIn, null, out _msg, out _len, out _len_payload);
+                        MsgFactory.Create_SendSaveHWPreset(device.Protocol, device.FWRevision, hwpreset_curr_sel, null, null, null, null, _bGainIn, null, ref _msg, ref _len, ref _len_payload);
                         nucore.EnqueueMsg(device, (uint)opcode, CommonDefLibrary.PayloadVerMan.NONE, _msg, _len, _len_payload, device.ID, new CommonDefLibrary.AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg, false), -1, -1, Shared.DevicePauseStreaming.NONE);
                         break;
                     }
@@ -890,7 +891,7 @@ namespace veltaVik
                     break;
 
                 case SendAllParamsState.SendFinalize:
-                    device.StateMachine_Finalize_Init(false, false, false, false, ref_hWnd, opcode, (uint)SendAllParamsState.EndSuccess, device);
+                    device.StateMachine_Finalize_Init(false, false, false, false, ref_hWnd, opcode, (int)SendAllParamsState.EndSuccess, device);
 
                     break;
 

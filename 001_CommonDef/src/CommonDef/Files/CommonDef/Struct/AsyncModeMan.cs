@@ -6,7 +6,7 @@ namespace CommonDefLibrary
         public bool bRcvd;
         public bool bUDPMsg;
 
-        public AsyncModeMan(bool _bSend, bool _bRcvd, bool _bUDPMsg)
+        public AsyncModeMan(bool _bSend, bool _bRcvd, bool _bUDPMsg = false)
         {
             bSend = _bSend;
             bRcvd = _bRcvd;

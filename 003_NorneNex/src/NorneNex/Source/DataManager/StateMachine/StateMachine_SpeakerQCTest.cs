@@ -78,9 +78,9 @@ namespace veltaVik.DataManager.StateMachine
                             param[2] = true;
                         }
 
-                        byte[] ctrlBuff;
-                        int ctrlBuffLen, dataBuffLen;
-                        PayloadVerMan ref_ver;
+                        byte[] ctrlBuff = null;
+                        int ctrlBuffLen = 0, dataBuffLen = 0;
+                        PayloadVerMan ref_ver = PayloadVerMan.NONE;
 
                         MsgFactory.Create_SendPinMute(device.Protocol, device.FWRevision, device.count_msg, 0, 1, param, out ctrlBuff, out ctrlBuffLen, out dataBuffLen, out ref_ver);
                         nucore.EnqueueMsg(device, opcode, ref_ver, ctrlBuff, ctrlBuffLen, dataBuffLen, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, nucore.CurrLiveMem, DevicePauseStreaming.PAUSE_ALL, 5000);
@@ -91,10 +91,10 @@ namespace veltaVik.DataManager.StateMachine
                     device.extHWctr.curr_pos[5] = 12;
 
                     {
-                        byte[] ctrlBuff;
-                        int ctrlBuffLen, dataBuffLen;
+                        byte[] ctrlBuff = null;
+                        int ctrlBuffLen = 0, dataBuffLen = 0;
     
-                        MsgFactory.Create_SendCurrSelHWPreset(device.Protocol, device.extHWctr.curr_pos, false, true, out ctrlBuff, out ctrlBuffLen, out dataBuffLen);
+                        MsgFactory.Create_SendCurrSelHWPreset(device.Protocol, device.extHWctr.curr_pos, false, true, ref ctrlBuff, ref ctrlBuffLen, ref dataBuffLen);
                         nucore.EnqueueMsg(device, opcode, 0, ctrlBuff, ctrlBuffLen, dataBuffLen, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.PAUSE_ALL, 5000);
                     }
                     break;
@@ -103,11 +103,11 @@ namespace veltaVik.DataManager.StateMachine
 
                     idx_ch = 0;
                     {
-                        byte[] ctrlBuff;
-                        int ctrlBuffLen, dataBuffLen;
-                        PayloadVerMan ref_ver;
+                        byte[] ctrlBuff = null;
+                        int ctrlBuffLen = 0, dataBuffLen = 0;
+                        PayloadVerMan ref_ver = PayloadVerMan.NONE;
 
-                        MsgFactory.Create_GetEQParams(device.FWRevision, device.count_msg, ApplicationTab.SPE_HANDHELD, idx_lv, idx_ch, out ctrlBuff, out ctrlBuffLen, out dataBuffLen, out ref_ver);
+                        MsgFactory.Create_GetEQParams(device.FWRevision, device.count_msg, ApplicationTab.SPE_HANDHELD, idx_lv, idx_ch, out ctrlBuff, out ctrlBuffLen, out dataBuffLen, ref ref_ver);
                         nucore.EnqueueMsg(device, opcode, ref_ver, ctrlBuff, ctrlBuffLen, dataBuffLen, device.ID, new AsyncModeMan(false, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.PAUSE_ALL, 5000);
                     }
                     break;
@@ -119,7 +119,7 @@ namespace veltaVik.DataManager.StateMachine
 
                     bool state_ref = false;
 
-                    ret = MsgParser.Parse_GetEQParams(device.FWRevision, idx_lv, idx_ch, device.GetSampleRate(FSSRGet.FS_DEVSET), rcvd, len, ref param_eq, out list_eq, out state_ref);
+                    ret = MsgParser.Parse_GetEQParams(device.FWRevision, idx_lv, idx_ch, device.GetSampleRate(FSSRGet.FS_DEVSET), rcvd, len, ref param_eq, ref list_eq, ref state_ref);
                     if (param_eq.peq5[0].gain != 0)
                     {
                         param_eq.peq5[0].gain = 0;
@@ -130,11 +130,11 @@ namespace veltaVik.DataManager.StateMachine
                         bool[] bands = new bool[CommonDef.NUMBAND_EQDSP];
                         bands[0] = true;
 
-                        byte[] ctrlBuff;
-                        int ctrlBuffLen, dataBuffLen;
+                        byte[] ctrlBuff = null;
+                        int ctrlBuffLen = 0, dataBuffLen = 0;
 
                         MsgFactory.Create_SendMultiEQFilter(device.Protocol, device.FWRevision, demux, demux.Length, bands, CommonDef.NUMBAND_EQDSP, ApplicationTab.SPE_HANDHELD, param_eq.curr_eq, param_eq,
-                            out ctrlBuff, out ctrlBuffLen, out dataBuffLen);
+                            ref ctrlBuff, ref ctrlBuffLen, ref dataBuffLen);
 
                         nucore.EnqueueMsg(device, opcode, 0, ctrlBuff, ctrlBuffLen, dataBuffLen, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.PAUSE_ALL, 5000);
                     }
@@ -153,11 +153,11 @@ namespace veltaVik.DataManager.StateMachine
                         bool[] bands = new bool[CommonDef.NUMBAND_EQDSP];
                         bands[CommonDef.NUMBAND_PEQ5 - 1] = true;
 
-                        byte[] ctrlBuff;
-                        int ctrlBuffLen, dataBuffLen;
+                        byte[] ctrlBuff = null;
+                        int ctrlBuffLen = 0, dataBuffLen = 0;
 
                         MsgFactory.Create_SendMultiEQFilter(device.Protocol, device.FWRevision, demux, demux.Length, bands, CommonDef.NUMBAND_EQDSP, ApplicationTab.SPE_HANDHELD, param_eq.curr_eq, param_eq,
-                            out ctrlBuff, out ctrlBuffLen, out dataBuffLen);
+                            ref ctrlBuff, ref ctrlBuffLen, ref dataBuffLen);
 
                         nucore.EnqueueMsg(device, opcode, 0, ctrlBuff, ctrlBuffLen, dataBuffLen, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.PAUSE_ALL, 5000);
                     }
@@ -187,10 +187,10 @@ namespace veltaVik.DataManager.StateMachine
                             generateParam.typech[3] = GenerateChannelType.CROSSPIN;
                         }
                         
-                        byte[] ctrlBuff;
-                        int ctrlBuffLen, dataBuffLen;
+                        byte[] ctrlBuff = null;
+                        int ctrlBuffLen = 0, dataBuffLen = 0;
 
-                        MsgFactory.Create_SendGenerateParams(device.Protocol, device.FWRevision, 0, idx_preset_ch, idx_ch, generateParam, false, out ctrlBuff, out ctrlBuffLen, out dataBuffLen);
+                        MsgFactory.Create_SendGenerateParams(device.Protocol, device.FWRevision, 0, idx_preset_ch, idx_ch, generateParam, false, ref ctrlBuff, ref ctrlBuffLen, ref dataBuffLen);
                         idx_pg = (idx_ch == 0) ? idx_pair : -1;
                         nucore.EnqueueMsg(device, opcode, 0, ctrlBuff, ctrlBuffLen, dataBuffLen, device.devinfo.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), idx_pg, -1, DevicePauseStreaming.PAUSE_ALL, 5000);
                     }
@@ -234,9 +234,9 @@ namespace veltaVik.DataManager.StateMachine
                             param[2] = false;
                         }
 
-                        byte[] ctrlBuff;
-                        int ctrlBuffLen, dataBuffLen;
-                        PayloadVerMan ref_ver;
+                        byte[] ctrlBuff = null;
+                        int ctrlBuffLen = 0, dataBuffLen = 0;
+                        PayloadVerMan ref_ver = PayloadVerMan.NONE;
 
                         MsgFactory.Create_SendPinMute(device.Protocol, device.FWRevision, device.count_msg, 0, 1, param, out ctrlBuff, out ctrlBuffLen, out dataBuffLen, out ref_ver);
                         nucore.EnqueueMsg(device, opcode, ref_ver, ctrlBuff, ctrlBuffLen, dataBuffLen, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, nucore.CurrLiveMem, DevicePauseStreaming.PAUSE_ALL, 5000);

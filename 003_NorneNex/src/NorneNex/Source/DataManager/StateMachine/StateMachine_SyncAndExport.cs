@@ -61,7 +61,7 @@ namespace veltaVik.DataManager.StateMachine
                         if (nucore.admin.IsManAdminON)
                         {
                             string snstring = String.Empty;
-                            Utility.CreateSNString(device.SN, out snstring);
+                            Utility.CreateSNString(device.SN, ref snstring);
 
                             string fw_file = System.IO.Path.Combine(nucore.fwlib_path, snstring + ".dev");
                             try

@@ -51,7 +51,7 @@ namespace veltaVik.DataManager.StateMachine
                         string response_str = string.Empty;
                         byte[] response_buf = null;
 
-                        Utility.CreateSNString(device.SN, out snstring);
+                        Utility.CreateSNString(device.SN, ref snstring);
                         bool server_connected = nucore.CheckServerConnection(DatabaseEnum.UPLOAD_DEVICE_FILE, ref_hWnd);
                         if (server_connected)
                         {
@@ -80,7 +80,7 @@ namespace veltaVik.DataManager.StateMachine
                     if (!device.IsInFactory())
                     {
                         string snstring = String.Empty;
-                        Utility.CreateSNString(device.SN, out snstring);
+                        Utility.CreateSNString(device.SN, ref snstring);
 
                         string target_devfile = device.GetTmpExportFileName();
 

@@ -140,7 +140,7 @@ namespace veltaVik.DataManager.StateMachine
                     }
                     else
                     {
-                        nucore.ShowMessageBox(ref_hWnd, MessageBoxType.Warning, MessageBoxButton.OK, nucore.lang.GetMsg((int)MsgID.MSGBOX_SOLNEREX_MANTEST_NOTSUPPORT));
+                        nucore.ShowMessageBox(ref_hWnd, MessageBoxType.Warning, MessageBoxButton.OK, nucore.lang.GetMsg(MsgID.MSGBOX_SOLNEREX_MANTEST_NOTSUPPORT));
                         End(ErrorLog.E_PARAMETRI);
                     }
                     break;
@@ -179,7 +179,7 @@ namespace veltaVik.DataManager.StateMachine
                     }
                     else
                     {
-                        nucore.ShowMessageBox(ref_hWnd, MessageBoxType.Warning, MessageBoxButton.OK, nucore.lang.GetMsg((int)MsgID.MSGBOX_SOLNEREX_MANTEST_NOTSUPPORT));
+                        nucore.ShowMessageBox(ref_hWnd, MessageBoxType.Warning, MessageBoxButton.OK, nucore.lang.GetMsg(MsgID.MSGBOX_SOLNEREX_MANTEST_NOTSUPPORT));
                         End(ErrorLog.E_PARAMETRI);
                     }
                     break;

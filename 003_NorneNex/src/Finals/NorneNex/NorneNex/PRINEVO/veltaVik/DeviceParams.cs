@@ -161,7 +161,7 @@ namespace veltaVik
             {
                 byte[] msg = null;
                 int packet=0, len=0;
-                MsgFactory.Create_SendFreezeDisplay(this.Protocol, bFreeze, ref msg, ref packet, ref len);
+                MsgFactory.Create_SendFreezeDisplay(this.Protocol, bFreeze, out msg, out packet, out len);
                 nucore.EnqueueMsg(this, sm_opcode, PayloadVerMan.PAYLOAD_0, msg, packet, len, this.ID, new AsyncModeMan(devinfo.async.bAllMsg, devinfo.async.bMultiPkg, false), -1, -1, default(DevicePauseStreaming), 5000);
             }
             else 

@@ -470,7 +470,7 @@ namespace veltaVik
 			{
 				byte[] address = new byte[8];
 				Array.Copy(devinfo.comm_info.Address, address, 4);
-				nucore.DiscoveryDevice(CommonDefLibrary.DiscoveryMode.IPADDRESS, address, bSerachAllBoard: false);
+				nucore.DiscoveryDevice(CommonDefLibrary.DiscoveryMode.IPADDRESS, address, bFromUI: false);
 			}
 			return ret;
 		}
@@ -558,12 +558,12 @@ namespace veltaVik
 			int pkg_len = 0;
 			if (FWRevision >= CommonDefLibrary.CommonDef.GetFWRevChange(CommonDefLibrary.RevChange.HLMSG))
 			{
-				MsgFactory.Create_GetFIRFIlterCustom_HL(FWRevision, count_msg, false, tab == CommonDefLibrary.ApplicationTab.CROSSOVER ? 0 : 1, lv, num_6Lv, num_74Lv, iPkg, ref send_msg, ref msg_len, ref pkg_len);
+				MsgFactory.Create_GetFIRFIlterCustom_HL(FWRevision, count_msg, false, tab == CommonDefLibrary.ApplicationTab.CROSSOVER ? 0 : 1, lv, num_6Lv, num_74Lv, iPkg, out send_msg, out msg_len, out pkg_len);
 				nucore.EnqueueMsg(this, sm_opcode, CommonDefLibrary.PayloadVerMan.VERSION1, send_msg, msg_len, pkg_len, devinfo.ID, new CommonDefLibrary.AsyncModeMan(false, devinfo.async.bMultiPkg, false), -1, -1, Shared.DevicePauseStreaming.NOT_SUPPORT, 10000u);
 			}
 			else
 			{
-				MsgFactory.Create_GetFIRFIlterCustom(FWRevision, tab == CommonDefLibrary.ApplicationTab.CROSSOVER ? 0 : 1, lv, num_6Lv, ref send_msg, ref msg_len, ref pkg_len);
+				MsgFactory.Create_GetFIRFIlterCustom(FWRevision, tab == CommonDefLibrary.ApplicationTab.CROSSOVER ? 0 : 1, lv, num_6Lv, out send_msg, out msg_len, out pkg_len);
 				nucore.EnqueueMsg(this, sm_opcode, CommonDefLibrary.PayloadVerMan.VERSION_LOCAL, send_msg, msg_len, pkg_len, devinfo.ID, new CommonDefLibrary.AsyncModeMan(false, devinfo.async.bMultiPkg, false), num_74Lv, -1, Shared.DevicePauseStreaming.NOT_SUPPORT, 10000u);
 			}
 			return CommonDefLibrary.ErrorLog.NO_ERROR;

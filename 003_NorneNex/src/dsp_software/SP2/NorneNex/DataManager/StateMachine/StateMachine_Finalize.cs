@@ -97,7 +97,7 @@ namespace veltaVik.DataManager.StateMachine
 
                 if (bShowMsg)
                 {
-                    nucore.ShowMessageBox(ref_hWnd, Shared.MessageBoxType.Question2, MessageBoxButton.OK, nucore.lang.GetMsg((int)MsgID.MSG_FINALIZE_SUCCESS));
+                    nucore.ShowMessageBox(ref_hWnd, Shared.MessageBoxType.Question2, MessageBoxButton.OK, nucore.lang.GetMsg(MsgID.MSG_FINALIZE_SUCCESS));
                 }
 
                 if (bRemoveAtEnd)

@@ -87,7 +87,7 @@ namespace veltaVik
                     WebClient client = new WebClient();
                     client.Headers.Add("Content-Type", "binary/octet-stream");
 
-                    byte[] result = client.UploadFile("https://log-upload.example" + script_string, "POST", fileURI);
+                    byte[] result = client.UploadFile(swsettings.LogServer + script_string, "POST", fileURI);
                     serverresp = System.Text.Encoding.UTF8.GetString(result, 0, result.Length);
                     
                 }
@@ -97,7 +97,7 @@ namespace veltaVik
             {
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 ServicePointManager.ServerCertificateValidationCallback += ValidateCallback;
-                WebRequest request = WebRequest.Create("https://sw-update.example" + script_string);
+                WebRequest request = WebRequest.Create(swsettings.UpdateServer + script_string);
                 request.Timeout = 10000;
 
                 try

@@ -610,7 +610,7 @@ namespace veltaVik
                             {
                                 rev_changed = true;
                                 nucore.DSPSendCommand(ID, false, ((block.direction != 0) ? 
-                                     CommonDefLibrary.DevOpcode.OUTMOD_SET_ENABLE : 65288),
+                                     CommonDefLibrary.DevOpcode.OUTMOD_SET_ENABLE : 65288u),
                                       lv, mod, 0, 0);
                             }
                             

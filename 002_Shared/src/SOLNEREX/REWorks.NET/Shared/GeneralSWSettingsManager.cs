@@ -29,6 +29,8 @@ namespace Shared
             bAutomaticScan = false;
             bAutoSync = true;
             bLockIP = false;
+            updateServer = "https://sw-update.example";
+            logServer = "https://log-upload.example";
             bAutoSaveFinalize = false;
             bAutoSaveRecovery = true;
             autoSavePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\" + SW_APPDATA + @"\AutoSaves";
@@ -413,6 +415,27 @@ namespace Shared
             {
                 bHelp = value;
                 WriteSettings("General", "Help", bHelp);
+            }
+        }
+
+        // the update and database server, and the server that takes the log files
+        public string UpdateServer
+        {
+            get { return updateServer; }
+            set
+            {
+                updateServer = value;
+                WriteSettings("Server", "Update", updateServer);
+            }
+        }
+
+        public string LogServer
+        {
+            get { return logServer; }
+            set
+            {
+                logServer = value;
+                WriteSettings("Server", "Log", logServer);
             }
         }
 
@@ -816,6 +839,8 @@ namespace Shared
         bool bAutoSync;
         bool bHelp;
         bool bLockIP;
+        string updateServer;
+        string logServer;
         bool bAutomaticScan;
 
         int multisel;
@@ -964,6 +989,13 @@ namespace Shared
                         bAutoSync = XMLUtility.GetXMLBool(settingsNode, "AutoSync", bAutoSync) == true;
                         bLockIP = XMLUtility.GetXMLBool(settingsNode, "LockIP", bLockIP) == true;
                         bAutomaticScan = XMLUtility.GetXMLBool(settingsNode, "AutoScan", bAutomaticScan) == true;
+                    }
+
+                    settingsNode = xmlDocument.DocumentElement.SelectSingleNode("/renleRelSettings/Server");
+                    if (settingsNode != null)
+                    {
+                        XMLUtility.GetXMLStr(settingsNode, "Update", ref updateServer);
+                        XMLUtility.GetXMLStr(settingsNode, "Log", ref logServer);
                     }
 
                     settingsNode = xmlDocument.DocumentElement.SelectSingleNode("/renleRelSettings/Test");

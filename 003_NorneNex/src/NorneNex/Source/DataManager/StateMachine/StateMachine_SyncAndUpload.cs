@@ -55,7 +55,7 @@ namespace veltaVik.DataManager.StateMachine
                         bool server_connected = nucore.CheckServerConnection(DatabaseEnum.UPLOAD_DEVICE_FILE, ref_hWnd);
                         if (server_connected)
                         {
-                            ErrorLog err_srv = nucore.PostServer(ref_hWnd, server_connected, ServerMsgType.REQ_UPLOAD_CONF_DEVICE, new object[] { snstring }, out response_str, out response_buf);
+                            ErrorLog err_srv = nucore.PostServer(ref_hWnd, server_connected, ServerMsgType.REQ_UPLOAD_CONF_DEVICE, new object[] { snstring }, ref response_str, ref response_buf);
                             if (err_srv == ErrorLog.ERROR_SERVER_UPLOAD_DEV_ERROR)
                             {
                                 bReqSync = false;

@@ -1,12 +1,405 @@
+// Stand-in for the devices on the network: each device of devices.xml (beside this assembly) answers the
+// program's messages the way a DSP processor would, from what it was sent and what it holds.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+using CommonDefLibrary;
+using CommonMsg;
 using Shared;
 
 namespace NUCoreCommunication
 {
+    public class StandInDevice
+    {
+        public ulong SN;
+        public byte[] IP, Mask, Gateway, MAC;
+        public bool DHCP;
+        public int ManID, ID;
+        public byte FWType, HWIn, HWOut, InMod, OutMod, Presets;
+        public ushort Major, Minor, Build, Revision;
+        public string Name;
+
+        public bool connected;
+        public int href;
+        public Timer keepalive;
+        public bool paused;
+        public int fw_records;
+        // what the setters stored, by message family (the opcode name without SET/GET/ACK), latest last
+        public readonly Dictionary<string, List<byte[]>> memory = new Dictionary<string, List<byte[]>>();
+        // the device's log: one 16-byte entry (id, time stamp, first bytes of the message) for each message it executed
+        public readonly List<byte[]> log = new List<byte[]>();
+
+        public static List<StandInDevice> Load(string path)
+        {
+            List<StandInDevice> list = new List<StandInDevice>();
+            if (!File.Exists(path)) return list;
+            foreach (XElement x in XDocument.Load(path).Root.Elements("Device"))
+            {
+                Version v = Version.Parse((string)x.Attribute("FWVersion"));
+                list.Add(new StandInDevice
+                {
+                    SN = Convert.ToUInt64((string)x.Attribute("SN"), 16),
+                    IP = IPAddress.Parse((string)x.Attribute("IP")).GetAddressBytes(),
+                    Mask = IPAddress.Parse((string)x.Attribute("Mask")).GetAddressBytes(),
+                    Gateway = IPAddress.Parse((string)x.Attribute("Gateway")).GetAddressBytes(),
+                    MAC = ((string)x.Attribute("MAC")).Split('-').Select(s => Convert.ToByte(s, 16)).ToArray(),
+                    DHCP = (bool)x.Attribute("DHCP"),
+                    ManID = Convert.ToInt32((string)x.Attribute("ManID"), 16),
+                    FWType = (byte)(int)x.Attribute("FWType"),
+                    Major = (ushort)v.Major, Minor = (ushort)v.Minor, Build = (ushort)v.Build, Revision = (ushort)v.Revision,
+                    Name = (string)x.Attribute("Name"),
+                    ID = (int)x.Attribute("ID"),
+                    HWIn = (byte)(int)x.Attribute("HWIn"), HWOut = (byte)(int)x.Attribute("HWOut"),
+                    InMod = (byte)(int)x.Attribute("InMod"), OutMod = (byte)(int)x.Attribute("OutMod"),
+                    Presets = (byte)(int)x.Attribute("Presets")
+                });
+            }
+            return list;
+        }
+
+        // the device's state for a getter of this family, laid out as the MsgParser method of its ACK reads it (from index 1)
+        public bool Describe(string family, byte[] reply)
+        {
+            switch (family)
+            {
+                case "DEVINFO_FWINFO":
+                    BitConverter.GetBytes(Revision).CopyTo(reply, 1);
+                    BitConverter.GetBytes(Build).CopyTo(reply, 3);
+                    BitConverter.GetBytes(Minor).CopyTo(reply, 5);
+                    BitConverter.GetBytes(Major).CopyTo(reply, 7);
+                    reply[9] = (byte)(FWType & 0x3F);
+                    reply[13] = OutMod;
+                    reply[14] = InMod;
+                    reply[15] = OutMod;
+                    reply[16] = Presets;
+                    return true;
+                case "DEVINFO_BOARDINFO":
+                    reply[3] = HWIn;
+                    reply[4] = HWOut;
+                    reply[9] = 1 << 2;                          // ethernet
+                    BitConverter.GetBytes(SN).CopyTo(reply, 11);
+                    BitConverter.GetBytes((ushort)ManID).CopyTo(reply, 19);
+                    Encoding.ASCII.GetBytes(Name.Length > 20 ? Name.Substring(0, 20) : Name).CopyTo(reply, 21);
+                    return true;
+                case "DEVINFO_IDNAME":
+                    reply[9] = (byte)ID;
+                    byte[] name = Encoding.ASCII.GetBytes(Name);
+                    Array.Copy(name, 0, reply, 10, Math.Min(name.Length, Math.Min(CommonDef.DSPNAME_MAXLEN, reply.Length - 10)));
+                    return true;
+                case "MISC_ETHINFO":
+                    IP.CopyTo(reply, 1);
+                    Mask.CopyTo(reply, 5);
+                    Gateway.CopyTo(reply, 9);
+                    MAC.CopyTo(reply, 13);
+                    BitConverter.GetBytes((ushort)CommonDef.DEFAULT_DEVPORT_COMM).CopyTo(reply, 19);
+                    reply[21] = (byte)(DHCP ? 1 : 0);
+                    return true;
+            }
+            return false;
+        }
+
+        // page 'page' of the log: 12 entries of 16 bytes, their valid bits at [193], the page id of each at [197 + 3 * j]
+        public void LogPage(int page, byte[] reply)
+        {
+            for (int j = 0; j < 12 && page * 12 + j < log.Count; j++)
+            {
+                Array.Copy(log[page * 12 + j], 0, reply, 1 + j * CommonDef.DEVLOG_VECTDATALEN, CommonDef.DEVLOG_VECTDATALEN);
+                reply[193 + j / 8] |= (byte)(1 << (j % 8));
+                reply[197 + 3 * j] = (byte)page;
+                reply[198 + 3 * j] = (byte)(page >> 8);
+                reply[199 + 3 * j] = (byte)(page >> 16);
+            }
+        }
+
+        public void AddLogEntry(int id, byte[] payload, int start)
+        {
+            byte[] e = new byte[CommonDef.DEVLOG_VECTDATALEN];
+            BitConverter.GetBytes((ushort)id).CopyTo(e, 0);
+            DateTime now = DateTime.UtcNow;
+            uint secs = (uint)(now - new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+            BitConverter.GetBytes(secs).CopyTo(e, 2);
+            BitConverter.GetBytes((ushort)now.Millisecond).CopyTo(e, 6);
+            Array.Copy(payload, start, e, 8, Math.Max(0, Math.Min(8, payload.Length - start)));
+            log.Add(e);
+        }
+    }
+
     public partial class NUCoreCommClass
     {
-        private void Handle(GUIMessage msg)
+        private readonly List<StandInDevice> devices = StandInDevice.Load(Path.Combine(AppContext.BaseDirectory, "devices.xml"));
+
+        // the opcode names of DevOpcode, by their byte
+        private static readonly ILookup<byte, string> opcodes = typeof(DevOpcode).GetProperties(BindingFlags.Public | BindingFlags.Static)
+            .Where(p => p.PropertyType == typeof(byte)).ToLookup(p => (byte)p.GetValue(null), p => p.Name);
+
+        private static int Len(Type t, string name)
         {
+            PropertyInfo p = t.GetProperty(name, BindingFlags.Public | BindingFlags.Static);
+            return p == null ? -1 : (int)p.GetValue(null);
+        }
+
+        private static byte? Opcode(string name)
+        {
+            PropertyInfo p = typeof(DevOpcode).GetProperty(name, BindingFlags.Public | BindingFlags.Static);
+            return p == null ? (byte?)null : (byte)p.GetValue(null);
+        }
+
+        private static string Family(string name)
+        {
+            return name.Replace("_SET_", "_").Replace("_SEND_", "_").Replace("_GET_", "_").Replace("_ACK_", "_");
+        }
+
+        private static uint IPValue(byte[] ip)
+        {
+            return (uint)(ip[0] << 24 | ip[1] << 16 | ip[2] << 8 | ip[3]);
+        }
+
+        private void Handle(GUIMessage msg, bool cancelled)
+        {
+            switch (msg.type)
+            {
+                case GUIEventTypeEnum.Request_StartDiscovery:
+                    {
+                        DiscoveryMessage d = (DiscoveryMessage)msg;
+                        DiscoveredIPMessage r = new DiscoveredIPMessage();
+                        ulong sn = d.SN != null && d.SN.Length >= 8 ? BitConverter.ToUInt64(d.SN, 0) : 0;
+                        if (!cancelled)
+                            foreach (StandInDevice dev in devices.Where(x => sn == 0 || x.SN == sn))
+                                r.list.Add(new DiscoverdDeviceInfoMsgMan
+                                {
+                                    address = (byte[])dev.IP.Clone(), port = CommonDef.DEFAULT_DEVPORT_COMM, SN = dev.SN,
+                                    bBusy = dev.connected, bBusy_byMe = dev.connected, bDHCP = dev.DHCP, fw_rev = dev.Revision,
+                                    fw_type = Utility.GetFirmwareType((byte)(dev.FWType & 0x3F)), man_id = dev.ManID, name = dev.Name, mac = (byte[])dev.MAC.Clone()
+                                });
+                        Raise(r);
+                        break;
+                    }
+                case GUIEventTypeEnum.EV_PING_IPS_START:
+                    {
+                        PingIPsMessage p = (PingIPsMessage)msg;
+                        uint start = IPValue(p.start_IP), stop = IPValue(p.stop_IP);
+                        foreach (StandInDevice dev in devices.Where(x => IPValue(x.IP) >= start && IPValue(x.IP) <= stop).OrderBy(x => IPValue(x.IP)))
+                        {
+                            if (cancelled) break;
+                            PingIPsMessage n = new PingIPsMessage(GUIEventTypeEnum.EV_PING_IPS_NOTIFY);
+                            n.curr_IP = (byte[])dev.IP.Clone();
+                            n.waitbarval = 100.0 * (IPValue(dev.IP) - start + 1) / (stop - start + 1.0);
+                            Raise(n);
+                        }
+                        PingIPsMessage end = new PingIPsMessage(GUIEventTypeEnum.EV_PING_IPS_NOTIFY);
+                        end.waitbarval = 100.0;
+                        Raise(end);
+                        break;
+                    }
+                case GUIEventTypeEnum.EV_BOARD_DEVICE_CONNECT:
+                    {
+                        ConnectionInfoMessage c = (ConnectionInfoMessage)msg;
+                        StandInDevice dev = cancelled ? null : devices.Find(x => x.IP.SequenceEqual(c.dstIP) && (c.SN == 0 || c.SN == x.SN));
+                        ConnectionInfoMessage r = new ConnectionInfoMessage(GUIEventTypeEnum.EV_BOARD_DEVICE_CONNECT_RETURN, c.href);
+                        r.dstIP = c.dstIP; r.port = c.port; r.isNew = c.isNew; r.sm_opcode = c.sm_opcode; r.SN = c.SN;
+                        r.err = (int)ErrorLog.NOT_CONNECTED;
+                        if (dev != null)
+                        {
+                            dev.connected = true;
+                            dev.href = c.href;
+                            r.SN = dev.SN;
+                            r.err = (int)ErrorLog.NoError;
+                            r.handle_ret = new UIntPtr((uint)devices.IndexOf(dev) + 1);
+                        }
+                        Raise(r);
+                        break;
+                    }
+                case GUIEventTypeEnum.Request_RestartTCP:
+                    {
+                        DeviceCommandMessage c = (DeviceCommandMessage)msg;
+                        StandInDevice dev = devices.Find(x => x.connected && x.href == c.href);
+                        ConnectionInfoMessage r = new ConnectionInfoMessage(GUIEventTypeEnum.EV_BOARD_DEVICE_CONNECT_RETURN, c.href);
+                        r.sm_opcode = 0xE023;
+                        r.err = dev == null ? (int)ErrorLog.NOT_CONNECTED : (int)ErrorLog.NoError;
+                        if (dev != null) { r.SN = dev.SN; r.dstIP = (byte[])dev.IP.Clone(); r.port = CommonDef.DEFAULT_DEVPORT_COMM; r.handle_ret = new UIntPtr((uint)devices.IndexOf(dev) + 1); }
+                        Raise(r);
+                        break;
+                    }
+                case GUIEventTypeEnum.Request_SendMsg:
+                case GUIEventTypeEnum.Request_SendMulticastBlockingMsg:
+                    HandleBlocking((BlockingMessage)msg);
+                    break;
+                case GUIEventTypeEnum.KeepAlive_SetParams:
+                    {
+                        DeviceCommandMessage c = (DeviceCommandMessage)msg;
+                        StandInDevice dev = devices.Find(x => x.connected && x.href == c.href);
+                        if (dev == null) break;
+                        dev.keepalive?.Dispose();
+                        dev.keepalive = c.value > 0 ? new Timer(_ => Post(new DeviceCommandMessage(GUIEventTypeEnum.EV_KEEPALIVE, c.href, 0)), null, c.value, c.value) : null;
+                        break;
+                    }
+                case GUIEventTypeEnum.EV_KEEPALIVE:
+                    {
+                        StandInDevice dev = devices.Find(x => x.connected && x.href == ((DeviceCommandMessage)msg).href);
+                        if (dev == null || dev.paused) break;
+                        RealTimeInfoMessage r = new RealTimeInfoMessage();
+                        r.info.hRef = dev.href;
+                        r.info.bStreaming = true;
+                        Raise(r);
+                        break;
+                    }
+                case GUIEventTypeEnum.KeepAlive_Pause:
+                case GUIEventTypeEnum.KeepAlive_Resume:
+                    foreach (StandInDevice dev in devices.Where(x => x.connected && x.href == ((DeviceCommandMessage)msg).href))
+                        dev.paused = msg.type == GUIEventTypeEnum.KeepAlive_Pause;
+                    break;
+                case GUIEventTypeEnum.Request_DisconnectDevice:
+                    foreach (StandInDevice dev in devices.Where(x => x.connected && x.href == ((DeviceCommandMessage)msg).href))
+                    {
+                        dev.connected = false;
+                        dev.keepalive?.Dispose();
+                        dev.keepalive = null;
+                    }
+                    break;
+                case GUIEventTypeEnum.Request_UpdateFW:
+                    {
+                        UpdateFWRecordsMessage u = (UpdateFWRecordsMessage)msg;
+                        StandInDevice dev = devices.Find(x => x.connected && x.href == u.href);
+                        UpdateFWParamsMessage r = new UpdateFWParamsMessage { handle = u.href, statemachineref = u.statemachineref, err = (int)ErrorLog.NoError };
+                        if (dev == null) r.err = (int)ErrorLog.NOT_CONNECTED;
+                        for (int i = 0; dev != null && i < u.records.Count; i++)
+                        {
+                            FWRecordMan rec = u.records[i];
+                            int sum = rec.len + (rec.address >> 8) + (rec.address & 0xFF) + rec.type + rec.checksum;
+                            for (int k = 0; k < rec.len; k++) sum += rec.data[k];
+                            if ((sum & 0xFF) != 0)       // a record's bytes and its checksum add up to 0
+                            {
+                                r.err = (int)ErrorLog.ChecksumFailed;
+                                break;
+                            }
+                            dev.fw_records++;
+                            Raise(new ProcEventMessage { href = u.href, value = 100.0 * (i + 1) / u.records.Count });
+                        }
+                        Raise(r);
+                        break;
+                    }
+            }
+        }
+
+        // a request that MsgFactory built: a setter is stored and acknowledged, a getter answered from the device's state
+        private void HandleBlocking(BlockingMessage bm)
+        {
+            SendMsg snd = bm.sndmsg;
+            RcvdMsg rcv = bm.rcvmsg ?? new RcvdMsg();
+            byte[] req = snd.msg.data ?? new byte[0];
+            int len = Math.Min(snd.msg.len, req.Length);
+            StandInDevice dev;
+            if (bm.type == GUIEventTypeEnum.Request_SendMulticastBlockingMsg)
+                dev = len >= 9 ? devices.Find(x => x.SN == BitConverter.ToUInt64(req, 1)) : null;
+            else
+                dev = devices.Find(x => x.connected && x.href == snd.href);
+            GUIEventTypeEnum type = GUIEventTypeEnum.EV_BM_OPCODE_REPLY_RETURN;
+            rcv.protocol_type = ProtocolTypeMan.IN_DSP;
+            if (dev == null || len == 0)
+            {
+                rcv.err = (int)ErrorLog.DeviceTimeout;
+                rcv.msg.data = new byte[0];
+                rcv.msg.len = 0;
+                Raise(new BlockingMessage(type, snd, rcv));
+                return;
+            }
+            bool sec = req[0] == DevOpcode.SECONDARY_MSG_SET && len > 1;
+            int o = sec ? 1 : 0;
+            bool hasID = snd.payload_ver == PayloadVerMan.PAYLOAD_VER_1 && len >= 6;
+            bool ackOnly = snd.len_rcvd <= LenRcvd.MISC_SEND_ACKOK || snd.len_rcvd == LenRcvd.MISC_SEND_ACKOK_HL;
+
+            // the opcode's name: the candidate whose lengths fit the request best
+            string name = opcodes[req[o]].Where(n => !n.Contains("_ACK") && !n.StartsWith("SECONDARY_MSG"))
+                .OrderByDescending(n => (n.Contains("_GET_") != ackOnly ? 2 : 0) + (Len(typeof(LenSend), n) == len ? 1 : 0)
+                    + (Len(typeof(LenRcvd), n.Replace("_GET_", "_ACK_")) == snd.len_rcvd ? 1 : 0)).FirstOrDefault();
+            byte[] reply = null;
+            if (name == null) { }
+            else if (name == "BROADCAST_SET_ETHINFO")
+            {
+                Array.Copy(req, 9, dev.IP, 0, 4);
+                Array.Copy(req, 13, dev.Mask, 0, 4);
+                Array.Copy(req, 17, dev.Gateway, 0, 4);
+                dev.DHCP = (req[21] & 1) == 1;
+                dev.connected = false;
+                reply = new byte[Math.Max(snd.len_rcvd, 22)];
+                Array.Copy(req, reply, Math.Min(len, 22));
+                reply[0] = DevOpcode.BROADCAST_ACK_ETHINFO;
+            }
+            else if (!name.Contains("_GET_"))
+            {
+                string family = name == "MISC_SET_BOARDID" ? "DEVINFO_IDNAME" : Family(name);
+                if (family == "DEVINFO_IDNAME")
+                {
+                    dev.ID = req[9];
+                    dev.Name = Encoding.ASCII.GetString(req, 10, Math.Min(CommonDef.DSPNAME_MAXLEN, len - 10)).TrimEnd('\0');
+                }
+                // a getter of the family asks with its first bytes (its length): they are the address of what is stored
+                string getter = opcodes.SelectMany(g => g).FirstOrDefault(n => n.Contains("_GET_") && Family(n) == family);
+                int addr = getter == null ? len : Math.Max(Len(typeof(LenSend), getter), o + 1);
+                byte[] stored = req.Take(len).ToArray();
+                if (!dev.memory.ContainsKey(family)) dev.memory[family] = new List<byte[]>();
+                dev.memory[family].RemoveAll(m => SameAddress(m, stored, o, addr, hasID));
+                dev.memory[family].Add(stored);
+                dev.AddLogEntry((sec ? 0x100 : 0) | req[o], req, o + 1);
+                if (snd.len_rcvd == LenRcvd.MISC_SEND_ACKOK_HL)
+                {
+                    reply = new byte[LenRcvd.MISC_SEND_ACKOK_HL];
+                    if (hasID) Array.Copy(req, 2, reply, 2, 4);
+                    reply[7] = req[0];
+                    reply[8] = sec ? req[1] : (byte)0;
+                    rcv.protocol_type = ProtocolTypeMan.PROTOCOL_TYPE_HL;
+                }
+                else
+                    reply = new byte[] { DevOpcode.MISC_RCVD_ACKOK };
+            }
+            else
+            {
+                byte? ack = Opcode(name.Replace("_GET_", "_ACK_"));
+                if (ack != null)
+                {
+                    string family = Family(name);
+                    reply = new byte[Math.Max(snd.len_rcvd, o + 2)];
+                    if (family == "DEVICE_LOGENTRY")
+                        dev.LogPage(req[1] | req[2] << 8 | req[3] << 16, reply);
+                    else if (!dev.Describe(family, reply))
+                    {
+                        // what a setter stored at the address asked for; else the address with nothing set (zeros)
+                        List<byte[]> mem;
+                        byte[] src = dev.memory.TryGetValue(family, out mem) ? mem.LastOrDefault(m => SameAddress(m, req, o, len, hasID)) : null;
+                        src = src ?? req.Take(len).ToArray();
+                        Array.Copy(src, o + 1, reply, o + 1, Math.Min(src.Length, reply.Length) - o - 1);
+                    }
+                    reply[0] = sec ? DevOpcode.SECONDARY_MSG_ACK : ack.Value;
+                    if (sec) reply[1] = ack.Value;
+                    if (hasID) Array.Copy(req, 2, reply, 2, 4);
+                }
+            }
+            if (reply == null)
+            {
+                type = GUIEventTypeEnum.EV_BM_OPCODE_INVALID;
+                rcv.err = (int)ErrorLog.ERROR_INVALID_OPCODE;
+                reply = new byte[] { DevOpcode.MISC_RCVD_ACKERR };
+            }
+            rcv.msg.data = reply;
+            rcv.msg.len = reply.Length;
+            Raise(new BlockingMessage(type, snd, rcv));
+        }
+
+        // the bytes after the opcode up to addr are equal (the message id of a payload that carries one is not part of it)
+        private static bool SameAddress(byte[] a, byte[] b, int o, int addr, bool hasID)
+        {
+            for (int i = o + 1; i < addr; i++)
+            {
+                if (hasID && i >= 2 && i < 6) continue;
+                if (i >= a.Length || i >= b.Length || a[i] != b[i]) return false;
+            }
+            return true;
         }
     }
 }

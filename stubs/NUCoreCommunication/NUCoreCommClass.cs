@@ -15,7 +15,8 @@ namespace NUCoreCommunication
     {
         public event CoreEventHandler CoreEvent;
 
-        private readonly BlockingCollection<GUIMessage> queue = new BlockingCollection<GUIMessage>();
+        private readonly BlockingCollection<Tuple<GUIMessage, int>> queue = new BlockingCollection<Tuple<GUIMessage, int>>();
+        private int cancel_count;   // raised by each cancel as it is posted: what was posted before it is dropped
         private readonly Thread worker;
 
         public NUCoreCommClass()
@@ -28,14 +29,16 @@ namespace NUCoreCommunication
         {
             if (msg == null || queue.IsAddingCompleted)
                 return false;
-            queue.Add(msg);
+            if (msg.type == GUIEventTypeEnum.EV_CANCEL_DOALLCONNECTIONS || msg.type == GUIEventTypeEnum.EV_PING_IPS_STOP)
+                Interlocked.Increment(ref cancel_count);
+            queue.Add(Tuple.Create(msg, cancel_count));
             return true;
         }
 
         private void Run()
         {
-            foreach (GUIMessage msg in queue.GetConsumingEnumerable())
-                Handle(msg);
+            foreach (Tuple<GUIMessage, int> item in queue.GetConsumingEnumerable())
+                Handle(item.Item1, item.Item2 != cancel_count);
         }
 
         private void Raise(GUIMessage e)

@@ -167,7 +167,7 @@ namespace CommonDefLibrary
         public static int LenSend_MISC_SET_ASYNCMSG() { return 12; }
         public static int LenSend_MISC_GET_ETHINFO() { return 1; }
         public static int LenSend_MISC_SEND_FINALIZE() { return 1; }
-        public static int LenSend_MISC_SET_BOARDID() { return 10; }
+        public static int LenSend_MISC_SET_BOARDID() { return 42; }
         public static int LenSend_MISC_SEND_FACTORYRESET() { return 1; }
         public static int LenSend_MISC_QUEST_FACTORYRESET() { return 1; }
         public static int LenSend_MISC_SEND_STARTIDENTIFY() { return 1; }
@@ -182,21 +182,21 @@ namespace CommonDefLibrary
         public static int LenSend_BROADCAST_SET_ETHINFO() { return 28; }
         public static int LenRcvd_PININ_ACK_DATA() { return 65; }
         public static int LenRcvd_INMOD_ACK_DATA() { return 601; }
-        public static int LenRcvd_INMOD_ACK_MIXERXOMAP() { return 12; }
+        public static int LenRcvd_INMOD_ACK_MIXERXOMAP() { return 13; }
         public static int LenRcvd_INMOD_ACK_DATA_NMA() { return 601; }
         public static int LenRcvd_INMOD_ACK_DATA_NANC() { return 601; }
         public static int LenRcvd_INMOD_ACK_CONF() { return 35; }
         public static int LenRcvd_INMOD_ACK_NMRTCURVE() { return 1; }
         public static int LenRcvd_INMOD_ACK_ANCWFILTER() { return 2; }
-        public static int LenRcvd_IOMOD_ACK_FIRCUSTOM() { return 12; }
+        public static int LenRcvd_IOMOD_ACK_FIRCUSTOM() { return 16; }
         public static int LenRcvd_IOMOD_ACK_FIRFILTER() { return 33; }
         public static int LenRcvd_IOMOD_ACK_EQ() { return 493; }
-        public static int LenRcvd_IOMOD_ACK_EQCUSTOM() { return 12; }
+        public static int LenRcvd_IOMOD_ACK_EQCUSTOM() { return 309; }
         public static int LenRcvd_IOMOD_ACK_FIRCUSTOM_HL() { return 12; }
         public static int LenRcvd_OUTMOD_ACK_DATA() { return 1181; }
         public static int LenRcvd_OUTMOD_ACK_CONF() { return 19; }
-        public static int LenRcvd_OUTMOD_ACK_SPKBLOCK() { return 12; }
-        public static int LenRcvd_OUTMOD_ACK_PERCEPTBLK() { return 12; }
+        public static int LenRcvd_OUTMOD_ACK_SPKBLOCK() { return 16; }
+        public static int LenRcvd_OUTMOD_ACK_PERCEPTBLK() { return 15; }
         public static int LenRcvd_PINOUT_ACK_DATA() { return 81; }
         public static int LenRcvd_PINOUT_ACK_AMPLICONFIG() { return 161; }
         public static int LenRcvd_SOURCE_ACK_PARAMS() { return 2; }
@@ -210,47 +210,47 @@ namespace CommonDefLibrary
         public static int LenRcvd_PRESET_ACK_DATA() { return 58; }
         public static int LenRcvd_PRESET_SEND_CLEAR() { return 12; }
         public static int LenRcvd_PRESETHW_ACK_CURRSEL() { return 2; }
-        public static int LenRcvd_PRESETHW_ACK_BLOCKINFO() { return 12; }
-        public static int LenRcvd_LIVEMEM_ACK_DATA() { return 12; }
+        public static int LenRcvd_PRESETHW_ACK_BLOCKINFO() { return 2; }
+        public static int LenRcvd_LIVEMEM_ACK_DATA() { return 3; }
         public static int LenRcvd_LIVEMEM_ACK_DATA_NANC() { return 12; }
         public static int LenRcvd_SECURITY_ACK_PASSWORD() { return 1; }
         public static int LenRcvd_SECURITY_ACK_LCDPASSWORD() { return 5; }
         public static int LenRcvd_SECURITY_ACK_LOCKBLOCK() { return 12; }
         public static int LenRcvd_SECURITY_ACK_LOCKFUNCT() { return 12; }
         public static int LenRcvd_SECURITY_ACK_BLUETOOTH() { return 4; }
-        public static int LenRcvd_EXTSERVER_ACK_CHANGETAB() { return 12; }
+        public static int LenRcvd_EXTSERVER_ACK_CHANGETAB() { return 19; }
         public static int LenRcvd_EXTSERVER_ACK_INMODDATA() { return 242; }
         public static int LenRcvd_EXTSERVER_ACK_OUTMODDATA() { return 242; }
         public static int LenRcvd_IDENT_ACK_IR() { return 4098; }
         public static int LenRcvd_IDENT_ACK_IR_HL() { return 12; }
-        public static int LenRcvd_IDENT_ACK_NMPATH_DLY() { return 12; }
-        public static int LenRcvd_DEPRECATED_ACK_IDENTINFO() { return 12; }
+        public static int LenRcvd_IDENT_ACK_NMPATH_DLY() { return 102; }
+        public static int LenRcvd_DEPRECATED_ACK_IDENTINFO() { return 21; }
         public static int LenRcvd_IDENT_ACK_SETANCPATH() { return 3; }
-        public static int LenRcvd_IDENT_ACK_ANCPATH() { return 12; }
+        public static int LenRcvd_IDENT_ACK_ANCPATH() { return 6; }
         public static int LenRcvd_LICENCE_ACK_ARRAY() { return 1; }
         public static int LenRcvd_DEVINFO_ACK_FWINFO() { return 51; }
         public static int LenRcvd_DEVINFO_SET_BOARDINFO() { return 12; }
-        public static int LenRcvd_DEVINFO_ACK_BOARDINFO() { return 12; }
-        public static int LenRcvd_DEVINFO_ACK_IDNAME() { return 10; }
+        public static int LenRcvd_DEVINFO_ACK_BOARDINFO() { return 163; }
+        public static int LenRcvd_DEVINFO_ACK_IDNAME() { return 42; }
         public static int LenRcvd_DEVINFO_SET_IOINFO() { return 12; }
         public static int LenRcvd_DEVINFO_ACK_IOINFO() { return 7; }
         public static int LenRcvd_DEVINFO_SET_IOINFO_HL() { return 12; }
         public static int LenRcvd_DEVINFO_ACK_IOINFO_HL() { return 12; }
-        public static int LenRcvd_DEVINFO_ACK_ADVBOARDINFO() { return 12; }
+        public static int LenRcvd_DEVINFO_ACK_ADVBOARDINFO() { return 158; }
         public static int LenRcvd_DEVINFO_ACK_AUDIODATA() { return 15; }
-        public static int LenRcvd_DEVICE_ACK_LOGENTRY() { return 12; }
+        public static int LenRcvd_DEVICE_ACK_LOGENTRY() { return 233; }
         public static int LenRcvd_DEVICE_ACK_BOARDGAIN() { return 3; }
-        public static int LenRcvd_DEVICE_ACK_DSPREADY() { return 12; }
+        public static int LenRcvd_DEVICE_ACK_DSPREADY() { return 6; }
         public static int LenRcvd_DEVICE_ACK_BOARDCURRSTATUS() { return 242; }
-        public static int LenRcvd_DEVINFO_ACK_INREFLVL() { return 12; }
+        public static int LenRcvd_DEVINFO_ACK_INREFLVL() { return 77; }
         public static int LenRcvd_DEVINFO_ACK_OUTREFLVL() { return 321; }
-        public static int LenRcvd_DEVICE_ACK_REPORTTEST() { return 12; }
+        public static int LenRcvd_DEVICE_ACK_REPORTTEST() { return 30; }
         public static int LenRcvd_DEVICE_ACK_GPIOPARAMS() { return 40; }
         public static int LenRcvd_DEVICE_ACK_AVAILABLEGPIO() { return 2; }
         public static int LenRcvd_DEVICE_ACK_GPIOTEST() { return 2; }
         public static int LenRcvd_DEVICE_ACK_AMPLIMODETEST() { return 2; }
         public static int LenRcvd_DEVICE_ACK_AUTOPOWERONTEST() { return 2; }
-        public static int LenRcvd_DEVICE_ACK_POTENTIOMETERTEST() { return 12; }
+        public static int LenRcvd_DEVICE_ACK_POTENTIOMETERTEST() { return 132; }
         public static int LenRcvd_DEVICE_ACK_DIAGNOSTICSREC() { return 12; }
         public static int LenRcvd_DEVICE_ACK_PEAKEVALTEST() { return 2; }
         public static int LenRcvd_DEVICE_ACK_STATISTICS() { return 40; }
@@ -265,7 +265,7 @@ namespace CommonDefLibrary
         public static int LenRcvd_MISC_ACK_ETHINFO() { return 22; }
         public static int LenRcvd_MISC_ACK_LIVEMASTERGAIN() { return 6; }
         public static int LenRcvd_BROADCAST_SEND_WHOISTHERE() { return 12; }
-        public static int LenRcvd_BROADCAST_ACK_ETHINFO() { return 12; }
+        public static int LenRcvd_BROADCAST_ACK_ETHINFO() { return 22; }
         public static int DevLogOpcode_TIMER_START() { return 0x0080; }
         public static int DevLogOpcode_FACTORY_DEF() { return 0x0021; }
         public static int DevLogOpcode_PRESET_RESET() { return 0x0023; }

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using CommonDefLibrary;
+using CommonMsg;
+using CommonMsgManager;
+using NUCoreCommunication;
+using Shared;
+using veltaVik;
+using Xunit;
+
+namespace NorneNex.Tests
+{
+    // the program's requests (MsgFactory) through the core, answered by the devices of devices.xml, read back by MsgParser
+    public class CoreTests : IDisposable
+    {
+        readonly NUCoreCommClass core = new NUCoreCommClass();
+        readonly BlockingCollection<GUIMessage> answers = new BlockingCollection<GUIMessage>();
+        static readonly byte[] IP_A = { 127, 0, 0, 2 };
+        const int HREF = 77;
+
+        public CoreTests() { core.CoreEvent += e => answers.Add(e); }
+        public void Dispose() { core.Dispose(); }
+
+        GUIMessage Next()
+        {
+            GUIMessage e;
+            Assert.True(answers.TryTake(out e, 5000), "the core did not answer");
+            return e;
+        }
+
+        ConnectionInfoMessage Connect(byte[] ip)
+        {
+            ConnectionInfoMessage c = new ConnectionInfoMessage(GUIEventTypeEnum.EV_BOARD_DEVICE_CONNECT, HREF);
+            c.dstIP = ip;
+            core.Post(c);
+            return (ConnectionInfoMessage)Next();
+        }
+
+        BlockingMessage Send(byte[] data, int len, int len_rcvd, bool multicast = false)
+        {
+            SendMsg snd = new SendMsg { href = HREF, statemachineref = 0xE001, len_rcvd = len_rcvd };
+            snd.msg.data = data;
+            snd.msg.len = len;
+            core.Post(new BlockingMessage(multicast ? GUIEventTypeEnum.Request_SendMulticastBlockingMsg : GUIEventTypeEnum.Request_SendMsg, snd, new RcvdMsg()));
+            return (BlockingMessage)Next();
+        }
+
+        [Fact]
+        public void DeviceIsFoundConnectedAndReadsBackWhatWasWritten()
+        {
+            core.Post(new DiscoveryMessage(DiscoveryMode.DISCOVERY_SN, 0x0200, BitConverter.GetBytes(0UL), false, false));
+            Assert.Equal(2, ((DiscoveredIPMessage)Next()).list.Count);
+            core.Post(new DiscoveryMessage(DiscoveryMode.DISCOVERY_SN, 0x0200, BitConverter.GetBytes(0x100000002UL), false, false));
+            Assert.Equal(new byte[] { 127, 0, 0, 3 }, ((DiscoveredIPMessage)Next()).list.Single().address);
+            Assert.Equal((int)ErrorLog.NoError, Connect(IP_A).err);
+
+            byte[] d = null; int len = 0, len_rcvd = 0;
+            MsgFactory.Create_GetDeviceFWInfo(ref d, ref len, ref len_rcvd);
+            FirmwareInfo fw = new FirmwareInfo();
+            Assert.Equal(ErrorLog.NORMAL, MsgParser.Parse_GetDeviceFWInfo(Send(d, len, len_rcvd).rcvmsg.msg.data, len_rcvd, ref fw));
+            Assert.Equal(1139, (int)fw.version.Revision);
+            Assert.Equal(8, fw.num_outmod);
+
+            MsgFactory.Create_SendBoardIDName(ProtocolTypeMan.IN_DSP, 0x100000001, 9, "Stage left".ToCharArray(), ref d, ref len, ref len_rcvd);
+            BlockingMessage ack = Send(d, len, len_rcvd);
+            Assert.Equal(new byte[] { DevOpcode.MISC_RCVD_ACKOK }, ack.rcvmsg.msg.data);
+
+            MsgFactory.Create_GetDeviceNameAndID(ref d, ref len, ref len_rcvd);
+            DeviceInfo info = new DeviceInfo();
+            MsgParser.Parse_GetDeviceNameAndID(Send(d, len, len_rcvd).rcvmsg.msg.data, len_rcvd, info);
+            Assert.Equal("Stage left", info.Name);
+            Assert.Equal(9, info.ID);
+
+            // the device logged what it executed
+            MsgFactory.Create_GetLogEntry(0, ref d, ref len, ref len_rcvd);
+            DevLogEntryInfo[] log = Enumerable.Range(0, 12).Select(i => new DevLogEntryInfo()).ToArray();
+            MsgParser.Parse_GetLogEntry(Send(d, len, len_rcvd).rcvmsg.msg.data, len_rcvd, log);
+            Assert.True(log[0].bValid);
+            Assert.False(log[1].bValid);
+            Assert.Equal(DevOpcode.MISC_SET_BOARDID, log[0].data[0]);
+        }
+
+        [Fact]
+        public void NewAddressIsTakenAndTheDeviceAnswersThereOnly()
+        {
+            byte[] ip = { 127, 0, 0, 9 };
+            byte[] d = null; int len = 0, len_rcvd = 0;
+            Assert.Equal(ErrorLog.BadArgs, MsgFactory.Create_SendNewIP(0, ip, new byte[] { 255, 0, 0, 0 }, new byte[4], false, true, ref d, ref len, ref len_rcvd));
+            MsgFactory.Create_SendNewIP(0x100000001, ip, new byte[] { 255, 0, 0, 0 }, new byte[4], false, true, ref d, ref len, ref len_rcvd);
+            BlockingMessage r = Send(d, len, len_rcvd, true);
+            byte[] got = new byte[4]; bool dhcp = true;
+            Assert.Equal((int)ErrorLog.NO_ERROR, MsgParserWrap.Parse_SendNewIP(false, 0x100000001, r.rcvmsg.msg.data, r.rcvmsg.msg.len, got, ref dhcp));
+            Assert.Equal(ip, got);
+            Assert.False(dhcp);
+            Assert.Equal((int)ErrorLog.DIFFERENT_DEVICE, MsgParserWrap.Parse_SendNewIP(false, 0x100000002, r.rcvmsg.msg.data, r.rcvmsg.msg.len, got, ref dhcp));
+            Assert.Equal((int)ErrorLog.NOT_CONNECTED, Connect(IP_A).err);
+            Assert.Equal((int)ErrorLog.NoError, Connect(ip).err);
+        }
+
+        [Fact]
+        public void RequestsTheDeviceCannotServeAreRefused()
+        {
+            byte[] d = null; int len = 0, len_rcvd = 0;
+            MsgFactory.Create_GetDeviceFWInfo(ref d, ref len, ref len_rcvd);
+            Assert.Equal((int)ErrorLog.DeviceTimeout, Send(d, len, len_rcvd).rcvmsg.err);   // not connected
+
+            Connect(IP_A);
+            BlockingMessage r = Send(new byte[] { DevOpcode.MISC_RCVD_ACKOK }, 1, 10);
+            Assert.Equal(GUIEventTypeEnum.EV_BM_OPCODE_INVALID, r.type);
+
+            UpdateFWRecordsMessage fw = new UpdateFWRecordsMessage { href = HREF, statemachineref = 0xE005 };
+            fw.records.Add(new FWRecordMan { len = 2, address = 0x0100, type = 0, checksum = 0xFA });   // 2 + 1 + 0 + 0 + 3 + 0xFA = 0x100
+            fw.records[0].data[0] = 3;
+            core.Post(fw);
+            Assert.Equal(100.0, ((ProcEventMessage)Next()).value);
+            Assert.Equal((int)ErrorLog.NoError, ((UpdateFWParamsMessage)Next()).err);
+            fw.records[0].checksum++;
+            core.Post(fw);
+            Assert.Equal((int)ErrorLog.ChecksumFailed, ((UpdateFWParamsMessage)Next()).err);
+        }
+    }
+}

@@ -74,12 +74,21 @@ namespace veltaVik
 
         public void SaveInFile(BinaryWriter bw)
         {
-            int value = 0;
+            int value = groups_list.Count;
             bw.Write(value);
+            foreach (GroupParams g in groups_list)
+                g.SaveInFile(bw);
         }
         public void LoadFromFile(BinaryReader br, int rev)
         {
             int value = br.ReadInt32();
+            groups_list.Clear();
+            for (int i = 0; i < value; i++)
+            {
+                GroupParams g = new GroupParams();
+                g.LoadFromFile(br, rev);
+                groups_list.Add(g);
+            }
         }
 
         #region AddCurrentGroup

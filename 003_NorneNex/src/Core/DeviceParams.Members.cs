@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
 using CommonDefLibrary;
@@ -195,8 +196,10 @@ namespace veltaVik
         // hands control to the state machine opcode of this device, at a state (a child machine ended with err)
         public void StateMachine_GoTo(uint opcode, int state, ErrorLog err)
         {
-            foreach (StateMachineManager sm in sm_list)
+            // the device's machines, then the program's own (a device job started by them returns to them)
+            foreach (StateMachineManager sm in sm_list.Concat(new StateMachineManager[] { nucore.sm_ChangeDHCP, nucore.sm_CreateLogZipFile, nucore.sm_ResolvesConflicts }))
             {
+                if (sm == null) continue;
                 if (sm.opcode != opcode) continue;
                 if (err != ErrorLog.NO_ERROR)
                     sm.End(err);

@@ -77,7 +77,7 @@ namespace veltaVik
             firstnull_params = new DeviceParams(this);
             curr_device = firstnull_params;
             sm_ChangeDHCP = new StateMachine_ChangeDHCP(this, 0xE030);
-            sm_CreateLogZipFile = new StateMachine_CreateLogZipFile(this, 0xE017);
+            sm_CreateLogZipFile = new StateMachine_CreateLogZipFile(this, 0xE0FF);
             sm_ResolvesConflicts = new StateMachine_ResolvesConflicts(this, 0xE016);
         }
 

@@ -74,19 +74,20 @@ namespace veltaVik
                 return ErrorLog.TOPAS_InternalServerError;
             }
             string resp = string.Empty;
-            HttpStatusCode code;
-            if (type == ServerMsgType.GetFileFromURL)
-                code = ServerGet(outstr, true, ref resp, ref outvect);
-            else
-                code = ServerGet(swsettings.UpdateServer + SERVER_SCRIPT + (int)type + ServerFields(type, args), false, ref resp, ref outvect);
+            string url = type == ServerMsgType.GetFileFromURL ? outstr : swsettings.UpdateServer + SERVER_SCRIPT + (int)type + ServerFields(type, args);
+            HttpStatusCode code = ServerGet(url, true, ref resp, ref outvect);
             logman.Log(32851u, (int)type, (uint)code, 0, 0, 0, 0, 0, null, null);
             if (code != HttpStatusCode.OK)
                 return ErrorLog.TOPAS_InternalServerError;
-            if (type != ServerMsgType.GetFileFromURL)
+            if (type != ServerMsgType.GetFileFromURL && type != ServerMsgType.PRODUCT_READ_DEVPARAM)
             {
+                resp = Encoding.UTF8.GetString(outvect);
                 if (resp.Contains("Problems"))
                     return ErrorLog.TOPAS_InternalServerError;
                 outstr = resp;
+                // the server does not hold the device's configuration: it asks for it
+                if (type == ServerMsgType.REQ_UPLOAD_CONF_DEVICE && resp == "FALSE")
+                    return ErrorLog.ERROR_SERVER_UPLOAD_DEV_ERROR;
             }
             return ErrorLog.TOPAS_NoError;
         }

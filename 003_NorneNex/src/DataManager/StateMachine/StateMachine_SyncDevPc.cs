@@ -436,6 +436,279 @@ namespace veltaVik.DataManager.StateMachine
 
 
 
+        // reads the device into the PC: each Req state asks with MsgFactory, its Return state parses the reply with MsgParser
+        // into the device; the loops run over the levels, the pins, the module pages and the modules, as SyncPcDev writes them
+        public override void Process(byte[] rcvd = null, int len = 0)
+        {
+            byte[] msg = null;
+            int msg_len = 0, len_rcvd = 0;
+            PayloadVerMan ver = PayloadVerMan.PAYLOADVER_DEFAULT;
+            AsyncModeMan async = new AsyncModeMan(false, device.devinfo.async.bMultiPkg);
+            bool bReply = rcvd != null && len > 0;
+            int lv = idx_lv;
+            int ich = idx_ch % CommonDef.NUMCHDSP_MAX;
+
+            switch ((SyncDevPCState)state)
+            {
+                case SyncDevPCState.ReqPowerStatus:
+                    MsgFactory.Create_GetDevicePowerStatus(ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnPowerStatus:
+                    {
+                        bool bReady = false, bStandBy = false;
+                        int iopower = 0;
+                        if (bReply) MsgParser.Parse_GetDevicePowerStatus(device.FWRevision, rcvd, len, ref bReady, ref bStandBy, ref device.devinfo.fwInfo.dspclock, ref iopower);
+                        GoToNextStep();
+                        return;
+                    }
+                case SyncDevPCState.SendRestoreLive:
+                    GoToNextStep();
+                    return;
+                case SyncDevPCState.InitAll:
+                    init_data.lvStart = init_data.swlv < 0 ? 0 : init_data.swlv;
+                    init_data.lvStop = init_data.swlv < 0 ? (int)ChLevel.MAXLEVEL : init_data.swlv + 1;
+                    state = (int)(init_data.mode == SyncDevPCMode.SYNCMODE_PRESET_ONLY ? SyncDevPCState.InitSyncData : SyncDevPCState.InitSyncConfig);
+                    Process();
+                    return;
+                case SyncDevPCState.InitSyncConfig:
+                    GoToNextStep();
+                    return;
+                case SyncDevPCState.ReqAudioData:
+                    MsgFactory.Create_GetAudioDataInfo(device.FWRevision, ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnAudioData:
+                    if (bReply) MsgParser.Parse_GetAudioDataInfo(device.FWRevision, rcvd, len, device.devinfo.audio_settings,
+                        ref device.genparams.bFIRAlign, ref device.genparams.bLimAlign, ref device.genparams.bLimHWAlign, device.genparams.source);
+                    state = (int)SyncDevPCState.ReqMasterGain;
+                    Process();
+                    return;
+                case SyncDevPCState.ReqMasterGain:
+                    if (device.FWRevision < CommonDef.GetFWRevChange(RevChange.DEVICEGAIN))
+                    {
+                        state = (int)SyncDevPCState.ReqHWPresetSel;
+                        Process();
+                        return;
+                    }
+                    MsgFactory.Create_GetDeviceMasterGain(ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnMasterGain:
+                    if (bReply) MsgParser.Parse_GetDeviceMasterGain(rcvd, len, ref device.devinfo.master_gain);
+                    GoToNextStep();
+                    return;
+                case SyncDevPCState.ReqHWPresetSel:
+                    if (device.FWRevision < CommonDef.GetFWRevChange(RevChange.HWPRESET))
+                    {
+                        state = (int)SyncDevPCState.InitLoopLv_Config;
+                        Process();
+                        return;
+                    }
+                    MsgFactory.Create_GetCurrSelHWPreset(ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnHWPresetSel:
+                    if (bReply) MsgParser.Parse_GetCurrSelHWPreset(rcvd, len, device.extHWctr);
+                    GoToNextStep();
+                    return;
+                case SyncDevPCState.ReqHWPresetBlockInfo:
+                    MsgFactory.Create_GetBlockInfoHWPreset(ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnHWPresetBlockInfo:
+                    if (bReply) MsgParser.Parse_GetBlockInfoHWPreset(device.FWRevision, rcvd, len, device.extHWctr);
+                    GoToNextStep();
+                    return;
+
+                case SyncDevPCState.InitLoopLv_Config:
+                    idx_lv = init_data.lvStart;
+                    GoToNextStep();
+                    return;
+                case SyncDevPCState.FirstEntryLoopLv_Config:
+                    idx_ch = 0;
+                    idx_pg = 0;
+                    state = (int)(device.NumPinIn > 0 ? SyncDevPCState.ReqPinInput : SyncDevPCState.ReqPinOutput);
+                    Process();
+                    return;
+                case SyncDevPCState.ReqPinInput:
+                    MsgFactory.Create_GetPinInputDataFromDSP(device.FWRevision, device.count_msg, lv, idx_ch, ich, ref msg, ref msg_len, ref len_rcvd, ref ver);
+                    break;
+                case SyncDevPCState.ReturnPinInput:
+                    if (bReply)
+                    {
+                        int adcnum = 0;
+                        ADCChannelParams adc = nucore.GetDeviceADCParams(device, idx_ch, ref adcnum);
+                        PreMicChannelParams premic = nucore.GetDevicePreMicParams(device, idx_ch);
+                        MsgParser.Parse_GetPinInputDataFromDSP(rcvd, len, ref device.pin_input[lv][idx_ch], ref adc, ref premic);
+                    }
+                    if (++idx_ch < device.NumPinIn) state = (int)SyncDevPCState.ReqPinInput;
+                    else { idx_ch = 0; state = (int)(device.NumPinOut > 0 ? SyncDevPCState.ReqPinOutput : SyncDevPCState.ReqInModConf); }
+                    Process();
+                    return;
+                case SyncDevPCState.ReqPinOutput:
+                    MsgFactory.Create_GetPinOutputDataFromDSP(device.FWRevision, device.count_msg, lv, idx_ch, ich, ref msg, ref msg_len, ref len_rcvd, ref ver);
+                    break;
+                case SyncDevPCState.ReturnPinOutput:
+                    if (bReply) MsgParser.Parse_GetPinOutputDataFromDSP(device.FWRevision, idx_ch, rcvd, len, ref device.pin_output[lv][idx_ch], ref device.pin_amplifier[idx_ch]);
+                    if (++idx_ch < device.NumPinOut) state = (int)SyncDevPCState.ReqPinOutput;
+                    else { idx_ch = 0; idx_pg = 0; state = (int)SyncDevPCState.ReqInModConf; }
+                    Process();
+                    return;
+                case SyncDevPCState.ReqInModConf:
+                    MsgFactory.Create_GetInModuleConfFromDSP(device.FWRevision, lv, ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnInModConf:
+                    if (bReply) MsgParser.Parse_GetInModuleConfFromDSP(device.FWRevision, idx_pg, rcvd, len, device.module_input[lv], tmp_XOinMap[lv], tmp_XOinMap[lv]);
+                    GoToNextStep();
+                    return;
+                case SyncDevPCState.ReqOutModConf:
+                    MsgFactory.Create_GetOutModuleConfigFromDSP(device.FWRevision, lv, ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnOutModConf:
+                    if (bReply) MsgParser.Parse_GetOutModuleConfigFromDSP(device.FWRevision, idx_pg, rcvd, len, device.module_output[lv], new bool[device.NumModOut], tmp_XOoutMap);
+                    state = (int)SyncDevPCState.EndLoopLv_Config;
+                    Process();
+                    return;
+                case SyncDevPCState.EndLoopLv_Config:
+                    state = (int)(++idx_lv < init_data.lvStop ? SyncDevPCState.FirstEntryLoopLv_Config : SyncDevPCState.EndSyncConfig);
+                    Process();
+                    return;
+                case SyncDevPCState.EndSyncConfig:
+                    state = (int)(init_data.mode == SyncDevPCMode.mode_OnlyConfig ? SyncDevPCState.EndSuccess : SyncDevPCState.InitSyncData);
+                    Process();
+                    return;
+
+                case SyncDevPCState.InitSyncData:
+                    state = (int)SyncDevPCState.InitLoopLv_Data;
+                    Process();
+                    return;
+                case SyncDevPCState.InitLoopLv_Data:
+                    idx_lv = init_data.lvStart;
+                    GoToNextStep();
+                    return;
+                case SyncDevPCState.FirstEntryLoopLv_Data:
+                    idx_ch = 0;
+                    GoToNextStep();
+                    return;
+                case SyncDevPCState.ReqLiveMemInfo:
+                    MsgFactory.Create_GetLiveMemParams(device.FWType, lv, out msg, out msg_len, out len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnLiveMemInfo:
+                    if (bReply && lv < device.devinfo.live_info.Length) MsgParser.Parse_GetLiveMemParams(device.FWRevision, rcvd, len, ref device.devinfo.live_info[lv]);
+                    state = (int)(device.NumModIn > 0 ? SyncDevPCState.ReqInModule : SyncDevPCState.ReqOutModule);
+                    Process();
+                    return;
+
+                case SyncDevPCState.ReqInModule:
+                    MsgFactory.Create_GetInModuleDataFromDSP(device.FWRevision, device.count_msg, lv, idx_ch, ich, device.FWType, out msg, out msg_len, out len_rcvd, out ver);
+                    break;
+                case SyncDevPCState.ReturnInModule:
+                    if (bReply)
+                    {
+                        ParseInMod_TmpData tmp = new ParseInMod_TmpData(device.GetSampleRate(FSSRGet.RCLOCK));
+                        if (MsgParser.Parse_GetInModuleDataFromDSP(device.FWRevision, lv, idx_ch, rcvd, len, ref tmp) == ErrorLog.NoError)
+                        {
+                            LoadBlock(ApplicationTab.GAIN_IN, tmp.gain.param, tmp.gain.bBypass);
+                            LoadBlock(ApplicationTab.DELAY_IN, tmp.delay.param, tmp.delay.bBypass);
+                        }
+                    }
+                    state = (int)SyncDevPCState.ReqEQIn1;
+                    Process();
+                    return;
+                case SyncDevPCState.ReqEQIn1:
+                case SyncDevPCState.ReqEQOut1:
+                    MsgFactory.Create_GetEQParams(device.FWRevision, device.count_msg, state == (int)SyncDevPCState.ReqEQIn1 ? ApplicationTab.EQ_IN1 : ApplicationTab.EQ_OUT1,
+                        lv, idx_ch, out msg, out msg_len, out len_rcvd, ref ver);
+                    break;
+                case SyncDevPCState.ReturnEQIn1:
+                case SyncDevPCState.ReturnEQOut1:
+                    {
+                        bool bIn = state == (int)SyncDevPCState.ReturnEQIn1;
+                        ApplicationTab tab = bIn ? ApplicationTab.EQ_IN1 : ApplicationTab.EQ_OUT1;
+                        EQChannelParams eq = device.GetCurrentParams(lv, idx_ch, tab) as EQChannelParams;
+                        EQChannelParams none = null;
+                        bool bypass = false;
+                        if (bReply && eq != null)
+                        {
+                            if (bIn) MsgParser.Parse_GetEQParams(device.FWRevision, lv, idx_ch, device.GetSampleRate(FSSRGet.RCLOCK), rcvd, len, ref eq, ref none, ref bypass);
+                            else MsgParser.Parse_GetEQParams(device.FWRevision, lv, idx_ch, device.GetSampleRate(FSSRGet.RCLOCK), rcvd, len, ref none, ref eq, ref bypass);
+                            device.GetBlock(tab).SetBypass(lv, idx_ch, bypass);
+                        }
+                        state = (int)(bIn ? SyncDevPCState.ReqFIRIn : SyncDevPCState.ReqFIROut);
+                        Process();
+                        return;
+                    }
+                case SyncDevPCState.ReqFIRIn:
+                case SyncDevPCState.ReqFIROut:
+                    MsgFactory.Create_GetFIRFilter(device.FWRevision, state == (int)SyncDevPCState.ReqFIRIn ? 0 : 1, lv, ich, out msg, out msg_len, out len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnFIRIn:
+                case SyncDevPCState.ReturnFIROut:
+                    {
+                        bool bIn = state == (int)SyncDevPCState.ReturnFIRIn;
+                        if (bReply)
+                        {
+                            FIRChannelParams fir = new FIRChannelParams(idx_ch, device.GetSampleRate(FSSRGet.RCLOCK));
+                            FIRChannelParams load_fir = null;
+                            bool hacked = false;
+                            if (MsgParser.Parse_GetFIRFilter(device.FWRevision, idx_ch, device.GetSampleRate(FSSRGet.RCLOCK), rcvd, len, ref fir, ref load_fir, ref hacked) == ErrorLog.NoError)
+                                LoadBlock(bIn ? ApplicationTab.FIR_IN : ApplicationTab.FIR_OUT, fir, null);
+                        }
+                        state = (int)(bIn ? SyncDevPCState.InModule_EndLoop : SyncDevPCState.OutModule_EndLoop);
+                        Process();
+                        return;
+                    }
+                case SyncDevPCState.InModule_EndLoop:
+                    if (++idx_ch < device.NumModIn) state = (int)SyncDevPCState.ReqInModule;
+                    else { idx_ch = 0; state = (int)(device.NumModOut > 0 ? SyncDevPCState.ReqOutModule : SyncDevPCState.EndLoopLv_Data); }
+                    Process();
+                    return;
+
+                case SyncDevPCState.ReqOutModule:
+                    MsgFactory.Create_GetOutModuleDataFromDSP(device.FWRevision, device.count_msg, lv, idx_ch, ich, device.FWType, out msg, out msg_len, out len_rcvd, out ver);
+                    break;
+                case SyncDevPCState.ReturnOutModule:
+                    if (bReply)
+                    {
+                        ParseOutMod_TmpData tmp = new ParseOutMod_TmpData(device.GetSampleRate(FSSRGet.RCLOCK));
+                        if (MsgParser.Parse_GetOutModuleDataFromDSP(device.FWRevision, device.FWType, lv, idx_ch, rcvd, len, ref tmp, ref tmp_DSPxo[lv][idx_ch], ref tmp_XObypass[lv][idx_ch]) == ErrorLog.NoError)
+                        {
+                            LoadBlock(ApplicationTab.GAIN_OUT, tmp.gain.param, tmp.gain.bBypass);
+                            LoadBlock(ApplicationTab.DELAY_OUT, tmp.delay.param, tmp.delay.bBypass);
+                            LoadBlock(ApplicationTab.PHASE_INVERT, tmp.phase.param, tmp.phase.bBypass);
+                            LoadBlock(ApplicationTab.LIMITER, tmp.limiter.param, tmp.limiter.bBypass);
+                            LoadBlock(ApplicationTab.COMPRESSOR, tmp.compressor.param, tmp.compressor.bBypass);
+                        }
+                    }
+                    state = (int)SyncDevPCState.ReqEQOut1;
+                    Process();
+                    return;
+                case SyncDevPCState.OutModule_EndLoop:
+                    state = (int)(++idx_ch < device.NumModOut ? SyncDevPCState.ReqOutModule : SyncDevPCState.EndLoopLv_Data);
+                    Process();
+                    return;
+                case SyncDevPCState.EndLoopLv_Data:
+                    state = (int)(++idx_lv < init_data.lvStop ? SyncDevPCState.FirstEntryLoopLv_Data : SyncDevPCState.EndSuccess);
+                    Process();
+                    return;
+
+                case SyncDevPCState.EndSuccess:
+                    End(ErrorLog.SOLNEREX_NOERROR);
+                    return;
+                default:
+                    // the steps this reading does not take (bluetooth, GPIO, amplifiers, groups, zones, sources, ANC, percept, hardware presets)
+                    state = (int)SyncDevPCState.EndSuccess;
+                    Process();
+                    return;
+            }
+            nucore.EnqueueMsg(device, opcode, ver, msg, msg_len, len_rcvd, device.ID, async, idx_ch, idx_lv, DevicePauseStreaming.NONE, 5000);
+        }
+
+        // a block's parameters (and bypass) for the module idx_ch of level idx_lv, as read from the device
+        private void LoadBlock(ApplicationTab tab, object p, bool? bypass)
+        {
+            GenericBlockParams block = device.GetBlock(tab);
+            if (block == null) return;
+            block.LoadParams(idx_lv, idx_ch, 0, p, false);
+            if (bypass != null) block.SetBypass(idx_lv, idx_ch, bypass.Value);
+        }
+
         #region Functions for hwpreset
         private bool HWPreset_InitLoop(ApplicationTab tab)
         {

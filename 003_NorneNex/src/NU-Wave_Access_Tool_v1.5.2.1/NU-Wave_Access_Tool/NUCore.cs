@@ -110,12 +110,31 @@ namespace veltaVik{
 
         public int SPDIFDataPresent_State { get; set; }
 
-        public void InitDevicesConfig(int devID = -1){ }
+        // reads the configuration of the connected devices (or of the one with devID) into the PC
+        public void InitDevicesConfig(int devID = -1){
+            foreach (DeviceParams d in devices_list)
+            {
+                if (!d.IsReal || (devID != -1 && d.ID != devID)) continue;
+                initconfig_params.dev_tosync.Add(d.SN);
+                d.StateMachine_SyncDevPC_Init(SyncDevPCMode.DEV_TO_PC, CurrLiveMem, CurrLiveMem, false, true, true, false);
+            }
+        }
         public void SaveInFile(string filename, bool bAutoSave = false) { }
 
         public int GetFirstFreeVID() { return 65536; }
-        public void AddGroups(DeviceParams device, int ch, int[] IDs, string[] group_labels) { }
-        public GroupParams CreateGroup(int idx, string label) { return null; }
+        // the groups a module of a device belongs to (IDs, -1 = none) that the PC doesn't know yet
+        public void AddGroups(DeviceParams device, int ch, int[] IDs, string[] group_labels) {
+            for (int i = 0; i < IDs.Length; i++)
+                if (IDs[i] != -1 && !GroupsList.Exists(g => g.ID == IDs[i]))
+                    CreateGroup(IDs[i], group_labels[i]);
+        }
+        public GroupParams CreateGroup(int idx, string label) {
+            GroupParams g = new GroupParams();
+            g.ID = idx;
+            g.label = label;
+            GroupsList.Add(g);
+            return g;
+        }
 
         public bool IsNOSPerceptFW(DeviceParams dev) { return false; }
         public bool GetDeviceTempString(byte curr_temp, ref string str, ref double dblval) { return false; }

@@ -40,6 +40,8 @@ namespace veltaVik
                     bevalida = false;
                     break;
                 case ServerOpcode.CheckNewSW:
+                case ServerOpcode.CheckNewSW_ADMIN:
+                case ServerOpcode.CheckNewSW_USER:
                 case ServerOpcode.CheckNewSW_forDistributor:
                     script_string += "&current_version=" + Utility.GetVersionString(SWver, 0);
                     break;
@@ -51,6 +53,8 @@ namespace veltaVik
                     script_string += "&type=" + fw_type;
                     break;
                 case ServerOpcode.GetLastSW:
+                case ServerOpcode.GetLastSW_ADMIN:
+                case ServerOpcode.GetLastSW_USER:
                 case ServerOpcode.GetLastSW_forDistributor:
                     break;
                 case ServerOpcode.GetLastFW:
@@ -108,7 +112,7 @@ namespace veltaVik
 
                         Stream apistream = response.GetResponseStream();
 
-                        if (msgtype == ServerOpcode.GetLastSW || msgtype == ServerOpcode.GetLastSW_forDistributor ||
+                        if (msgtype == ServerOpcode.GetLastSW || msgtype == ServerOpcode.GetLastSW_forDistributor || msgtype == ServerOpcode.GetLastSW_ADMIN || msgtype == ServerOpcode.GetLastSW_USER ||
                             msgtype == ServerOpcode.GetLastFW)
                         {
                             using (System.IO.MemoryStream output = new MemoryStream())
@@ -161,6 +165,8 @@ namespace veltaVik
                         res = ErrorLog.TOPAS_NoError;
                     break;
                 case ServerOpcode.CheckNewSW:
+                case ServerOpcode.CheckNewSW_ADMIN:
+                case ServerOpcode.CheckNewSW_USER:
                 case ServerOpcode.CheckNewSW_forDistributor:
                 case ServerOpcode.CheckNewFW:
                     if (serverresp != string.Empty)
@@ -170,6 +176,8 @@ namespace veltaVik
                     }
                     break;
                 case ServerOpcode.GetLastSW:
+                case ServerOpcode.GetLastSW_ADMIN:
+                case ServerOpcode.GetLastSW_USER:
                 case ServerOpcode.GetLastSW_forDistributor:
                 case ServerOpcode.GetLastFW:
                     res = ErrorLog.TOPAS_NoError;

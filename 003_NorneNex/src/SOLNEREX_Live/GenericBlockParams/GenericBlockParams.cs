@@ -179,6 +179,7 @@ namespace veltaVik
         {
             XmlAttribute attr = xml.CreateAttribute("tabID");
             attr.Value = my_tab.ToString();
+            pBlockNode.Attributes.Append(attr);
             // атрибуты:
             attr = xml.CreateAttribute("Name");
             attr.Value = blockname;

@@ -80,7 +80,7 @@ namespace veltaVik.DataBlocks
                         live[lv].channel[i] = new Shared.LimiterChannelParams();
                         if (bSendDSP && ch < this.NumMod)
                         {
-                            nucore.DSPSendCommand(device.ID, false, CommonDefLibrary.DevOpcode.OUTMOD_SET_LIMITER, lv, ch, -1, live[lv].channel[i]);
+                            nucore.DSPSendCommand(device.ID, false, CommonDefLibrary.DevOpcode.OUTMOD_SET_LIMITER, lv, i, -1, live[lv].channel[i]);
                         }
                     }
                 }

@@ -36,6 +36,7 @@ namespace veltaVik.DataManager.StateMachine
             filename = _filename;
 
             this.Init(18000);
+            retstate = _state;
             ref_hWnd = hWnd;
             device.waitbar.StartWaitBar();
             Process();

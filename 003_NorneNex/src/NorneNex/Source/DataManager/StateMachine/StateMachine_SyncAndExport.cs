@@ -30,6 +30,7 @@ namespace veltaVik.DataManager.StateMachine
             filename = _filename;
 
             this.Init(6000);
+            retstate = _state;
             device.waitbar.StartWaitBar();
             Process();
             return err;

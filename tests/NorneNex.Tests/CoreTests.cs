@@ -119,5 +119,27 @@ namespace NorneNex.Tests
             core.Post(fw);
             Assert.Equal((int)ErrorLog.ChecksumFailed, ((UpdateFWParamsMessage)Next()).err);
         }
+
+        [Fact]
+        public void HighLevelAckCarriesTheMessageIdAndBadRepliesAreRefused()
+        {
+            Connect(IP_A);
+            byte[] d; int len, len_rcvd; PayloadVerMan ver;
+            MsgFactory.Create_SendAllPinMute(ProtocolTypeMan.HA_LE, (uint)RevChange.HLMSG, 0x2468, 0, 1, true, out d, out len, out len_rcvd, out ver);
+            SendMsg snd = new SendMsg { href = HREF, len_rcvd = len_rcvd, payload_ver = ver };
+            snd.msg.data = d; snd.msg.len = len;
+            core.Post(new BlockingMessage(GUIEventTypeEnum.Request_SendMsg, snd, new RcvdMsg()));
+            RcvdMsg r = ((BlockingMessage)Next()).rcvmsg;
+            uint id = 0;
+            Assert.Equal(ErrorLog.NORMAL, MsgParser.Parse_GetIDMsg(r.msg.data, r.msg.len, ref id));
+            Assert.Equal(0x2468u, id);
+            byte op = 0, sec = 0; bool auto = false, dsp = false;
+            MsgParser.Parse_ACK_HL(r.msg.data, r.msg.len, ref op, ref sec, ref auto, ref dsp);
+            Assert.Equal(DevOpcode.PINOUT_SET_MUTE, sec);
+
+            Assert.Equal(ErrorLog.MSG_LENGTH_ERROR, MsgParser.Parse_GetIDMsg(new byte[] { 0 }, 1, ref id));
+            FirmwareInfo fw = new FirmwareInfo();
+            Assert.Equal(ErrorLog.DEVICE_MSG_ERROR, MsgParser.Parse_GetDeviceFWInfo(new byte[] { DevOpcode.DEVINFO_ACK_BOARDINFO }, 1, ref fw));
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace CommonDefLibrary
         public static int LenSend_PININ_GET_DATA() { return 10; }
         public static int LenSend_PININ_SET_CODECDATA() { return 11; }
         public static int LenSend_PININ_SET_LABEL() { return 2; }
-        public static int LenSend_PININ_SET_MUTE() { return 7; }
+        public static int LenSend_PININ_SET_MUTE() { return 17; }
         public static int LenSend_INMOD_SET_CONFIG() { return 11; }
         public static int LenSend_INMOD_SET_ENABLEANDCONFIG() { return 20; }
         public static int LenSend_INMOD_SET_MIXERXOMAP() { return 14; }
@@ -64,7 +64,7 @@ namespace CommonDefLibrary
         public static int LenSend_PINOUT_SET_LIMITERHW() { return 33; }
         public static int LenSend_PINOUT_SET_AMPLICONFIG() { return 27; }
         public static int LenSend_PINOUT_GET_AMPLICONFIG() { return 9; }
-        public static int LenSend_PINOUT_SET_MUTE() { return 7; }
+        public static int LenSend_PINOUT_SET_MUTE() { return 17; }
         public static int LenSend_SOURCE_SET_PARAMS() { return 3; }
         public static int LenSend_SOURCE_GET_PARAMS() { return 3; }
         public static int LenSend_SOURCE_GET_SELSOURCE() { return 17; }
@@ -194,7 +194,7 @@ namespace CommonDefLibrary
         public static int LenRcvd_IOMOD_ACK_EQCUSTOM() { return 309; }
         public static int LenRcvd_IOMOD_ACK_FIRCUSTOM_HL() { return 12; }
         public static int LenRcvd_OUTMOD_ACK_DATA() { return 1181; }
-        public static int LenRcvd_OUTMOD_ACK_CONF() { return 19; }
+        public static int LenRcvd_OUTMOD_ACK_CONF() { return 20; }
         public static int LenRcvd_OUTMOD_ACK_SPKBLOCK() { return 16; }
         public static int LenRcvd_OUTMOD_ACK_PERCEPTBLK() { return 15; }
         public static int LenRcvd_PINOUT_ACK_DATA() { return 81; }
@@ -217,15 +217,15 @@ namespace CommonDefLibrary
         public static int LenRcvd_SECURITY_ACK_LCDPASSWORD() { return 5; }
         public static int LenRcvd_SECURITY_ACK_LOCKBLOCK() { return 12; }
         public static int LenRcvd_SECURITY_ACK_LOCKFUNCT() { return 12; }
-        public static int LenRcvd_SECURITY_ACK_BLUETOOTH() { return 4; }
+        public static int LenRcvd_SECURITY_ACK_BLUETOOTH() { return 5; }
         public static int LenRcvd_EXTSERVER_ACK_CHANGETAB() { return 19; }
         public static int LenRcvd_EXTSERVER_ACK_INMODDATA() { return 242; }
         public static int LenRcvd_EXTSERVER_ACK_OUTMODDATA() { return 242; }
         public static int LenRcvd_IDENT_ACK_IR() { return 4098; }
         public static int LenRcvd_IDENT_ACK_IR_HL() { return 12; }
         public static int LenRcvd_IDENT_ACK_NMPATH_DLY() { return 102; }
-        public static int LenRcvd_DEPRECATED_ACK_IDENTINFO() { return 21; }
-        public static int LenRcvd_IDENT_ACK_SETANCPATH() { return 3; }
+        public static int LenRcvd_DEPRECATED_ACK_IDENTINFO() { return 67; }
+        public static int LenRcvd_IDENT_ACK_SETANCPATH() { return 4; }
         public static int LenRcvd_IDENT_ACK_ANCPATH() { return 6; }
         public static int LenRcvd_LICENCE_ACK_ARRAY() { return 1; }
         public static int LenRcvd_DEVINFO_ACK_FWINFO() { return 51; }
@@ -237,7 +237,7 @@ namespace CommonDefLibrary
         public static int LenRcvd_DEVINFO_SET_IOINFO_HL() { return 12; }
         public static int LenRcvd_DEVINFO_ACK_IOINFO_HL() { return 12; }
         public static int LenRcvd_DEVINFO_ACK_ADVBOARDINFO() { return 158; }
-        public static int LenRcvd_DEVINFO_ACK_AUDIODATA() { return 15; }
+        public static int LenRcvd_DEVINFO_ACK_AUDIODATA() { return 41; }
         public static int LenRcvd_DEVICE_ACK_LOGENTRY() { return 233; }
         public static int LenRcvd_DEVICE_ACK_BOARDGAIN() { return 3; }
         public static int LenRcvd_DEVICE_ACK_DSPREADY() { return 6; }
@@ -253,7 +253,7 @@ namespace CommonDefLibrary
         public static int LenRcvd_DEVICE_ACK_POTENTIOMETERTEST() { return 132; }
         public static int LenRcvd_DEVICE_ACK_DIAGNOSTICSREC() { return 12; }
         public static int LenRcvd_DEVICE_ACK_PEAKEVALTEST() { return 2; }
-        public static int LenRcvd_DEVICE_ACK_STATISTICS() { return 40; }
+        public static int LenRcvd_DEVICE_ACK_STATISTICS() { return 109; }
         public static int LenRcvd_DEVICE_ACK_DEBUGDATA() { return 2; }
         public static int LenRcvd_DEVICE_ACK_ANALOGVALTEST() { return 2; }
         public static int LenRcvd_MISC_SEND_ACKOK() { return 1; }

@@ -61,6 +61,12 @@ namespace NorneNex.Tests
             Assert.Equal(ErrorLog.NORMAL, MsgParser.Parse_GetDeviceFWInfo(Send(d, len, len_rcvd).rcvmsg.msg.data, len_rcvd, ref fw));
             Assert.Equal(1139, (int)fw.version.Revision);
             Assert.Equal(8, fw.num_outmod);
+            MsgFactory.Create_GetDeviceBoardInfo(1139, 0, 0x0200, 0, ref d, ref len, ref len_rcvd);
+            BoardInfo board = new BoardInfo();
+            ulong lic = 0;
+            Assert.Equal(ErrorLog.NORMAL, MsgParser.Parse_GetDeviceBoardInfo(1139, Send(d, len, len_rcvd).rcvmsg.msg.data, len_rcvd, ref board, ref lic));
+            Assert.Equal(0x100000001UL, board.SN);
+            Assert.Equal(4, board.num_HW_in);
 
             MsgFactory.Create_SendBoardIDName(ProtocolTypeMan.IN_DSP, 0x100000001, 9, "Stage left".ToCharArray(), ref d, ref len, ref len_rcvd);
             BlockingMessage ack = Send(d, len, len_rcvd);
@@ -140,6 +146,52 @@ namespace NorneNex.Tests
             Assert.Equal(ErrorLog.MSG_LENGTH_ERROR, MsgParser.Parse_GetIDMsg(new byte[] { 0 }, 1, ref id));
             FirmwareInfo fw = new FirmwareInfo();
             Assert.Equal(ErrorLog.DEVICE_MSG_ERROR, MsgParser.Parse_GetDeviceFWInfo(new byte[] { DevOpcode.DEVINFO_ACK_BOARDINFO }, 1, ref fw));
+        }
+    }
+}
+
+namespace NorneNex.Tests
+{
+    // an EQ reply laid out in the order Parse_GetEQParams reads it (current firmware: header of 13 bytes)
+    public class EqReplyTests
+    {
+        static byte[] Reply(int ch, int lv, bool bInput)
+        {
+            byte[] r = new byte[LenRcvd.IOMOD_ACK_EQ];
+            r[0] = DevOpcode.IOMOD_ACK_EQ;
+            BitConverter.GetBytes((short)ch).CopyTo(r, 7);
+            r[9] = (byte)lv;
+            r[10] = (byte)(bInput ? 0x80 : 0);
+            r[13] = 1 << 3;                                   // GEQ30, not bypassed
+            for (int i = 0; i < CommonDef.NUMBAND_GEQ30; i++)
+                BitConverter.GetBytes(i == 4 ? 2.0f : 1.0f).CopyTo(r, 13 + 35 + i * 4);
+            return r;
+        }
+
+        [Fact]
+        public void EqReplyFillsTheBankItNamesAndWrongRepliesAreRefused()
+        {
+            uint rev = (uint)RevChange.PERCEPTBLOCKwFIR;
+            EQChannelParams eq_in = new EQChannelParams(48000, EQType.PEQ10), eq_out = new EQChannelParams(48000, EQType.PEQ10);
+            bool bypass = true;
+            byte[] r = Reply(3, 1, true);
+            Assert.Equal(ErrorLog.OK, MsgParser.Parse_GetEQParams(rev, 1, 3, 48000, r, r.Length, ref eq_in, ref eq_out, ref bypass));
+            Assert.Equal(EQType.GEQ30, eq_in.curr_eq);
+            Assert.Equal(6.02, eq_in.geq30[4].gain, 2);
+            Assert.Equal(0.0, eq_in.geq30[5].gain, 2);
+            Assert.Equal(EQType.PEQ10, eq_out.curr_eq);
+            Assert.False(bypass);
+
+            r = Reply(3, 1, false);
+            MsgParser.Parse_GetEQParams(rev, 1, 3, 48000, r, r.Length, ref eq_in, ref eq_out, ref bypass);
+            Assert.Equal(EQType.GEQ30, eq_out.curr_eq);
+
+            Assert.Equal(ErrorLog.CHANNEL_ERR, MsgParser.Parse_GetEQParams(rev, 1, 2, 48000, r, r.Length, ref eq_in, ref eq_out, ref bypass));
+            Assert.Equal(ErrorLog.FRONTPROTECT_ERR, MsgParser.Parse_GetEQParams(rev, 0, 3, 48000, r, r.Length, ref eq_in, ref eq_out, ref bypass));
+            r[0] = DevOpcode.IOMOD_ACK_EQCUSTOM;
+            Assert.Equal(ErrorLog.EQ_TYPE_CUSTOM, MsgParser.Parse_GetEQParams(rev, 1, 3, 48000, r, r.Length, ref eq_in, ref eq_out, ref bypass));
+            r[0] = DevOpcode.IOMOD_ACK_EQ == 0 ? (byte)1 : (byte)0;
+            Assert.Equal(ErrorLog.WRONG_MSG, MsgParser.Parse_GetEQParams(rev, 1, 3, 48000, r, r.Length, ref eq_in, ref eq_out, ref bypass));
         }
     }
 }

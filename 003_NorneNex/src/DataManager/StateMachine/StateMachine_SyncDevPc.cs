@@ -562,7 +562,17 @@ namespace veltaVik.DataManager.StateMachine
                     break;
                 case SyncDevPCState.ReturnOutModConf:
                     if (bReply) MsgParser.Parse_GetOutModuleConfigFromDSP(device.FWRevision, idx_pg, rcvd, len, device.module_output[lv], new bool[device.NumModOut], tmp_XOoutMap);
-                    state = (int)SyncDevPCState.EndLoopLv_Config;
+                    idx_ch = 0;
+                    state = (int)(device.NumModIn > 0 ? SyncDevPCState.ReqGroupList : SyncDevPCState.EndLoopLv_Config);
+                    Process();
+                    return;
+                case SyncDevPCState.ReqGroupList:
+                    MsgFactory.Create_GetGroupList(lv, idx_ch, ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnGroupList:
+                    if (bReply && MsgParser.Parse_GetGroupList(rcvd, len, tmp_IDs[lv][idx_ch], tmp_groups_label[lv][idx_ch]) == ErrorLog.SUCCESS)
+                        nucore.AddGroups(device, idx_ch, tmp_IDs[lv][idx_ch], tmp_groups_label[lv][idx_ch]);
+                    state = (int)(++idx_ch < device.NumModIn ? SyncDevPCState.ReqGroupList : SyncDevPCState.EndLoopLv_Config);
                     Process();
                     return;
                 case SyncDevPCState.EndLoopLv_Config:
@@ -612,15 +622,18 @@ namespace veltaVik.DataManager.StateMachine
                     Process();
                     return;
                 case SyncDevPCState.ReqEQIn1:
+                case SyncDevPCState.ReqEQIn2:
                 case SyncDevPCState.ReqEQOut1:
-                    MsgFactory.Create_GetEQParams(device.FWRevision, device.count_msg, state == (int)SyncDevPCState.ReqEQIn1 ? ApplicationTab.EQ_IN1 : ApplicationTab.EQ_OUT1,
-                        lv, idx_ch, out msg, out msg_len, out len_rcvd, ref ver);
+                case SyncDevPCState.ReqEQOut2:
+                    MsgFactory.Create_GetEQParams(device.FWRevision, device.count_msg, EQTab(), lv, idx_ch, out msg, out msg_len, out len_rcvd, ref ver);
                     break;
                 case SyncDevPCState.ReturnEQIn1:
+                case SyncDevPCState.ReturnEQIn2:
                 case SyncDevPCState.ReturnEQOut1:
+                case SyncDevPCState.ReturnEQOut2:
                     {
-                        bool bIn = state == (int)SyncDevPCState.ReturnEQIn1;
-                        ApplicationTab tab = bIn ? ApplicationTab.EQ_IN1 : ApplicationTab.EQ_OUT1;
+                        ApplicationTab tab = EQTab();
+                        bool bIn = tab == ApplicationTab.EQ_IN1 || tab == ApplicationTab.EQ_IN2;
                         EQChannelParams eq = device.GetCurrentParams(lv, idx_ch, tab) as EQChannelParams;
                         EQChannelParams none = null;
                         bool bypass = false;
@@ -630,7 +643,9 @@ namespace veltaVik.DataManager.StateMachine
                             else MsgParser.Parse_GetEQParams(device.FWRevision, lv, idx_ch, device.GetSampleRate(FSSRGet.RCLOCK), rcvd, len, ref none, ref eq, ref bypass);
                             device.GetBlock(tab).SetBypass(lv, idx_ch, bypass);
                         }
-                        state = (int)(bIn ? SyncDevPCState.ReqFIRIn : SyncDevPCState.ReqFIROut);
+                        if (tab == ApplicationTab.EQ_IN1) state = (int)SyncDevPCState.ReqEQIn2;
+                        else if (tab == ApplicationTab.EQ_OUT1) state = (int)SyncDevPCState.ReqEQOut2;
+                        else state = (int)(bIn ? SyncDevPCState.ReqFIRIn : SyncDevPCState.ReqFIROut);
                         Process();
                         return;
                     }
@@ -692,12 +707,24 @@ namespace veltaVik.DataManager.StateMachine
                     End(ErrorLog.SOLNEREX_NOERROR);
                     return;
                 default:
-                    // the steps this reading does not take (bluetooth, GPIO, amplifiers, groups, zones, sources, ANC, percept, hardware presets)
+                    // the steps this reading does not take (bluetooth, GPIO, amplifiers, zones, sources, ANC, percept, mixer and crossover maps, custom FIR, hardware presets)
                     state = (int)SyncDevPCState.EndSuccess;
                     Process();
                     return;
             }
             nucore.EnqueueMsg(device, opcode, ver, msg, msg_len, len_rcvd, device.ID, async, idx_ch, idx_lv, DevicePauseStreaming.NONE, 5000);
+        }
+
+        // the EQ bank of the current EQ step
+        private ApplicationTab EQTab()
+        {
+            switch ((SyncDevPCState)state)
+            {
+                case SyncDevPCState.ReqEQIn1: case SyncDevPCState.ReturnEQIn1: return ApplicationTab.EQ_IN1;
+                case SyncDevPCState.ReqEQIn2: case SyncDevPCState.ReturnEQIn2: return ApplicationTab.EQ_IN2;
+                case SyncDevPCState.ReqEQOut1: case SyncDevPCState.ReturnEQOut1: return ApplicationTab.EQ_OUT1;
+                default: return ApplicationTab.EQ_OUT2;
+            }
         }
 
         // a block's parameters (and bypass) for the module idx_ch of level idx_lv, as read from the device

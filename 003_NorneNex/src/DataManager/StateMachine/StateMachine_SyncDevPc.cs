@@ -576,7 +576,44 @@ namespace veltaVik.DataManager.StateMachine
                     Process();
                     return;
                 case SyncDevPCState.EndLoopLv_Config:
-                    state = (int)(++idx_lv < init_data.lvStop ? SyncDevPCState.FirstEntryLoopLv_Config : SyncDevPCState.EndSyncConfig);
+                    state = (int)(++idx_lv < init_data.lvStop ? SyncDevPCState.FirstEntryLoopLv_Config : SyncDevPCState.ReqBluetooh);
+                    Process();
+                    return;
+                case SyncDevPCState.ReqBluetooh:
+                    if (device.devinfo.boardInfo.comm_interface.bBluetooth != true)
+                    {
+                        state = (int)SyncDevPCState.ReqGPIOavailable;
+                        Process();
+                        return;
+                    }
+                    MsgFactory.Create_GetBluetoothParams(device.FWRevision, ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnBluetooh:
+                    if (bReply) MsgParser.Parse_GetBluetoothParams(device.FWRevision, rcvd, len, ref device.bluetooth);
+                    state = (int)SyncDevPCState.ReqGPIOavailable;
+                    Process();
+                    return;
+                case SyncDevPCState.ReqGPIOavailable:
+                    if (device.gpio == null)
+                    {
+                        state = (int)SyncDevPCState.EndSyncConfig;
+                        Process();
+                        return;
+                    }
+                    MsgFactory.Create_GetAvailableGPIO(ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnGPIOavailable:
+                    if (bReply) MsgParser.Parse_GetAvailableGPIO(rcvd, len, device.gpio);
+                    idx_ch = 0;
+                    state = (int)(device.gpio.pin != null && device.gpio.pin.Length > 0 ? SyncDevPCState.ReqGPIOInfo : SyncDevPCState.EndSyncConfig);
+                    Process();
+                    return;
+                case SyncDevPCState.ReqGPIOInfo:
+                    MsgFactory.Create_GetGPIOParams(device.FWRevision, device.count_msg, 0, idx_ch, ref msg, ref msg_len, ref len_rcvd, ref ver);
+                    break;
+                case SyncDevPCState.ReturnGPIOInfo:
+                    if (bReply) MsgParser.Parse_GetGPIOParams(device.FWRevision, rcvd, len, device.gpio.pin[idx_ch]);
+                    state = (int)(++idx_ch < device.gpio.pin.Length ? SyncDevPCState.ReqGPIOInfo : SyncDevPCState.EndSyncConfig);
                     Process();
                     return;
                 case SyncDevPCState.EndSyncConfig:
@@ -585,7 +622,16 @@ namespace veltaVik.DataManager.StateMachine
                     return;
 
                 case SyncDevPCState.InitSyncData:
-                    state = (int)SyncDevPCState.InitLoopLv_Data;
+                    idx_i = 0;
+                    state = (int)(device.devinfo.preset_info.Length > 0 ? SyncDevPCState.ReqPresetInfo : SyncDevPCState.InitLoopLv_Data);
+                    Process();
+                    return;
+                case SyncDevPCState.ReqPresetInfo:
+                    MsgFactory.Create_GetPresetInfo(device.FWRevision, idx_i, ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnPresetInfo:
+                    if (bReply) MsgParser.Parse_GetPresetInfo(device.FWRevision, 0, idx_i, rcvd, len, ref device.devinfo.preset_info[idx_i]);
+                    state = (int)(++idx_i < device.devinfo.preset_info.Length ? SyncDevPCState.ReqPresetInfo : SyncDevPCState.InitLoopLv_Data);
                     Process();
                     return;
                 case SyncDevPCState.InitLoopLv_Data:
@@ -707,7 +753,7 @@ namespace veltaVik.DataManager.StateMachine
                     End(ErrorLog.SOLNEREX_NOERROR);
                     return;
                 default:
-                    // the steps this reading does not take (bluetooth, GPIO, amplifiers, zones, sources, ANC, percept, mixer and crossover maps, custom FIR, hardware presets)
+                    // the steps this reading does not take (amplifiers, zones, sources, ANC, percept, mixer and crossover maps, custom FIR, hardware presets)
                     state = (int)SyncDevPCState.EndSuccess;
                     Process();
                     return;

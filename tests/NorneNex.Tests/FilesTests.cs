@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using CommonDefLibrary;
+using Shared;
 using veltaVik;
 using Xunit;
 
@@ -57,6 +58,35 @@ namespace NorneNex.Tests
             Assert.Equal(new[] { 4, 9 }, read.GroupsList.ConvertAll(g => g.ID));
             Assert.Equal("Balcony", read.GroupsList[1].label);
             Assert.Equal(-6, read.GroupsList[1].live[2].group_gain.gain);
+        }
+    }
+}
+
+namespace NorneNex.Tests
+{
+    // the product library the program ships beside it (NUCore.lib holding NUProduct_Lib.xml)
+    public class ProductLibraryTests
+    {
+        [Fact]
+        public void ProductLibraryBesideTheProgramGivesEachCodecItsModesAndChannels()
+        {
+            string dir = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+            string xml = Path.Combine(Path.GetTempPath(), "NUProduct_Lib.xml"), lib = Path.Combine(dir, "NUCore.lib");
+            File.WriteAllText(xml, "<NUProductLib><CodecAD ID=\"5\" Name=\"AD 4ch\"><Mode ID=\"2\" Name=\"Mic\"><Channel Ch=\"0\" IsDisabled=\"F\"/><Channel Ch=\"1\" IsDisabled=\"T\"/></Mode></CodecAD>"
+                + "<CodecDA ID=\"3\" Name=\"DA\"/></NUProductLib>");
+            ContainerFileUtility.WriteContainer(1, xml, lib);
+            try
+            {
+                ProductManager products = new ProductManager(null);
+                Assert.Equal("AD 4ch", products.GetElement(LibElem.ADC, 5).name);
+                Assert.True(((Shared.ADCChannelParams)products.GetElementParams(LibElem.ADC, 5, 2, 1)).isDisabled);
+                Assert.Null(products.GetElementParams(LibElem.ADC, 5, 1, 1));
+                Assert.Null(products.GetElement(LibElem.ADC, 3));
+            }
+            finally
+            {
+                File.Delete(lib);
+            }
         }
     }
 }

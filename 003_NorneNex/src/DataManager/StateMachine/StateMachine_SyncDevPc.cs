@@ -741,9 +741,47 @@ namespace veltaVik.DataManager.StateMachine
                     Process();
                     return;
                 case SyncDevPCState.OutModule_EndLoop:
-                    state = (int)(++idx_ch < device.NumModOut ? SyncDevPCState.ReqOutModule : SyncDevPCState.EndLoopLv_Data);
+                    if (++idx_ch < device.NumModOut) state = (int)SyncDevPCState.ReqOutModule;
+                    else
+                    {
+                        tmp_zone_list_len = 0;
+                        Array.Clear(tmp_zone_list, 0, tmp_zone_list.Length);
+                        state = (int)(tmp_zone_list.Length > 0 ? SyncDevPCState.ReqZoneList : SyncDevPCState.EndLoopLv_Data);
+                    }
                     Process();
                     return;
+
+                case SyncDevPCState.ReqZoneList:
+                    MsgFactory.Create_GetZoneList(device.FWRevision, device.count_msg, tmp_zone_list_len, lv, ref msg, ref msg_len, ref len_rcvd, ref ver);
+                    break;
+                case SyncDevPCState.ReturnZoneList:
+                    if (bReply) MsgParser.Parse_GetZoneList(device.FWRevision, rcvd, len, tmp_zone_list);
+                    tmp_zone_list_len += 32;      // the zone IDs come 32 a page
+                    if (device.FWRevision >= CommonDef.GetFWRevChange(RevChange.HLMSG) && tmp_zone_list_len < tmp_zone_list.Length)
+                        state = (int)SyncDevPCState.ReqZoneList;
+                    else
+                    {
+                        tmp_zone_list_count = 0;
+                        NextZone();
+                    }
+                    Process();
+                    return;
+                case SyncDevPCState.ReqZoneParam:
+                    MsgFactory.Create_GetZoneParam(device.FWRevision, device.count_msg, tmp_zone_list[tmp_zone_list_count], lv, 0, ref msg, ref msg_len, ref len_rcvd, ref ver);
+                    break;
+                case SyncDevPCState.ReturnZoneParam:
+                    {
+                        uint id = tmp_zone_list[tmp_zone_list_count];
+                        ZoneParams zone = device.zones.ZonesList.Find(z => z.ID == id);
+                        bool bNew = zone == null;
+                        if (bNew) zone = device.zones.CreateNewZone(lv, false, true, id);
+                        if ((!bReply || MsgParser.Parse_GetZoneParam(device.FWRevision, rcvd, len, ref zone) != ErrorLog.NO_ERROR) && bNew)
+                            device.zones.ZonesList.Remove(zone);
+                        tmp_zone_list_count++;
+                        NextZone();
+                        Process();
+                        return;
+                    }
                 case SyncDevPCState.EndLoopLv_Data:
                     state = (int)(++idx_lv < init_data.lvStop ? SyncDevPCState.FirstEntryLoopLv_Data : SyncDevPCState.EndSuccess);
                     Process();
@@ -753,12 +791,19 @@ namespace veltaVik.DataManager.StateMachine
                     End(ErrorLog.SOLNEREX_NOERROR);
                     return;
                 default:
-                    // the steps this reading does not take (amplifiers, zones, sources, ANC, percept, mixer and crossover maps, custom FIR, hardware presets)
+                    // the steps this reading does not take (amplifiers, sources, ANC, percept, mixer and crossover maps, custom FIR, hardware presets)
                     state = (int)SyncDevPCState.EndSuccess;
                     Process();
                     return;
             }
             nucore.EnqueueMsg(device, opcode, ver, msg, msg_len, len_rcvd, device.ID, async, idx_ch, idx_lv, DevicePauseStreaming.NONE, 5000);
+        }
+
+        // the next zone of the list the device gave (IDs 0 are empty places), or the end of the level
+        private void NextZone()
+        {
+            while (tmp_zone_list_count < tmp_zone_list.Length && tmp_zone_list[tmp_zone_list_count] == 0) tmp_zone_list_count++;
+            state = (int)(tmp_zone_list_count < tmp_zone_list.Length ? SyncDevPCState.ReqZoneParam : SyncDevPCState.EndLoopLv_Data);
         }
 
         // the EQ bank of the current EQ step

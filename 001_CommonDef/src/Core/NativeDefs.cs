@@ -14,7 +14,7 @@ namespace CommonDefLibrary
         public static int LenSend_PININ_SET_CODECDATA() { return 11; }
         public static int LenSend_PININ_SET_LABEL() { return 2; }
         public static int LenSend_PININ_SET_MUTE() { return 17; }
-        public static int LenSend_INMOD_SET_CONFIG() { return 11; }
+        public static int LenSend_INMOD_SET_CONFIG() { return 19; }
         public static int LenSend_INMOD_SET_ENABLEANDCONFIG() { return 20; }
         public static int LenSend_INMOD_SET_MIXERXOMAP() { return 14; }
         public static int LenSend_INMOD_GET_MIXERXOMAP() { return 14; }
@@ -43,7 +43,7 @@ namespace CommonDefLibrary
         public static int LenSend_IOMOD_SET_EQCUSTOM() { return 493; }
         public static int LenSend_IOMOD_SET_FIRCUSTOM_HL() { return 12; }
         public static int LenSend_IOMOD_GET_FIRCUSTOM_HL() { return 13; }
-        public static int LenSend_OUTMOD_SET_CONFIG() { return 11; }
+        public static int LenSend_OUTMOD_SET_CONFIG() { return 27; }
         public static int LenSend_OUTMOD_SET_ENABLE() { return 41; }
         public static int LenSend_OUTMOD_SET_XOVER() { return 12; }
         public static int LenSend_OUTMOD_SET_LIMITER() { return 22; }
@@ -74,7 +74,7 @@ namespace CommonDefLibrary
         public static int LenSend_ZONE_GET_IDLIST() { return 10; }
         public static int LenSend_ZONE_SEND_REMOVEALL() { return 2; }
         public static int LenSend_AMPLI_GET_AVAILABLE() { return 1; }
-        public static int LenSend_GROUP_SET_DEVLIST() { return 2; }
+        public static int LenSend_GROUP_SET_DEVLIST() { return 266; }
         public static int LenSend_GROUP_GET_DEVLIST() { return 2; }
         public static int LenSend_GROUP_SET_ENABLE() { return 3; }
         public static int LenSend_GROUP_SET_GAINDELAY() { return 7; }
@@ -182,7 +182,7 @@ namespace CommonDefLibrary
         public static int LenSend_BROADCAST_SET_ETHINFO() { return 28; }
         public static int LenRcvd_PININ_ACK_DATA() { return 65; }
         public static int LenRcvd_INMOD_ACK_DATA() { return 601; }
-        public static int LenRcvd_INMOD_ACK_MIXERXOMAP() { return 13; }
+        public static int LenRcvd_INMOD_ACK_MIXERXOMAP() { return 53; }
         public static int LenRcvd_INMOD_ACK_DATA_NMA() { return 601; }
         public static int LenRcvd_INMOD_ACK_DATA_NANC() { return 601; }
         public static int LenRcvd_INMOD_ACK_CONF() { return 35; }
@@ -194,22 +194,22 @@ namespace CommonDefLibrary
         public static int LenRcvd_IOMOD_ACK_EQCUSTOM() { return 309; }
         public static int LenRcvd_IOMOD_ACK_FIRCUSTOM_HL() { return 12; }
         public static int LenRcvd_OUTMOD_ACK_DATA() { return 1181; }
-        public static int LenRcvd_OUTMOD_ACK_CONF() { return 20; }
+        public static int LenRcvd_OUTMOD_ACK_CONF() { return 27; }
         public static int LenRcvd_OUTMOD_ACK_SPKBLOCK() { return 16; }
         public static int LenRcvd_OUTMOD_ACK_PERCEPTBLK() { return 15; }
         public static int LenRcvd_PINOUT_ACK_DATA() { return 81; }
         public static int LenRcvd_PINOUT_ACK_AMPLICONFIG() { return 161; }
-        public static int LenRcvd_SOURCE_ACK_PARAMS() { return 2; }
+        public static int LenRcvd_SOURCE_ACK_PARAMS() { return 1030; }
         public static int LenRcvd_SOURCE_ACK_SELSOURCE() { return 130; }
         public static int LenRcvd_ZONE_SET_PARAMS() { return 12; }
         public static int LenRcvd_ZONE_ACK_PARAMS() { return 121; }
         public static int LenRcvd_ZONE_ACK_IDLIST() { return 130; }
         public static int LenRcvd_AMPLI_ACK_AVAILABLE() { return 100; }
-        public static int LenRcvd_GROUP_ACK_DEVLIST() { return 1; }
+        public static int LenRcvd_GROUP_ACK_DEVLIST() { return 265; }
         public static int LenRcvd_GROUP_ACK_DATA() { return 76; }
         public static int LenRcvd_PRESET_ACK_DATA() { return 58; }
         public static int LenRcvd_PRESET_SEND_CLEAR() { return 12; }
-        public static int LenRcvd_PRESETHW_ACK_CURRSEL() { return 2; }
+        public static int LenRcvd_PRESETHW_ACK_CURRSEL() { return 18; }
         public static int LenRcvd_PRESETHW_ACK_BLOCKINFO() { return 2; }
         public static int LenRcvd_LIVEMEM_ACK_DATA() { return 3; }
         public static int LenRcvd_LIVEMEM_ACK_DATA_NANC() { return 12; }

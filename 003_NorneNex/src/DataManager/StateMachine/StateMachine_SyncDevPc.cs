@@ -664,6 +664,19 @@ namespace veltaVik.DataManager.StateMachine
                             LoadBlock(ApplicationTab.DELAY_IN, tmp.delay.param, tmp.delay.bBypass);
                         }
                     }
+                    GoToNextStep();
+                    return;
+                case SyncDevPCState.ReqMixerMap:
+                    MsgFactory.Create_GetInModuleMixerXoMap(device.FWRevision, device.count_msg, lv, idx_ch, 0, false, ref msg, ref msg_len, ref len_rcvd, ref ver);
+                    break;
+                case SyncDevPCState.ReturnMixerMap:
+                    if (bReply)
+                    {
+                        tmp_data_mixermap = new ParseInMod_TmpData(device.GetSampleRate(FSSRGet.RCLOCK));
+                        if (MsgParser.Parse_GetInModuleMixerXoMap(device.FWRevision, device.FWType, lv, idx_ch, rcvd, len, ref tmp_data_mixermap, tmp_XOinMap[lv]) == ErrorLog.NONE
+                            && tmp_data_mixermap.mixer.bUse)
+                            LoadBlock(ApplicationTab.TAB_ROUTING, tmp_data_mixermap.mixer.param, null);
+                    }
                     state = (int)SyncDevPCState.ReqEQIn1;
                     Process();
                     return;
@@ -791,7 +804,7 @@ namespace veltaVik.DataManager.StateMachine
                     End(ErrorLog.SOLNEREX_NOERROR);
                     return;
                 default:
-                    // the steps this reading does not take (amplifiers, sources, ANC, percept, mixer and crossover maps, custom FIR, hardware presets)
+                    // the steps this reading does not take (amplifiers, sources, ANC, percept, crossover maps, custom FIR, hardware presets)
                     state = (int)SyncDevPCState.EndSuccess;
                     Process();
                     return;

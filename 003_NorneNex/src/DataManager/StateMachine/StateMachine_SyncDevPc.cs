@@ -724,7 +724,7 @@ namespace veltaVik.DataManager.StateMachine
                             if (MsgParser.Parse_GetFIRFilter(device.FWRevision, idx_ch, device.GetSampleRate(FSSRGet.RCLOCK), rcvd, len, ref fir, ref load_fir, ref hacked) == ErrorLog.NoError)
                                 LoadBlock(bIn ? ApplicationTab.FIR_IN : ApplicationTab.FIR_OUT, fir, null);
                         }
-                        state = (int)(bIn ? SyncDevPCState.InModule_EndLoop : SyncDevPCState.OutModule_EndLoop);
+                        state = (int)(bIn ? SyncDevPCState.InModule_EndLoop : SyncDevPCState.ReqSpeakerBlockParams);
                         Process();
                         return;
                     }
@@ -751,6 +751,20 @@ namespace veltaVik.DataManager.StateMachine
                         }
                     }
                     state = (int)SyncDevPCState.ReqEQOut1;
+                    Process();
+                    return;
+                case SyncDevPCState.ReqSpeakerBlockParams:
+                    if (!(device.GetCurrentParams(lv, idx_ch, ApplicationTab.SPK_BLOCK) is SpeakerBlockChannelParams))
+                    {
+                        state = (int)SyncDevPCState.OutModule_EndLoop;
+                        Process();
+                        return;
+                    }
+                    MsgFactory.Create_GetSpeakerBlockParams(lv, idx_ch, ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnSpeakerBlockParams:
+                    if (bReply) MsgParser.Parse_GetSpeakerBlockParams(device.FWRevision, rcvd, len, (SpeakerBlockChannelParams)device.GetCurrentParams(lv, idx_ch, ApplicationTab.SPK_BLOCK));
+                    state = (int)SyncDevPCState.OutModule_EndLoop;
                     Process();
                     return;
                 case SyncDevPCState.OutModule_EndLoop:
@@ -804,7 +818,7 @@ namespace veltaVik.DataManager.StateMachine
                     End(ErrorLog.SOLNEREX_NOERROR);
                     return;
                 default:
-                    // the steps this reading does not take (amplifiers, sources, ANC, percept, crossover maps, custom FIR, hardware presets)
+                    // the steps this reading does not take (amplifiers, sources, ANC, percept, crossover maps, custom FIR, hardware presets, last events)
                     state = (int)SyncDevPCState.EndSuccess;
                     Process();
                     return;

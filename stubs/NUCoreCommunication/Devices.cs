@@ -121,10 +121,9 @@ namespace NUCoreCommunication
         {
             byte[] e = new byte[CommonDef.DEVLOG_VECTDATALEN];
             BitConverter.GetBytes((ushort)id).CopyTo(e, 0);
-            DateTime now = DateTime.UtcNow;
-            uint secs = (uint)(now - new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
-            BitConverter.GetBytes(secs).CopyTo(e, 2);
-            BitConverter.GetBytes((ushort)now.Millisecond).CopyTo(e, 6);
+            ulong ntp = NativeUtility.GetNTPTimeStamp_Wrapper();     // seconds since 1900 . fraction of a second
+            BitConverter.GetBytes((uint)(ntp >> 32)).CopyTo(e, 2);
+            BitConverter.GetBytes((ushort)(((ntp & 0xFFFFFFFF) * 1000) >> 32)).CopyTo(e, 6);
             Array.Copy(payload, start, e, 8, Math.Max(0, Math.Min(8, payload.Length - start)));
             log.Add(e);
         }
@@ -153,6 +152,12 @@ namespace NUCoreCommunication
         private static string Family(string name)
         {
             return name.Replace("_SET_", "_").Replace("_SEND_", "_").Replace("_GET_", "_").Replace("_ACK_", "_");
+        }
+
+        // the devices connected to the program under this href
+        private IEnumerable<StandInDevice> Connected(int href)
+        {
+            return devices.Where(x => x.connected && x.href == href);
         }
 
         private static uint IPValue(byte[] ip)
@@ -218,7 +223,7 @@ namespace NUCoreCommunication
                 case GUIEventTypeEnum.Request_RestartTCP:
                     {
                         DeviceCommandMessage c = (DeviceCommandMessage)msg;
-                        StandInDevice dev = devices.Find(x => x.connected && x.href == c.href);
+                        StandInDevice dev = Connected(c.href).FirstOrDefault();
                         ConnectionInfoMessage r = new ConnectionInfoMessage(GUIEventTypeEnum.EV_BOARD_DEVICE_CONNECT_RETURN, c.href);
                         r.sm_opcode = 0xE023;
                         r.err = dev == null ? (int)ErrorLog.NOT_CONNECTED : (int)ErrorLog.NoError;
@@ -233,7 +238,7 @@ namespace NUCoreCommunication
                 case GUIEventTypeEnum.KeepAlive_SetParams:
                     {
                         DeviceCommandMessage c = (DeviceCommandMessage)msg;
-                        StandInDevice dev = devices.Find(x => x.connected && x.href == c.href);
+                        StandInDevice dev = Connected(c.href).FirstOrDefault();
                         if (dev == null) break;
                         dev.keepalive?.Dispose();
                         dev.keepalive = c.value > 0 ? new Timer(_ => Post(new DeviceCommandMessage(GUIEventTypeEnum.EV_KEEPALIVE, c.href, 0)), null, c.value, c.value) : null;
@@ -241,7 +246,7 @@ namespace NUCoreCommunication
                     }
                 case GUIEventTypeEnum.EV_KEEPALIVE:
                     {
-                        StandInDevice dev = devices.Find(x => x.connected && x.href == ((DeviceCommandMessage)msg).href);
+                        StandInDevice dev = Connected(((DeviceCommandMessage)msg).href).FirstOrDefault();
                         if (dev == null || dev.paused) break;
                         RealTimeInfoMessage r = new RealTimeInfoMessage();
                         r.info.hRef = dev.href;
@@ -251,11 +256,11 @@ namespace NUCoreCommunication
                     }
                 case GUIEventTypeEnum.KeepAlive_Pause:
                 case GUIEventTypeEnum.KeepAlive_Resume:
-                    foreach (StandInDevice dev in devices.Where(x => x.connected && x.href == ((DeviceCommandMessage)msg).href))
+                    foreach (StandInDevice dev in Connected(((DeviceCommandMessage)msg).href))
                         dev.paused = msg.type == GUIEventTypeEnum.KeepAlive_Pause;
                     break;
                 case GUIEventTypeEnum.Request_DisconnectDevice:
-                    foreach (StandInDevice dev in devices.Where(x => x.connected && x.href == ((DeviceCommandMessage)msg).href))
+                    foreach (StandInDevice dev in Connected(((DeviceCommandMessage)msg).href))
                     {
                         dev.connected = false;
                         dev.keepalive?.Dispose();
@@ -265,7 +270,7 @@ namespace NUCoreCommunication
                 case GUIEventTypeEnum.Request_UpdateFW:
                     {
                         UpdateFWRecordsMessage u = (UpdateFWRecordsMessage)msg;
-                        StandInDevice dev = devices.Find(x => x.connected && x.href == u.href);
+                        StandInDevice dev = Connected(u.href).FirstOrDefault();
                         UpdateFWParamsMessage r = new UpdateFWParamsMessage { handle = u.href, statemachineref = u.statemachineref, err = (int)ErrorLog.NoError };
                         if (dev == null) r.err = (int)ErrorLog.NOT_CONNECTED;
                         for (int i = 0; dev != null && i < u.records.Count; i++)
@@ -298,7 +303,7 @@ namespace NUCoreCommunication
             if (bm.type == GUIEventTypeEnum.Request_SendMulticastBlockingMsg)
                 dev = len >= 9 ? devices.Find(x => x.SN == BitConverter.ToUInt64(req, 1)) : null;
             else
-                dev = devices.Find(x => x.connected && x.href == snd.href);
+                dev = Connected(snd.href).FirstOrDefault();
             GUIEventTypeEnum type = GUIEventTypeEnum.EV_BM_OPCODE_REPLY_RETURN;
             rcv.protocol_type = ProtocolTypeMan.IN_DSP;
             if (dev == null || len == 0)

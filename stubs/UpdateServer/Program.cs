@@ -110,8 +110,6 @@ namespace UpdateServer
             int opt = int.Parse(q["opt"] ?? "0");
             string sn = q["sn"] ?? string.Empty;
             Version current = q["current_version"] != null ? Version.Parse(q["current_version"]) : null;
-            XDocument db = XDocument.Load(DatabasePath);
-            XElement rec = Record(db, sn);
             switch (opt)
             {
                 case 1: return Text("TRUE");                                                       // Test
@@ -129,6 +127,9 @@ namespace UpdateServer
                     File.WriteAllBytes(Path.Combine(root, "uploads", Path.GetFileName(q["logname"])), UploadedFile(req));
                     return Text("TRUE");
             }
+            // the database requests
+            XDocument db = XDocument.Load(DatabasePath);
+            XElement rec = Record(db, sn);
             if (rec == null && opt != 202 && opt != 204)
                 return Text("Problems: serial number " + sn + " is not in the database");
             switch (opt)

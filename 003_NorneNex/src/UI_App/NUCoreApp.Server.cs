@@ -17,7 +17,7 @@ namespace veltaVik
         private const string SERVER_SCRIPT = "/script/heddupdater.php?opt=";
 
         // the fields of a database request: its serial number, then the status and the note of a firmware log
-        private static string ServerFields(ServerMsgType type, object[] args)
+        private static string ServerFields(object[] args)
         {
             StringBuilder sb = new StringBuilder();
             string[] names = { "sn", "status", "note" };
@@ -26,7 +26,8 @@ namespace veltaVik
             return sb.ToString();
         }
 
-        private HttpStatusCode ServerGet(string url, bool bBinary, ref string outstr, ref byte[] outvect)
+        // the bytes the server answers to a GET
+        private HttpStatusCode ServerGet(string url, ref byte[] outvect)
         {
             HttpStatusCode code = HttpStatusCode.ExpectationFailed;
             WebRequest request = WebRequest.Create(url);
@@ -37,16 +38,11 @@ namespace veltaVik
                 using (Stream stream = response.GetResponseStream())
                 {
                     code = response.StatusCode;
-                    if (bBinary)
+                    using (MemoryStream ms = new MemoryStream())
                     {
-                        using (MemoryStream ms = new MemoryStream())
-                        {
-                            stream.CopyTo(ms);
-                            outvect = ms.ToArray();
-                        }
+                        stream.CopyTo(ms);
+                        outvect = ms.ToArray();
                     }
-                    else
-                        outstr = new StreamReader(stream).ReadToEnd();
                 }
             }
             catch (WebException e)
@@ -59,10 +55,9 @@ namespace veltaVik
         // whether the server answers for a database
         public bool CheckServerConnection(DatabaseEnum db, Window hWnd = null)
         {
-            string resp = string.Empty;
             byte[] data = null;
-            ServerON = ServerGet(swsettings.UpdateServer + SERVER_SCRIPT + (int)ServerOpcode.Test + "&db=" + (int)db, false, ref resp, ref data) == HttpStatusCode.OK
-                && resp == "TRUE";
+            ServerON = ServerGet(swsettings.UpdateServer + SERVER_SCRIPT + (int)ServerOpcode.Test + "&db=" + (int)db, ref data) == HttpStatusCode.OK
+                && Encoding.UTF8.GetString(data) == "TRUE";
             return ServerON;
         }
 
@@ -73,15 +68,14 @@ namespace veltaVik
                 ShowMessageBox(hWnd, MessageBoxType.Error, MessageBoxButton.OK, lang.GetMsg(MsgID.MID_WARN_CHECKING_INTERNET));
                 return ErrorLog.TOPAS_InternalServerError;
             }
-            string resp = string.Empty;
-            string url = type == ServerMsgType.GetFileFromURL ? outstr : swsettings.UpdateServer + SERVER_SCRIPT + (int)type + ServerFields(type, args);
-            HttpStatusCode code = ServerGet(url, true, ref resp, ref outvect);
+            string url = type == ServerMsgType.GetFileFromURL ? outstr : swsettings.UpdateServer + SERVER_SCRIPT + (int)type + ServerFields(args);
+            HttpStatusCode code = ServerGet(url, ref outvect);
             logman.Log(32851u, (int)type, (uint)code, 0, 0, 0, 0, 0, null, null);
             if (code != HttpStatusCode.OK)
                 return ErrorLog.TOPAS_InternalServerError;
             if (type != ServerMsgType.GetFileFromURL && type != ServerMsgType.PRODUCT_READ_DEVPARAM)
             {
-                resp = Encoding.UTF8.GetString(outvect);
+                string resp = Encoding.UTF8.GetString(outvect);
                 if (resp.Contains("Problems"))
                     return ErrorLog.TOPAS_InternalServerError;
                 outstr = resp;
@@ -100,7 +94,7 @@ namespace veltaVik
                 using (WebClient client = new WebClient())
                 {
                     client.Headers.Add("Content-Type", "binary/octet-stream");
-                    byte[] result = client.UploadFile(swsettings.UpdateServer + SERVER_SCRIPT + (int)type + ServerFields(type, new object[] { sn }), "POST", filename);
+                    byte[] result = client.UploadFile(swsettings.UpdateServer + SERVER_SCRIPT + (int)type + ServerFields(new object[] { sn }), "POST", filename);
                     return Encoding.UTF8.GetString(result) == "TRUE" ? ErrorLog.TOPAS_NoError : ErrorLog.ERROR_SERVER_UPLOAD_DEV_ERROR;
                 }
             }

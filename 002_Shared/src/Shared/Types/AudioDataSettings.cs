@@ -36,7 +36,6 @@ namespace Shared
         }
     }
 
-    // an automatic standby: whether it is on and after how long (ms)
     // an automatic standby: whether it is on, after how long (ms) below which threshold (dB), and how it wakes up
     public class StandbyParams
     {

@@ -547,7 +547,7 @@ namespace veltaVik.DataManager.StateMachine
                 case SyncDevPCState.ReturnPinOutput:
                     if (bReply) MsgParser.Parse_GetPinOutputDataFromDSP(device.FWRevision, idx_ch, rcvd, len, ref device.pin_output[lv][idx_ch], ref device.pin_amplifier[idx_ch]);
                     if (++idx_ch < device.NumPinOut) state = (int)SyncDevPCState.ReqPinOutput;
-                    else { idx_ch = 0; idx_pg = 0; state = (int)SyncDevPCState.ReqInModConf; }
+                    else { idx_ch = 0; state = (int)SyncDevPCState.ReqInModConf; }
                     Process();
                     return;
                 case SyncDevPCState.ReqInModConf:

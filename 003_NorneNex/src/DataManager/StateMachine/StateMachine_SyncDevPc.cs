@@ -554,7 +554,13 @@ namespace veltaVik.DataManager.StateMachine
                     MsgFactory.Create_GetInModuleConfFromDSP(device.FWRevision, lv, ref msg, ref msg_len, ref len_rcvd);
                     break;
                 case SyncDevPCState.ReturnInModConf:
-                    if (bReply) MsgParser.Parse_GetInModuleConfFromDSP(device.FWRevision, idx_pg, rcvd, len, device.module_input[lv], tmp_XOinMap[lv], tmp_XOinMap[lv]);
+                    if (bReply)
+                    {
+                        // the mixer inputs of each module come whole with ReqMixerMap: here they are only read past
+                        MixerMap[] mixer_inputs = new MixerMap[device.NumModIn];
+                        for (int j = 0; j < mixer_inputs.Length; j++) mixer_inputs[j] = new MixerMap(32);
+                        MsgParser.Parse_GetInModuleConfFromDSP(device.FWRevision, idx_pg, rcvd, len, device.module_input[lv], mixer_inputs, tmp_XOinMap[lv]);
+                    }
                     GoToNextStep();
                     return;
                 case SyncDevPCState.ReqOutModConf:

@@ -206,7 +206,7 @@ namespace CommonDefLibrary
         public static int LenRcvd_ZONE_ACK_IDLIST() { return 130; }
         public static int LenRcvd_AMPLI_ACK_AVAILABLE() { return 100; }
         public static int LenRcvd_GROUP_ACK_DEVLIST() { return 265; }
-        public static int LenRcvd_GROUP_ACK_DATA() { return 76; }
+        public static int LenRcvd_GROUP_ACK_DATA() { return 80; }
         public static int LenRcvd_PRESET_ACK_DATA() { return 58; }
         public static int LenRcvd_PRESET_SEND_CLEAR() { return 12; }
         public static int LenRcvd_PRESETHW_ACK_CURRSEL() { return 18; }

@@ -131,7 +131,7 @@ namespace CommonDefLibrary
         SELECT = 77,
         SOURCESEL = 78,
         SPE_HANDHELD = 79,
-        SPK_MAP = 80,
+        SPK_MAP = XOVER,
         SPLIT = 81,
         TAB_AFS_ADAPTIVE = 82,
         TAB_GEQ = 83,
@@ -140,19 +140,19 @@ namespace CommonDefLibrary
         TAB_LIGHT_DELAY_OUT = 86,
         TAB_LIGHT_LIMITER = 87,
         TAB_LIGHT_ROUTING = 88,
-        TAB_LIMITER_OUT = 89,
+        TAB_LIMITER_OUT = LIMITER,
         TAB_MIXER = 90,
         TAB_NM = 91,
         TAB_NM_DEFAULTS = 92,
-        TAB_ROUTING = 93,
+        TAB_ROUTING = MIXER,
         TAB_SPECTRUM = 94,
         TAB_TRIANGULAR = 95,
         TAB_TRIANGULAR_DELAY = 96,
         TAB_TRIANGULAR_LIMITER = 97,
         TAB_XO_ALIGN = 98,
-        TAB_XOFF = 99,
+        TAB_XOFF = XOVER,
         THRESHOLD = 100,
         TOTAL = 101,
-        UI_COMBI_MNGT = 102
+        UI_COMBI_MNGT = XOVER
     }
 }

@@ -567,7 +567,24 @@ namespace veltaVik.DataManager.StateMachine
                     MsgFactory.Create_GetOutModuleConfigFromDSP(device.FWRevision, lv, ref msg, ref msg_len, ref len_rcvd);
                     break;
                 case SyncDevPCState.ReturnOutModConf:
-                    if (bReply) MsgParser.Parse_GetOutModuleConfigFromDSP(device.FWRevision, idx_pg, rcvd, len, device.module_output[lv], new bool[device.NumModOut], tmp_XOoutMap);
+                    if (bReply && MsgParser.Parse_GetOutModuleConfigFromDSP(device.FWRevision, idx_pg, rcvd, len, device.module_output[lv], new bool[device.NumModOut], tmp_XOoutMap) == ErrorLog.SUCCESS)
+                    {
+                        // each output module's crossover channel and band, into the crossover's out maps of this level
+                        for (int xo = 0; xo < device.GetNumModuleFromTab(ApplicationTab.Xover); xo++)
+                        {
+                            XoverMap map = device.GetXoOutMap(lv, xo);
+                            if (map == null) continue;
+                            for (int k = 0; k < map.output.Length; k++) map.output[k] = false;
+                            for (int k = 0; k < map.band_outch.Length; k++) map.band_outch[k] = -1;
+                        }
+                        for (int j = 0; j < device.NumModOut; j++)
+                        {
+                            XoverMap map = device.GetXoOutMap(lv, tmp_XOoutMap[j][0]);
+                            if (map == null || j >= map.output.Length || tmp_XOoutMap[j][1] < 0 || tmp_XOoutMap[j][1] >= map.band_outch.Length) continue;
+                            map.output[j] = true;
+                            map.band_outch[tmp_XOoutMap[j][1]] = j;
+                        }
+                    }
                     idx_ch = 0;
                     state = (int)(device.NumModIn > 0 ? SyncDevPCState.ReqGroupList : SyncDevPCState.EndLoopLv_Config);
                     Process();
@@ -673,19 +690,25 @@ namespace veltaVik.DataManager.StateMachine
                     GoToNextStep();
                     return;
                 case SyncDevPCState.ReqMixerMap:
-                    MsgFactory.Create_GetInModuleMixerXoMap(device.FWRevision, device.count_msg, lv, idx_ch, 0, false, ref msg, ref msg_len, ref len_rcvd, ref ver);
+                case SyncDevPCState.ReqdXoverMap:
+                    MsgFactory.Create_GetInModuleMixerXoMap(device.FWRevision, device.count_msg, lv, idx_ch, 0, state == (int)SyncDevPCState.ReqdXoverMap, ref msg, ref msg_len, ref len_rcvd, ref ver);
                     break;
                 case SyncDevPCState.ReturnMixerMap:
-                    if (bReply)
+                case SyncDevPCState.ReturnXoverMap:
                     {
-                        tmp_data_mixermap = new ParseInMod_TmpData(device.GetSampleRate(FSSRGet.RCLOCK));
-                        if (MsgParser.Parse_GetInModuleMixerXoMap(device.FWRevision, device.FWType, lv, idx_ch, rcvd, len, ref tmp_data_mixermap, tmp_XOinMap[lv]) == ErrorLog.NONE
-                            && tmp_data_mixermap.mixer.bUse)
-                            LoadBlock(ApplicationTab.TAB_ROUTING, tmp_data_mixermap.mixer.param, null);
+                        // the mixer map of the module, or this input's row of the crossovers' in maps
+                        bool bXover = state == (int)SyncDevPCState.ReturnXoverMap;
+                        if (bReply)
+                        {
+                            tmp_data_mixermap = new ParseInMod_TmpData(device.GetSampleRate(FSSRGet.RCLOCK));
+                            if (MsgParser.Parse_GetInModuleMixerXoMap(device.FWRevision, device.FWType, lv, idx_ch, rcvd, len, ref tmp_data_mixermap, tmp_XOinMap[lv]) == ErrorLog.NONE
+                                && tmp_data_mixermap.mixer.bUse)
+                                LoadBlock(ApplicationTab.TAB_ROUTING, tmp_data_mixermap.mixer.param, null);
+                        }
+                        state = (int)(!bXover && device.GetNumModuleFromTab(ApplicationTab.Xover) > 0 ? SyncDevPCState.ReqdXoverMap : SyncDevPCState.ReqEQIn1);
+                        Process();
+                        return;
                     }
-                    state = (int)SyncDevPCState.ReqEQIn1;
-                    Process();
-                    return;
                 case SyncDevPCState.ReqEQIn1:
                 case SyncDevPCState.ReqEQIn2:
                 case SyncDevPCState.ReqEQOut1:
@@ -724,11 +747,14 @@ namespace veltaVik.DataManager.StateMachine
                         bool bIn = state == (int)SyncDevPCState.ReturnFIRIn;
                         if (bReply)
                         {
+                            // the reply fills the input or the output filter, as its path bit says
                             FIRChannelParams fir = new FIRChannelParams(idx_ch, device.GetSampleRate(FSSRGet.RCLOCK));
-                            FIRChannelParams load_fir = null;
-                            bool hacked = false;
-                            if (MsgParser.Parse_GetFIRFilter(device.FWRevision, idx_ch, device.GetSampleRate(FSSRGet.RCLOCK), rcvd, len, ref fir, ref load_fir, ref hacked) == ErrorLog.NoError)
-                                LoadBlock(bIn ? ApplicationTab.FIR_IN : ApplicationTab.FIR_OUT, fir, null);
+                            FIRChannelParams none = null;
+                            bool bypass = false;
+                            ErrorLog err = bIn ? MsgParser.Parse_GetFIRFilter(device.FWRevision, ich, device.GetSampleRate(FSSRGet.RCLOCK), rcvd, len, ref fir, ref none, ref bypass)
+                                : MsgParser.Parse_GetFIRFilter(device.FWRevision, ich, device.GetSampleRate(FSSRGet.RCLOCK), rcvd, len, ref none, ref fir, ref bypass);
+                            if (err == ErrorLog.NoError)
+                                LoadBlock(bIn ? ApplicationTab.FIR_IN : ApplicationTab.FIR_OUT, fir, bypass);
                         }
                         state = (int)(bIn ? SyncDevPCState.InModule_EndLoop : SyncDevPCState.ReqSpeakerBlockParams);
                         Process();
@@ -736,7 +762,7 @@ namespace veltaVik.DataManager.StateMachine
                     }
                 case SyncDevPCState.InModule_EndLoop:
                     if (++idx_ch < device.NumModIn) state = (int)SyncDevPCState.ReqInModule;
-                    else { idx_ch = 0; state = (int)(device.NumModOut > 0 ? SyncDevPCState.ReqOutModule : SyncDevPCState.EndLoopLv_Data); }
+                    else { idx_ch = 0; state = (int)(device.NumModOut > 0 ? SyncDevPCState.ReqOutModule : SyncDevPCState.InitGroupParamsLoop); }
                     Process();
                     return;
 
@@ -774,13 +800,15 @@ namespace veltaVik.DataManager.StateMachine
                     Process();
                     return;
                 case SyncDevPCState.OutModule_EndLoop:
-                    if (++idx_ch < device.NumModOut) state = (int)SyncDevPCState.ReqOutModule;
-                    else
-                    {
-                        tmp_zone_list_len = 0;
-                        Array.Clear(tmp_zone_list, 0, tmp_zone_list.Length);
-                        state = (int)(tmp_zone_list.Length > 0 ? SyncDevPCState.ReqZoneList : SyncDevPCState.EndLoopLv_Data);
-                    }
+                    state = (int)(++idx_ch < device.NumModOut ? SyncDevPCState.ReqOutModule : SyncDevPCState.UpdateXOAfterSynch);
+                    Process();
+                    return;
+                case SyncDevPCState.UpdateXOAfterSynch:
+                    // the crossover of this level, from the bands, in maps and bypasses read with the modules
+                    device.UpdateDataAfterSynch(lv, tmp_DSPxo, tmp_XOinMap, tmp_XObypass);
+                    tmp_zone_list_len = 0;
+                    Array.Clear(tmp_zone_list, 0, tmp_zone_list.Length);
+                    state = (int)(tmp_zone_list.Length > 0 ? SyncDevPCState.ReqZoneList : SyncDevPCState.InitGroupParamsLoop);
                     Process();
                     return;
 
@@ -815,6 +843,32 @@ namespace veltaVik.DataManager.StateMachine
                         Process();
                         return;
                     }
+                case SyncDevPCState.InitGroupParamsLoop:
+                    {
+                        // the groups the modules of this level belong to, each read once
+                        List<int> ids = new List<int>();
+                        foreach (int[] mod in tmp_IDs[lv])
+                            foreach (int id in mod)
+                                if (id != -1 && !ids.Contains(id)) ids.Add(id);
+                        group_IDs = ids.ToArray();
+                        idx_i = 0;
+                        state = (int)(group_IDs.Length > 0 ? SyncDevPCState.ReqGroupData : SyncDevPCState.EndLoopLv_Data);
+                        Process();
+                        return;
+                    }
+                case SyncDevPCState.ReqGroupData:
+                    MsgFactory.Create_GetGroupDataFromDSP(device.FWRevision, lv, group_IDs[idx_i], out msg, out msg_len, out len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnGroupData:
+                    {
+                        GroupPresetParams param = new GroupPresetParams();
+                        GroupParams group = nucore.GroupsList.Find(g => g.ID == group_IDs[idx_i]);
+                        if (bReply && group != null && MsgParser.Parse_GetGroupDataFromDSP(device.FWRevision, rcvd, len, ref param) == ErrorLog.NoError)
+                            group.CopyFrom(lv, param);
+                        state = (int)(++idx_i < group_IDs.Length ? SyncDevPCState.ReqGroupData : SyncDevPCState.EndLoopLv_Data);
+                        Process();
+                        return;
+                    }
                 case SyncDevPCState.EndLoopLv_Data:
                     state = (int)(++idx_lv < init_data.lvStop ? SyncDevPCState.FirstEntryLoopLv_Data : SyncDevPCState.EndSuccess);
                     Process();
@@ -836,7 +890,7 @@ namespace veltaVik.DataManager.StateMachine
         private void NextZone()
         {
             while (tmp_zone_list_count < tmp_zone_list.Length && tmp_zone_list[tmp_zone_list_count] == 0) tmp_zone_list_count++;
-            state = (int)(tmp_zone_list_count < tmp_zone_list.Length ? SyncDevPCState.ReqZoneParam : SyncDevPCState.EndLoopLv_Data);
+            state = (int)(tmp_zone_list_count < tmp_zone_list.Length ? SyncDevPCState.ReqZoneParam : SyncDevPCState.InitGroupParamsLoop);
         }
 
         // the EQ bank of the current EQ step

@@ -193,5 +193,40 @@ namespace NorneNex.Tests
             r[0] = DevOpcode.IOMOD_ACK_EQ == 0 ? (byte)1 : (byte)0;
             Assert.Equal(ErrorLog.WRONG_MSG, MsgParser.Parse_GetEQParams(rev, 1, 3, 48000, r, r.Length, ref eq_in, ref eq_out, ref bypass));
         }
+
+        // a custom FIR packet of the reply length the request expects: 100 taps, packet 0 of 64 then the last of 36
+        static byte[] FirPacket(int len, int ch, int pkg, bool bInput)
+        {
+            byte[] r = new byte[len];
+            r[0] = DevOpcode.IOMOD_ACK_FIRCUSTOM;
+            r[7] = (byte)ch;
+            r[11] = (byte)(pkg | (bInput ? 0x80 : 0));
+            r[13] = 2 << 3;                                   // enabled, no decimation
+            r[15] = 100 - 2;
+            for (int i = 0; i < Math.Min(CommonDef.FIRPKG_LEN, 100 - pkg * CommonDef.FIRPKG_LEN); i++)
+                BitConverter.GetBytes((float)(pkg * CommonDef.FIRPKG_LEN + i)).CopyTo(r, 16 + i * 4);
+            return r;
+        }
+
+        [Fact]
+        public void CustomFirTapsComeInPacketsIntoThePathTheyName()
+        {
+            uint rev = (uint)RevChange.PERCEPTBLOCKwFIR;
+            MsgFactory.Create_GetFIRFIlterCustom_HL(rev, 1, false, 0, 0, 2, 0, 0, out byte[] req, out int len_send, out int len_rcvd);
+            FIRChannelParams fir_in = new FIRChannelParams(2, 48000), none = null;
+            int iPkg = -1;
+            Assert.Equal(ErrorLog.ERR_NONE, MsgParser.Parse_GetFIRFilterCustom(rev, 2, 48000, FirPacket(len_rcvd, 2, 0, true), len_rcvd, ref iPkg, ref fir_in, ref none, ref none, ""));
+            Assert.Equal(0, iPkg);
+            Assert.Equal(ErrorLog.ERR_NONE, MsgParser.Parse_GetFIRFilterCustom(rev, 2, 48000, FirPacket(len_rcvd, 2, 1, true), len_rcvd, ref iPkg, ref fir_in, ref none, ref none, ""));
+            Assert.Equal(-1, iPkg);
+            Assert.True(fir_in.bUseCustom);
+            Assert.Equal(100, fir_in.custom.taps_loaded.Length);
+            Assert.Equal(70f, fir_in.custom.taps_loaded[70]);
+
+            FIRChannelParams fir_out = new FIRChannelParams(2, 48000);
+            MsgParser.Parse_GetFIRFilterCustom(rev, 2, 48000, FirPacket(len_rcvd, 2, 0, true), len_rcvd, ref iPkg, ref none, ref fir_out, ref none, "");
+            Assert.Null(fir_out.custom.taps_loaded);
+            Assert.Equal(ErrorLog.ERR_MISMATCHCH, MsgParser.Parse_GetFIRFilterCustom(rev, 3, 48000, FirPacket(len_rcvd, 2, 0, true), len_rcvd, ref iPkg, ref fir_in, ref none, ref none, ""));
+        }
     }
 }

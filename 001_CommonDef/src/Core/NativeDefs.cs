@@ -192,7 +192,7 @@ namespace CommonDefLibrary
         public static int LenRcvd_IOMOD_ACK_FIRFILTER() { return 33; }
         public static int LenRcvd_IOMOD_ACK_EQ() { return 493; }
         public static int LenRcvd_IOMOD_ACK_EQCUSTOM() { return 309; }
-        public static int LenRcvd_IOMOD_ACK_FIRCUSTOM_HL() { return 12; }
+        public static int LenRcvd_IOMOD_ACK_FIRCUSTOM_HL() { return 272; }
         public static int LenRcvd_OUTMOD_ACK_DATA() { return 1181; }
         public static int LenRcvd_OUTMOD_ACK_CONF() { return 27; }
         public static int LenRcvd_OUTMOD_ACK_SPKBLOCK() { return 16; }

@@ -754,9 +754,49 @@ namespace veltaVik.DataManager.StateMachine
                             ErrorLog err = bIn ? MsgParser.Parse_GetFIRFilter(device.FWRevision, ich, device.GetSampleRate(FSSRGet.RCLOCK), rcvd, len, ref fir, ref none, ref bypass)
                                 : MsgParser.Parse_GetFIRFilter(device.FWRevision, ich, device.GetSampleRate(FSSRGet.RCLOCK), rcvd, len, ref none, ref fir, ref bypass);
                             if (err == ErrorLog.NoError)
+                            {
                                 LoadBlock(bIn ? ApplicationTab.FIR_IN : ApplicationTab.FIR_OUT, fir, bypass);
+                                // a custom filter's taps follow a packet at a time
+                                if (fir.bUseCustom == true)
+                                {
+                                    tmp_paramfir = fir;
+                                    idx_pkg = 0;
+                                    state = (int)(bIn ? SyncDevPCState.ReqFIRInCustom : SyncDevPCState.ReqFIROutCustom);
+                                    Process();
+                                    return;
+                                }
+                            }
                         }
                         state = (int)(bIn ? SyncDevPCState.InModule_EndLoop : SyncDevPCState.ReqSpeakerBlockParams);
+                        Process();
+                        return;
+                    }
+                case SyncDevPCState.ReqFIRInCustom:
+                case SyncDevPCState.ReqFIROutCustom:
+                    MsgFactory.Create_GetFIRFIlterCustom_HL(device.FWRevision, device.count_msg, false, state == (int)SyncDevPCState.ReqFIRInCustom ? 0 : 1,
+                        lv, ich, idx_ch / CommonDef.NUMCHDSP_MAX, idx_pkg, out msg, out msg_len, out len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnFIRInCustom:
+                case SyncDevPCState.ReturnFIROutCustom:
+                    {
+                        bool bIn = state == (int)SyncDevPCState.ReturnFIRInCustom;
+                        int iPkg = -1;
+                        FIRChannelParams none = null;
+                        ErrorLog err = ErrorLog.ERR_MSGFORMAT;
+                        if (bReply && bIn) err = MsgParser.Parse_GetFIRFilterCustom(device.FWRevision, idx_ch, device.GetSampleRate(FSSRGet.RCLOCK), rcvd, len, ref iPkg, ref tmp_paramfir, ref none, ref none, string.Empty);
+                        else if (bReply) err = MsgParser.Parse_GetFIRFilterCustom(device.FWRevision, idx_ch, device.GetSampleRate(FSSRGet.RCLOCK), rcvd, len, ref iPkg, ref none, ref tmp_paramfir, ref none, string.Empty);
+                        // the packet asked for, and not the last: ask the next one
+                        if (err == ErrorLog.NoError && iPkg == idx_pkg)
+                        {
+                            idx_pkg++;
+                            state = (int)(bIn ? SyncDevPCState.ReqFIRInCustom : SyncDevPCState.ReqFIROutCustom);
+                        }
+                        else
+                        {
+                            if (err == ErrorLog.NoError && iPkg == -1) LoadBlock(bIn ? ApplicationTab.FIR_IN : ApplicationTab.FIR_OUT, tmp_paramfir, null);
+                            tmp_paramfir = null;
+                            state = (int)(bIn ? SyncDevPCState.InModule_EndLoop : SyncDevPCState.ReqSpeakerBlockParams);
+                        }
                         Process();
                         return;
                     }

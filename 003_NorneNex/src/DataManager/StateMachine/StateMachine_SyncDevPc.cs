@@ -537,6 +537,25 @@ namespace veltaVik.DataManager.StateMachine
                         PreMicChannelParams premic = nucore.GetDevicePreMicParams(device, idx_ch);
                         MsgParser.Parse_GetPinInputDataFromDSP(rcvd, len, ref device.pin_input[lv][idx_ch], ref adc, ref premic);
                     }
+                    GoToNextStep();
+                    return;
+                case SyncDevPCState.ReqInCodecReference:
+                case SyncDevPCState.ReqOutCodecReference:
+                    // the pin's codec reference, from the devices that hold one per pin
+                    if (device.FWRevision < CommonDef.GetFWRevChange(RevChange.CODEC_REFfromDEVICE))
+                    {
+                        GoToNextStep();
+                        return;
+                    }
+                    if (state == (int)SyncDevPCState.ReqInCodecReference) MsgFactory.Create_GetInputHWRefLevel(device.FWRevision, idx_ch, ref msg, ref msg_len, ref len_rcvd);
+                    else MsgFactory.Create_GetOutputHWRefLevel(device.FWRevision, idx_ch, ref msg, ref msg_len, ref len_rcvd);
+                    break;
+                case SyncDevPCState.ReturnInCodecReference:
+                    if (bReply)
+                    {
+                        int ch = idx_ch;
+                        MsgParser.Parse_GetInputHWRefLevel(device.FWRevision, rcvd, len, new double[device.NumPinIn], ref ch, device.devinfo.fwInfo.incodec_ref[idx_ch]);
+                    }
                     if (++idx_ch < device.NumPinIn) state = (int)SyncDevPCState.ReqPinInput;
                     else { idx_ch = 0; state = (int)(device.NumPinOut > 0 ? SyncDevPCState.ReqPinOutput : SyncDevPCState.ReqInModConf); }
                     Process();
@@ -546,6 +565,14 @@ namespace veltaVik.DataManager.StateMachine
                     break;
                 case SyncDevPCState.ReturnPinOutput:
                     if (bReply) MsgParser.Parse_GetPinOutputDataFromDSP(device.FWRevision, idx_ch, rcvd, len, ref device.pin_output[lv][idx_ch], ref device.pin_amplifier[idx_ch]);
+                    GoToNextStep();
+                    return;
+                case SyncDevPCState.ReturnOutCodecReference:
+                    if (bReply)
+                    {
+                        int ch = idx_ch;
+                        MsgParser.Parse_GetOutputHWRefLevel(device.FWRevision, rcvd, len, new double[device.NumPinOut], new double[device.NumPinOut], ref ch, device.devinfo.fwInfo.outcodec_ref[idx_ch]);
+                    }
                     if (++idx_ch < device.NumPinOut) state = (int)SyncDevPCState.ReqPinOutput;
                     else { idx_ch = 0; state = (int)SyncDevPCState.ReqInModConf; }
                     Process();

@@ -153,11 +153,11 @@ namespace veltaVik{
         public void InitParams(){
         }
 
-        public SourceGeneralSettings GeneralSettings { get { return null; } }
+        public SourceGeneralSettings GeneralSettings { get { return device.genparams.source; } }
 
         public void SaveInFile(BinaryWriter bw){
             int version = 0; bw.Write(version);
-			SourceGeneralSettings dat = new SourceGeneralSettings();
+			SourceGeneralSettings dat = GeneralSettings;
 			bw.Write(dat.attack);
 			bw.Write(dat.release);
 			bw.Write(dat.threshold);
@@ -175,7 +175,7 @@ namespace veltaVik{
                         for(int i = 0; i<numch; i++) bi = br.ReadInt32();
                     }
                 }
-				SourceGeneralSettings dat = new SourceGeneralSettings();
+				SourceGeneralSettings dat = GeneralSettings;
 				dat.attack = br.ReadDouble();
 				dat.release = br.ReadDouble();
 				dat.threshold = br.ReadDouble();

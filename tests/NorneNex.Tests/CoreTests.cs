@@ -153,7 +153,7 @@ namespace NorneNex.Tests
 namespace NorneNex.Tests
 {
     // an EQ reply laid out in the order Parse_GetEQParams reads it (current firmware: header of 13 bytes)
-    public class EqReplyTests
+    public class DspReplyTests
     {
         static byte[] Reply(int ch, int lv, bool bInput)
         {
@@ -192,6 +192,31 @@ namespace NorneNex.Tests
             Assert.Equal(ErrorLog.EQ_TYPE_CUSTOM, MsgParser.Parse_GetEQParams(rev, 1, 3, 48000, r, r.Length, ref eq_in, ref eq_out, ref bypass));
             r[0] = DevOpcode.IOMOD_ACK_EQ == 0 ? (byte)1 : (byte)0;
             Assert.Equal(ErrorLog.WRONG_MSG, MsgParser.Parse_GetEQParams(rev, 1, 3, 48000, r, r.Length, ref eq_in, ref eq_out, ref bypass));
+        }
+
+        [Fact]
+        public void GroupDataReplyOfTheRequestedLengthIsRead()
+        {
+            uint rev = (uint)CommonDef.GetFWRevChange(RevChange.PROTnRIPPLE);
+            MsgFactory.Create_GetGroupDataFromDSP(rev, 2, 5, out byte[] req, out int len_send, out int len_rcvd);
+            byte[] r = new byte[len_rcvd];
+            r[0] = DevOpcode.GROUP_ACK_DATA;
+            r[1] = 0x03;                                      // gain and delay enabled
+            BitConverter.GetBytes(0.5f).CopyTo(r, 2);
+            BitConverter.GetBytes(3.5f).CopyTo(r, 6);
+            for (int i = 0; i < CommonDef.NUMBAND_PEQGROUP; i++)   // flat bands: gain 1, Q 1, 1 kHz
+            {
+                BitConverter.GetBytes(1.0f).CopyTo(r, 15 + i * 4);
+                BitConverter.GetBytes(1.0f).CopyTo(r, 35 + i * 4);
+                BitConverter.GetBytes(1000f).CopyTo(r, 55 + i * 4);
+            }
+            r[75] = 0x02;                                     // muted
+            BitConverter.GetBytes(2.0f).CopyTo(r, 76);        // ripple
+            GroupPresetParams param = new GroupPresetParams();
+            Assert.Equal(ErrorLog.NoError, MsgParser.Parse_GetGroupDataFromDSP(rev, r, r.Length, ref param));
+            Assert.True(param.bEnableGAIN && param.bEnableDELAY && !param.bEnableEQ && param.bMute);
+            Assert.Equal(-6.02, (double)param.group_gain.gain, 2);
+            Assert.Equal(3.5, param.group_delay.delay_time, 3);
         }
 
         // a custom FIR packet of the reply length the request expects: 100 taps, packet 0 of 64 then the last of 36

@@ -43,6 +43,9 @@ namespace NorneNex.Tests
             List<int> chs = new List<int>();
             Assert.Equal(0, old.GetGroup(1, 6, ref chs));
             Assert.Equal(new List<int> { 4, 6 }, chs);
+
+            // a file older than the output-module block holds no links for the block built as TAB_LIGHT_ROUTING
+            Assert.True(old.LoadFromFile_Binary(RevChange.OUTMODULE_BLOCK - 1, ApplicationTab.TAB_LIGHT_ROUTING, Reader(bw => { })));
         }
 
         [Fact]

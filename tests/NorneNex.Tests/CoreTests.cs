@@ -195,6 +195,25 @@ namespace NorneNex.Tests
         }
 
         [Fact]
+        public void EqRequestsNameTheBankOfTheirTab()
+        {
+            uint rev = (uint)RevChange.PERCEPTBLOCKwFIR;
+            PayloadVerMan ver = PayloadVerMan.PAYLOADVER_DEFAULT;
+            byte[] msg = null;
+            int len_send = 0, len_rcvd = 0;
+            EQChannelParams eq = new EQChannelParams(48000, EQType.PEQ10);
+            foreach (var (tab, bInput, bSecond) in new[] { (ApplicationTab.EQ_IN1, true, false), (ApplicationTab.EQ_IN2, true, true),
+                (ApplicationTab.EQ_OUT1, false, false), (ApplicationTab.EQ_OUT2, false, true) })
+            {
+                MsgFactory.Create_GetEQParams(rev, 1, tab, 0, 0, out msg, out len_send, out len_rcvd, ref ver);
+                Assert.Equal((bInput ? 0x80 : 0) | (bSecond ? 0x08 : 0), msg[10] & 0x88);
+                MsgFactory.Create_SendMultiEQFilter(ProtocolTypeMan.HL, rev, new bool[8], 8, new bool[CommonDef.NUMBAND_EQDSP], CommonDef.NUMBAND_EQDSP, tab, EQType.PEQ10, eq, ref msg, ref len_send, ref len_rcvd);
+                Assert.Equal(bSecond, (msg[5] & 0x80) != 0);
+                Assert.Equal(bInput, (msg[6] & 0x80) != 0);
+            }
+        }
+
+        [Fact]
         public void GroupDataReplyOfTheRequestedLengthIsRead()
         {
             uint rev = (uint)CommonDef.GetFWRevChange(RevChange.PROTnRIPPLE);

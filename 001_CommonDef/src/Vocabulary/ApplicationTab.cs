@@ -151,7 +151,7 @@ namespace CommonDefLibrary
         TAB_TRIANGULAR_LIMITER = 97,
         TAB_XO_ALIGN = 98,
         TAB_XOFF = XOVER,
-        THRESHOLD = 100,
+        THRESHOLD = LIMITER,
         TOTAL = 101,
         UI_COMBI_MNGT = XOVER
     }

@@ -48,6 +48,8 @@ namespace veltaVik
         {
             ((App)Application.Current).CloseWait();
             UpdateDeviceList();
+            if (nucore.swsettings.AutoDiscovery_atLoad && Utility.isValidIP(nucore.network_info.IP))
+                nucore.DiscoveryDevice(DiscoveryMode.IPADDRESS, null, false);
         }
 
         // before closing, the devices not finalized are finalized; the last one to end closes the window
@@ -81,7 +83,7 @@ namespace veltaVik
 
         private void OnDiscover(object sender, RoutedEventArgs e)
         {
-            nucore.DiscoveryDevice(DiscoveryMode.DISCOVERY_SN, (ulong)0, true);
+            nucore.DiscoveryDevice(DiscoveryMode.IPADDRESS, null, true);
         }
 
         private void OnReadFromDevice(object sender, RoutedEventArgs e)

@@ -172,7 +172,7 @@ namespace veltaVik
                             {
                                 ulong netip = 0;
                                 netip = (ulong)BitConverter.ToUInt32(ip_src, 0);
-                                if (netip != 0)
+                                if (netip != 0 && Utility.isValidIP(ip_src))   // an address the discovery takes (not 127.0.0.1)
                                 {
                                     first_found = true;
                                     curridx_ip = rip_id;

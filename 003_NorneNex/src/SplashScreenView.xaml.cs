@@ -9,6 +9,7 @@ namespace veltaVik
         {
             InitializeComponent();
             DataContext = new SplashScreenViewModel();
+            Closed += (s, e) => Dispatcher.InvokeShutdown();   // ends Dispatcher.Run() of its thread in App.Main
         }
     }
 }

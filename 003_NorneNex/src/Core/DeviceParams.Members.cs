@@ -79,7 +79,7 @@ namespace veltaVik
         private bool bShowMessageBox_onRestartTCP;
         private DeviceStateIcon stateincon_prev;
 
-        public DeviceParams(NUCoreApp obj) : this(obj, DeviceGender.GhostDevice, 0)
+        public DeviceParams(NUCoreApp obj) : this(obj, DeviceGender.NONE, 0)
         {
         }
 

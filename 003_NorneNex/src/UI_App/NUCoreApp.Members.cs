@@ -31,6 +31,7 @@ namespace veltaVik
         public ProductManager product_lib;
         public GroupsManager groups;
         public MainWindow MainWin;
+        public NetworkAdapterManager netadapter;
 
         public NUCoreCommClass nucom;
         public List<DeviceParams> devices_list = new List<DeviceParams>();
@@ -67,6 +68,8 @@ namespace veltaVik
             swsettings = GeneralSWSettingsManager.Instance;
             admin = AdminSettingsManager.Instance;
             man = Manufacturer.Instance;
+            man.ID = MANID.SOLNEREX;        // this program is the SOLNEREX access tool (app-tools/solnerex-access-tool)
+            swsettings.CustomizeDefault(man.ID);
             mock = MockManager.Instance;
             lang = LanguageManager.Instance;
             licence = new LicenceManager();
@@ -102,17 +105,14 @@ namespace veltaVik
             get { return RevChange.LATESTSWREVCHANGE; }
         }
 
-        // starts the communication core, joins its events, and looks for the devices if the settings say so
+        // starts the communication core, joins its events, and finds this PC's network adapter
         public void Start()
         {
             Directory.CreateDirectory(fwlib_path);
             product_lib = new ProductManager(this);
             nucom = new NUCoreCommClass();
             nucom.CoreEvent += OnCoreEvent;
-            if (swsettings.IPAdapter != null && swsettings.IPAdapter.Length == 4)
-                Array.Copy(swsettings.IPAdapter, network_info.IP, 4);
-            if (swsettings.AutoDiscovery_atLoad && Utility.isValidIP(network_info.IP))
-                DiscoveryDevice(DiscoveryMode.DISCOVERY_SN, (ulong)0, false);
+            netadapter = new NetworkAdapterManager(this);
         }
 
         public void Stop()

@@ -99,7 +99,7 @@ namespace veltaVik
             }
             else
             {
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 ServicePointManager.ServerCertificateValidationCallback += ValidateCallback;
                 WebRequest request = WebRequest.Create(swsettings.UpdateServer + script_string);
                 request.Timeout = 10000;

@@ -92,6 +92,9 @@ namespace NUCoreCommunication
                     byte[] name = Encoding.ASCII.GetBytes(Name);
                     Array.Copy(name, 0, reply, 10, Math.Min(name.Length, Math.Min(CommonDef.DSPNAME_MAXLEN, reply.Length - 10)));
                     return true;
+                case "DEVICE_DSPREADY":
+                    reply[2] = 1;                               // DSP ready (the device is up once it answers)
+                    return true;
                 case "MISC_ETHINFO":
                     IP.CopyTo(reply, 1);
                     Mask.CopyTo(reply, 5);
@@ -327,11 +330,11 @@ namespace NUCoreCommunication
             if (name == null) { }
             else if (name == "BROADCAST_SET_ETHINFO")
             {
+                dev.connected = dev.IP.SequenceEqual(req.Skip(9).Take(4));   // a new address drops the connection
                 Array.Copy(req, 9, dev.IP, 0, 4);
                 Array.Copy(req, 13, dev.Mask, 0, 4);
                 Array.Copy(req, 17, dev.Gateway, 0, 4);
                 dev.DHCP = (req[21] & 1) == 1;
-                dev.connected = false;
                 reply = new byte[Math.Max(snd.len_rcvd, 22)];
                 Array.Copy(req, reply, Math.Min(len, 22));
                 reply[0] = DevOpcode.BROADCAST_ACK_ETHINFO;
@@ -369,7 +372,7 @@ namespace NUCoreCommunication
                 if (ack != null)
                 {
                     string family = Family(name);
-                    reply = new byte[Math.Max(snd.len_rcvd, o + 2)];
+                    reply = new byte[Math.Max(snd.len_rcvd, hasID ? 6 : o + 2)];
                     if (family == "DEVICE_LOGENTRY")
                         dev.LogPage(req[1] | req[2] << 8 | req[3] << 16, reply);
                     else if (!dev.Describe(family, reply))

@@ -12,15 +12,15 @@ namespace CommonDefLibrary
         public static int LenSend_PININ_SET_DATA() { return 33; }
         public static int LenSend_PININ_GET_DATA() { return 10; }
         public static int LenSend_PININ_SET_CODECDATA() { return 11; }
-        public static int LenSend_PININ_SET_LABEL() { return 2; }
+        public static int LenSend_PININ_SET_LABEL() { return 34; }
         public static int LenSend_PININ_SET_MUTE() { return 17; }
         public static int LenSend_INMOD_SET_CONFIG() { return 19; }
-        public static int LenSend_INMOD_SET_ENABLEANDCONFIG() { return 20; }
-        public static int LenSend_INMOD_SET_MIXERXOMAP() { return 14; }
+        public static int LenSend_INMOD_SET_ENABLEANDCONFIG() { return 30; }
+        public static int LenSend_INMOD_SET_MIXERXOMAP() { return 53; }
         public static int LenSend_INMOD_GET_MIXERXOMAP() { return 14; }
         public static int LenSend_IOMOD_SET_GAINDELAY() { return 7; }
         public static int LenSend_INMOD_SET_EQ() { return 41; }
-        public static int LenSend_IOMOD_SET_EQMULTI_TAPS() { return 12; }
+        public static int LenSend_IOMOD_SET_EQMULTI_TAPS() { return 13; }
         public static int LenSend_IOMOD_SET_EQMULTI_HEADER() { return 31; }
         public static int LenSend_INMOD_GET_DATA() { return 10; }
         public static int LenSend_INMOD_GET_CONF() { return 2; }
@@ -35,7 +35,7 @@ namespace CommonDefLibrary
         public static int LenSend_INMOD_SET_RACE() { return 40; }
         public static int LenSend_INMOD_SET_UPMIXER() { return 42; }
         public static int LenSend_IOMOD_SET_BYPASSALL() { return 18; }
-        public static int LenSend_IOMOD_SET_FIRFILTER() { return 13; }
+        public static int LenSend_IOMOD_SET_FIRFILTER() { return 46; }
         public static int LenSend_IOMOD_GET_FIRCUSTOM() { return 3; }
         public static int LenSend_IOMOD_GET_FIRFILTER() { return 3; }
         public static int LenSend_IOMOD_SET_EQ() { return 12; }
@@ -79,7 +79,7 @@ namespace CommonDefLibrary
         public static int LenSend_GROUP_SET_ENABLE() { return 3; }
         public static int LenSend_GROUP_SET_GAINDELAY() { return 7; }
         public static int LenSend_GROUP_SET_PEQ() { return 21; }
-        public static int LenSend_GROUP_SET_LABEL() { return 2; }
+        public static int LenSend_GROUP_SET_LABEL() { return 34; }
         public static int LenSend_GROUP_GET_DATA() { return 3; }
         public static int LenSend_PRESET_SEND_LOAD() { return 3; }
         public static int LenSend_PRESET_SEND_SAVE() { return 3; }
@@ -122,7 +122,7 @@ namespace CommonDefLibrary
         public static int LenSend_IDENT_ACK_SETANCPATH_MIN() { return 7; }
         public static int LenSend_IDENT_GET_ANCPATH() { return 3; }
         public static int LenSend_IDENT_SEND_PHASECHECKSTART() { return 21; }
-        public static int LenSend_LICENCE_SEND_ARRAY() { return 1; }
+        public static int LenSend_LICENCE_SEND_ARRAY() { return 97; }
         public static int LenSend_LICENCE_GET_ARRAY() { return 1; }
         public static int LenSend_DEVINFO_GET_FWINFO() { return 1; }
         public static int LenSend_DEVINFO_SET_BOARDINFO() { return 163; }
@@ -132,7 +132,7 @@ namespace CommonDefLibrary
         public static int LenSend_DEVINFO_GET_IOINFO() { return 1; }
         public static int LenSend_DEVINFO_SET_IOINFO_HL() { return 7; }
         public static int LenSend_DEVINFO_GET_IOINFO_HL() { return 7; }
-        public static int LenSend_DEVINFO_SET_ADVBOARDINFO() { return 158; }
+        public static int LenSend_DEVINFO_SET_ADVBOARDINFO() { return 160; }
         public static int LenSend_DEVINFO_GET_ADVBOARDINFO() { return 2; }
         public static int LenSend_DEVINFO_SET_AUDIODATA() { return 41; }
         public static int LenSend_DEVINFO_GET_AUDIODATA() { return 1; }
@@ -154,7 +154,7 @@ namespace CommonDefLibrary
         public static int LenSend_DEVICE_SET_AMPLIMODETEST() { return 3; }
         public static int LenSend_DEVICE_SET_AUTOPOWERONTEST() { return 3; }
         public static int LenSend_DEVICE_SET_POTENTIOMETERTEST() { return 3; }
-        public static int LenSend_DEVICE_SET_SWLOG() { return 7; }
+        public static int LenSend_DEVICE_SET_SWLOG() { return 11; }
         public static int LenSend_DEVICE_SET_STARTDIAGNOSTICS() { return 21; }
         public static int LenSend_DEVICE_GET_DIAGNOSTICSREC() { return 8; }
         public static int LenSend_DEVICE_SET_PEAKEVALTEST() { return 3; }
@@ -185,7 +185,7 @@ namespace CommonDefLibrary
         public static int LenRcvd_INMOD_ACK_MIXERXOMAP() { return 53; }
         public static int LenRcvd_INMOD_ACK_DATA_NMA() { return 601; }
         public static int LenRcvd_INMOD_ACK_DATA_NANC() { return 601; }
-        public static int LenRcvd_INMOD_ACK_CONF() { return 35; }
+        public static int LenRcvd_INMOD_ACK_CONF() { return 67; }
         public static int LenRcvd_INMOD_ACK_NMRTCURVE() { return 1; }
         public static int LenRcvd_INMOD_ACK_ANCWFILTER() { return 2; }
         public static int LenRcvd_IOMOD_ACK_FIRCUSTOM() { return 16; }
@@ -236,7 +236,7 @@ namespace CommonDefLibrary
         public static int LenRcvd_DEVINFO_ACK_IOINFO() { return 7; }
         public static int LenRcvd_DEVINFO_SET_IOINFO_HL() { return 12; }
         public static int LenRcvd_DEVINFO_ACK_IOINFO_HL() { return 12; }
-        public static int LenRcvd_DEVINFO_ACK_ADVBOARDINFO() { return 158; }
+        public static int LenRcvd_DEVINFO_ACK_ADVBOARDINFO() { return 160; }
         public static int LenRcvd_DEVINFO_ACK_AUDIODATA() { return 41; }
         public static int LenRcvd_DEVICE_ACK_LOGENTRY() { return 233; }
         public static int LenRcvd_DEVICE_ACK_BOARDGAIN() { return 3; }
@@ -246,7 +246,7 @@ namespace CommonDefLibrary
         public static int LenRcvd_DEVINFO_ACK_OUTREFLVL() { return 321; }
         public static int LenRcvd_DEVICE_ACK_REPORTTEST() { return 30; }
         public static int LenRcvd_DEVICE_ACK_GPIOPARAMS() { return 40; }
-        public static int LenRcvd_DEVICE_ACK_AVAILABLEGPIO() { return 2; }
+        public static int LenRcvd_DEVICE_ACK_AVAILABLEGPIO() { return 50; }
         public static int LenRcvd_DEVICE_ACK_GPIOTEST() { return 2; }
         public static int LenRcvd_DEVICE_ACK_AMPLIMODETEST() { return 2; }
         public static int LenRcvd_DEVICE_ACK_AUTOPOWERONTEST() { return 2; }

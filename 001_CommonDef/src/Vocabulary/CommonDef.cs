@@ -5,7 +5,7 @@ namespace CommonDefLibrary
     // The shared constants of the devices and their protocol (the C++/CLI CommonDef the program is built on).
     public static class CommonDef
     {
-        public const int NUMCHDSP_MAX = 16;
+        public const int NUMCHDSP_MAX = 8;      // channels (bits) per byte of a channel mask
         public const int NUMCHDSP_MAX_HL = 32;
         public const int NUMCHSW_MAX = 32;
         public const int NUMCH_3_2 = 5;

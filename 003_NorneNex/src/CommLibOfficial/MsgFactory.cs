@@ -327,7 +327,7 @@ namespace veltaVik
 			send_data[1] = (byte)(page_info & 7);
 			if (all_data != null)
 			{
-				Array.Copy(send_data, 2, all_data, 2, len_send - 2);
+				Array.Copy(all_data, 2, send_data, 2, len_send - 2);
 			}
 			if (page_info == 0)
 			{
@@ -426,7 +426,7 @@ namespace veltaVik
 			send_data[1] = 128;
 			if (all_data != null)
 			{
-				Array.Copy(send_data, 2, all_data, 2, len_send - 2);
+				Array.Copy(all_data, 2, send_data, 2, len_send - 2);
 			}
 			ushort value = (ushort)rev;
 			byte[] bytes = BitConverter.GetBytes(value);

@@ -201,8 +201,11 @@ namespace veltaVik
             {
                 if (sm == null) continue;
                 if (sm.opcode != opcode) continue;
+                if (!sm.bProcess) return;           // a machine that has ended is not revived
                 if (err != ErrorLog.NO_ERROR)
                     sm.End(err);
+                else if (state == 0)                // no state named: the caller goes on with its next step
+                    sm.GoToNextStep();
                 else
                 {
                     sm.state = state;

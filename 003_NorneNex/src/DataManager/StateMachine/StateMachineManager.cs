@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Windows;
 using CommonDefLibrary;
@@ -69,16 +71,29 @@ namespace veltaVik.DataManager.StateMachine
             bProcess = true;
             context = SynchronizationContext.Current;
             int run = Interlocked.Increment(ref runs);
+            timeout = timeout_ms;
             timeout_timer = new Timer(_ => OnTimeout(run), null, timeout_ms, Timeout.Infinite);
         }
 
         private int runs;
+        private uint timeout;
+
+        // a machine started by this one, that hands control back to it, is still at work
+        private bool ChildAtWork()
+        {
+            IEnumerable<StateMachineManager> all = nucore.devices_list.SelectMany(d => d.sm_list)
+                .Concat(new StateMachineManager[] { nucore.sm_ChangeDHCP, nucore.sm_CreateLogZipFile, nucore.sm_ResolvesConflicts });
+            return all.Any(sm => sm != null && sm != this && sm.bProcess && sm.retstate != null && sm.retstate.opcode == opcode
+                && (sm.retstate.dev ?? sm.device) == device);
+        }
 
         private void OnTimeout(int run)
         {
             SendOrPostCallback end = _ =>
             {
-                if (bProcess && run == runs)
+                if (bProcess && run == runs && ChildAtWork())
+                    timeout_timer?.Change(timeout, Timeout.Infinite);      // a parent waits for its child
+                else if (bProcess && run == runs)
                     End(ErrorLog.DeviceTimeout);
             };
             if (context != null) context.Post(end, null);

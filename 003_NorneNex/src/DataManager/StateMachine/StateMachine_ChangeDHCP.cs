@@ -21,6 +21,7 @@ namespace veltaVik.DataManager.StateMachine
         private List<bool> dhcp_list;
         private int idx;
         private ErrorLog result;
+        private readonly Queue<Action> pending = new Queue<Action>();
 
         public StateMachine_ChangeDHCP(NUCoreApp obj, uint _opcode) : base(obj, null, _opcode)
         {
@@ -29,7 +30,10 @@ namespace veltaVik.DataManager.StateMachine
         public ErrorLog Init(List<DeviceParams> devices, List<bool> bDHCP, Window hWnd, StateMachineReturnState _state)
         {
             if (bProcess)
-                return ErrorLog.ERR_DEVICE_BUSY;
+            {
+                pending.Enqueue(() => Init(devices, bDHCP, hWnd, _state));     // its turn comes when this change ends
+                return ErrorLog.NO_ERROR;
+            }
             dev_list = devices ?? new List<DeviceParams>();
             dhcp_list = bDHCP ?? new List<bool>();
             Init((uint)(30000 * Math.Max(dev_list.Count, 1)));
@@ -92,6 +96,13 @@ namespace veltaVik.DataManager.StateMachine
                         End(result);
                     break;
             }
+        }
+
+        public override ErrorLog End(ErrorLog err = ErrorLog.NO_ERROR)
+        {
+            base.End(err);
+            if (pending.Count > 0) pending.Dequeue()();
+            return err;
         }
     }
 }

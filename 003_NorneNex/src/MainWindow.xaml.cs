@@ -93,7 +93,7 @@ namespace veltaVik
 
         private void OnWriteToDevice(object sender, RoutedEventArgs e)
         {
-            Selected.StateMachine_SendAllParams_Init(false);
+            Selected.StateMachine_SyncPCDev_Init(SyncDevPCMode.DEV_TO_PC, nucore.CurrLiveMem, nucore.CurrLiveMem, -1, -1, null, false);
         }
 
         private void OnUpdateFirmware(object sender, RoutedEventArgs e)

@@ -29,6 +29,7 @@ namespace NUCoreCommunication
         public int href;
         public Timer keepalive;
         public bool paused;
+        public bool streaming = true;       // the audio runs until the program stops it
         public int fw_records;
         // what the setters stored, by message family (the opcode name without SET/GET/ACK), latest last
         public readonly Dictionary<string, List<byte[]>> memory = new Dictionary<string, List<byte[]>>();
@@ -253,7 +254,7 @@ namespace NUCoreCommunication
                         if (dev == null || dev.paused) break;
                         RealTimeInfoMessage r = new RealTimeInfoMessage();
                         r.info.hRef = dev.href;
-                        r.info.bStreaming = true;
+                        r.info.bStreaming = dev.streaming;
                         Raise(r);
                         break;
                     }
@@ -355,6 +356,8 @@ namespace NUCoreCommunication
                 dev.memory[family].RemoveAll(m => SameAddress(m, stored, o, addr, hasID));
                 dev.memory[family].Add(stored);
                 dev.AddLogEntry((sec ? 0x100 : 0) | req[o], req, o + 1);
+                if (name == "MISC_SEND_STOPSTREAMING" || name == "MISC_SEND_STARTSTREAMING")
+                    dev.streaming = name == "MISC_SEND_STARTSTREAMING";
                 if (snd.len_rcvd == LenRcvd.MISC_SEND_ACKOK_HL)
                 {
                     reply = new byte[LenRcvd.MISC_SEND_ACKOK_HL];

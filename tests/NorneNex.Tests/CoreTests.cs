@@ -16,7 +16,7 @@ namespace NorneNex.Tests
     {
         readonly NUCoreCommClass core = new NUCoreCommClass();
         readonly BlockingCollection<GUIMessage> answers = new BlockingCollection<GUIMessage>();
-        static readonly byte[] IP_A = { 127, 0, 0, 2 };
+        static readonly byte[] IP_A = { 127, 1, 0, 2 };
         const int HREF = 77;
 
         public CoreTests() { core.CoreEvent += e => answers.Add(e); }
@@ -52,7 +52,7 @@ namespace NorneNex.Tests
             core.Post(new DiscoveryMessage(DiscoveryMode.DISCOVERY_SN, 0x0200, BitConverter.GetBytes(0UL), false, false));
             Assert.Equal(2, ((DiscoveredIPMessage)Next()).list.Count);
             core.Post(new DiscoveryMessage(DiscoveryMode.DISCOVERY_SN, 0x0200, BitConverter.GetBytes(0x100000002UL), false, false));
-            Assert.Equal(new byte[] { 127, 0, 0, 3 }, ((DiscoveredIPMessage)Next()).list.Single().address);
+            Assert.Equal(new byte[] { 127, 1, 0, 3 }, ((DiscoveredIPMessage)Next()).list.Single().address);
             Assert.Equal((int)ErrorLog.NoError, Connect(IP_A).err);
 
             byte[] d = null; int len = 0, len_rcvd = 0;

@@ -310,6 +310,11 @@ namespace veltaVik
                     nucore.StateMachine_ChangeDHCP_RcvdMessage(msg.rcvmsg.msg.data, msg.rcvmsg.msg.len);
                     if (bSuccess) bSuccess = false;
                 }
+                else if (msg.sndmsg.statemachineref == nucore.sm_ResolvesConflicts.opcode)
+                {
+                    bSMFlag = true;
+                    nucore.sm_ResolvesConflicts.GoToNextStep(msg.rcvmsg.msg.data, msg.rcvmsg.msg.len);
+                }
             }
 
             if (!bSMFlag)

@@ -8,11 +8,16 @@ namespace veltaVik
     {
         private double value;
         private bool bWaitBar;
+        private bool bMarquee;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
         public bool IsEnabled;
-        public bool IsMarquee;
+        public bool IsMarquee
+        {
+            get { return bMarquee; }
+            set { bMarquee = value; Changed(nameof(IsMarquee)); }
+        }
         public int TotPhase = 1;
         public int CurrPhase = 1;
 

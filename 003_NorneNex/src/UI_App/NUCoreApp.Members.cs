@@ -241,9 +241,12 @@ namespace veltaVik
             return false;
         }
 
+        // the conflicts of the devices found are resolved; the machine's end goes on with DiscoveryDevice_UpdateList_Part2
         public bool FindConflicts(bool bDoInitConfig)
         {
-            return FindConflicts(null, bDoInitConfig ? -1 : 0) > 0;
+            bool bConflict = FindConflicts(null, 0) > 0;
+            sm_ResolvesConflicts.Init(bDoInitConfig, new StateMachineReturnState());
+            return bConflict;
         }
 
         public int FindConflicts(DeviceParams device, int mode)

@@ -143,14 +143,14 @@ namespace veltaVik.DataManager.StateMachine
                     {
                         Byte[] tempCmd = null; int tlenCmd = 0; int maxsize = 0;
                         MsgFactory.Create_GetDeviceNameAndID(ref tempCmd, ref tlenCmd, ref maxsize);
-                        nucore.EnqueueMsg(device, opcode, PayloadVerMan.STANDARD, tempCmd, tlenCmd, maxsize, CommonDef.DEV_BROADCAST_ADDRESS, new AsyncModeMan(false, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.PAUSE_OFF, 10000);
+                        nucore.EnqueueMsg(curr_dev, opcode, PayloadVerMan.STANDARD, tempCmd, tlenCmd, maxsize, CommonDef.DEV_BROADCAST_ADDRESS, new AsyncModeMan(false, curr_dev.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.PAUSE_OFF, 10000);
                     }
                     break;
 
                 case ResolvesConflictsState.ReturnDeviceName:
                     if (curr_dev != null)
                     {
-                        MsgParser.Parse_GetDeviceNameAndID(rcvd, len, device.devinfo);
+                        MsgParser.Parse_GetDeviceNameAndID(rcvd, len, curr_dev.devinfo);
                         GoToNextStep();
                     }
                     break;

@@ -187,10 +187,10 @@ namespace veltaVik
             waitbar.StopWaitBar();
         }
 
-        // the device's setup changed since it was last finalized (or it was finalized now)
-        public void SetUnfinalized(bool bUnfinalized)
+        // the device's setup is finalized (true: after a finalize or a read of what it holds) or changed since (false)
+        public void SetUnfinalized(bool bFinalized)
         {
-            devinfo.bFinalized = !bUnfinalized;
+            devinfo.bFinalized = bFinalized;
         }
 
         // hands control to the state machine opcode of this device, at a state (a child machine ended with err)

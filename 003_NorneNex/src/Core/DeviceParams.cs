@@ -313,7 +313,7 @@ namespace veltaVik
                 else if (msg.sndmsg.statemachineref == nucore.sm_ResolvesConflicts.opcode)
                 {
                     bSMFlag = true;
-                    nucore.sm_ResolvesConflicts.GoToNextStep(msg.rcvmsg.msg.data, msg.rcvmsg.msg.len);
+                    if (nucore.sm_ResolvesConflicts.bProcess) nucore.sm_ResolvesConflicts.GoToNextStep(msg.rcvmsg.msg.data, msg.rcvmsg.msg.len);
                 }
             }
 
@@ -630,28 +630,28 @@ namespace veltaVik
 
         public void StateMachine_GetInitInfo_Init(bool bInit, bool bShowInEventView, bool bShortPath = false, int mockid = 0, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_GetInfo.state != 0)
+            if (sm_GetInfo.state != StateMachineManager.INACTIVE_STATE)
                 return;
             sm_GetInfo.Init(bInit, bShowInEventView, bShortPath, mockid, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
         }
 
         public ErrorLog StateMachine_FactoryDef_Init(bool bFromUI, bool bLast, int memID, System.Windows.Window hWnd, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_FactoryDef.state != 0)
+            if (sm_FactoryDef.state != StateMachineManager.INACTIVE_STATE)
                 return ErrorLog.ERR_DEVICE_BUSY;
             return sm_FactoryDef.Init(bFromUI, bLast, memID, hWnd, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
         }
 
         public ErrorLog StateMachine_SetBoardInfo_Init(SetBoardInfoEnum op_type, bool bIOInfo, bool bShowDone, bool bUpdateAtEnd, ulong[] new_licarray, System.Windows.Window hWnd = null, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_SetBrdInfo.state != 0)
+            if (sm_SetBrdInfo.state != StateMachineManager.INACTIVE_STATE)
                 return ErrorLog.ERR_DEVICE_BUSY;
             return sm_SetBrdInfo.Init(op_type, bIOInfo, bShowDone, bUpdateAtEnd, new_licarray, hWnd, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
         }
 
         public ErrorLog StateMachine_SwitchFirmware_Init(FWSwitch mode, System.Windows.Window hWnd, bool bUpdateInfo = false, bool bReconnect = true, bool bStreamOff = false, bool bDoInitDevConf = true, bool bFromRMA = false, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_SwitchFW.state != 0)
+            if (sm_SwitchFW.state != StateMachineManager.INACTIVE_STATE)
                 return ErrorLog.ERR_DEVICE_BUSY;
             return sm_SwitchFW.Init(mode, bUpdateInfo, bReconnect, bStreamOff, bDoInitDevConf, bFromRMA, hWnd, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
         }
@@ -666,35 +666,35 @@ namespace veltaVik
 
         public ErrorLog StateMachine_UpdateFirmware_Init(UpdateFWFunctionFlagInterface flag, string filename, System.Windows.Window hWnd = null, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_UpdateFW.state != 0)
+            if (sm_UpdateFW.state != StateMachineManager.INACTIVE_STATE)
                 return ErrorLog.ERR_DEVICE_BUSY;
             return sm_UpdateFW.Init(flag, filename, (hWnd == null) ? nucore.MainWin : hWnd, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
         }
 
         public void StateMachine_SyncPCDev_Init(SyncDevPCMode mode, int swlv, int dsplv, int start_iCh, int stop_iCh, List<GroupParams> group_list, bool bShowInEventView, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_SyncPcDev.state != 0)
+            if (sm_SyncPcDev.state != StateMachineManager.INACTIVE_STATE)
                 return;
             sm_SyncPcDev.Init(mode, swlv, dsplv, start_iCh, stop_iCh, group_list, bShowInEventView, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
         }
 
         public ErrorLog StateMachine_Finalize_Init(bool bShowMsg, bool bRemoveAtEnd, bool bOnClosing, bool bUseAutoSaveFinalize, System.Windows.Window hWnd, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_Finalize.state != 0)
+            if (sm_Finalize.state != StateMachineManager.INACTIVE_STATE)
                 return ErrorLog.ERR_DEVICE_BUSY;
             return sm_Finalize.Init(bShowMsg, bRemoveAtEnd, bOnClosing, bUseAutoSaveFinalize, hWnd, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
         }
 
         public ErrorLog StateMachine_ExportLog_Init(string filename, int iStart, int iStop, DevStatisticsInfo stat_info, System.Windows.Window hWnd, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_ExportLog.state != 0)
+            if (sm_ExportLog.state != StateMachineManager.INACTIVE_STATE)
                 return ErrorLog.ERR_DEVICE_BUSY;
             return sm_ExportLog.Init(filename, iStart, iStop, stat_info, hWnd, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
         }
 
         public ErrorLog StateMachine_WaitForDSPReady_Init(uint timeout, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_WaitForDSPReady.state != 0)
+            if (sm_WaitForDSPReady.state != StateMachineManager.INACTIVE_STATE)
                 return ErrorLog.ERR_DEVICE_BUSY;
             return sm_WaitForDSPReady.Init(timeout, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
         }
@@ -706,27 +706,27 @@ namespace veltaVik
 
         public void StateMachine_SyncDevPC_Init(SyncDevPCMode mode, int swlv, int dsplv, bool bRestoreLiveMem, bool bDoneInitSync, bool bUpdateGUI, bool bShowInEventView, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_SyncDevPC.state != 0)
+            if (sm_SyncDevPC.state != StateMachineManager.INACTIVE_STATE)
                 return;
             sm_SyncDevPC.Init(mode, swlv, dsplv, bRestoreLiveMem, bDoneInitSync, bUpdateGUI, bShowInEventView, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
         }
         public ErrorLog StateMachine_SendAllParams_Init(bool bFromUpdaFW, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_SendAllParams.state != 0)
+            if (sm_SendAllParams.state != StateMachineManager.INACTIVE_STATE)
                 return ErrorLog.ERR_DEVICE_BUSY;
             return sm_SendAllParams.Init(bFromUpdaFW, null, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
 
         }
         public ErrorLog StateMachine_SyncAndExport_Init(string filename, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_SyncAndExport.state != 0)
+            if (sm_SyncAndExport.state != StateMachineManager.INACTIVE_STATE)
                 return ErrorLog.ERR_DEVICE_BUSY;
             return sm_SyncAndExport.Init(filename, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
         }
 
         public ErrorLog StateMachine_ImportAndSync_Init(string filename, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
-            if (sm_ImportAndSync.state != 0)
+            if (sm_ImportAndSync.state != StateMachineManager.INACTIVE_STATE)
                 return ErrorLog.ERR_DEVICE_BUSY;
             return sm_ImportAndSync.Init(filename, null, new StateMachineReturnState(_parent_opcode, _parent_retstate, _parent_dev));
         }

@@ -566,12 +566,13 @@ namespace veltaVik
 
         public void StateMachine_ChangeDHCP_RcvdMessage(byte[] rcvd, int len)
         {
-            this.sm_ChangeDHCP.GoToNextStep(rcvd, len);
+            if (this.sm_ChangeDHCP.bProcess) this.sm_ChangeDHCP.GoToNextStep(rcvd, len);
         }
 
         public void StateMachine_ChangeDHCP_ConnectedDevice(DeviceParams dev, bool bRet)
         {
             dev.waitbar.StopWaitBar();
+            if (!this.sm_ChangeDHCP.bProcess) return;
             this.sm_ChangeDHCP.state++;
             this.sm_ChangeDHCP.Process(null, bRet == true ? 2 : 1);
         }

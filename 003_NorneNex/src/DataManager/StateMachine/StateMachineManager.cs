@@ -35,7 +35,7 @@ namespace veltaVik.DataManager.StateMachine
     // moves the machine to its next step. A machine that has not ended when its time is out ends with a timeout error.
     public class StateMachineManager
     {
-        public const int INACTIVE_STATE = 0;
+        public const int INACTIVE_STATE = -1;     // no step: each machine's first step is 0
 
         public NUCoreApp nucore;
         public DeviceParams device;

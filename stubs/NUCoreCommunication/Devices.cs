@@ -399,7 +399,6 @@ namespace NUCoreCommunication
             }
             rcv.msg.data = reply;
             rcv.msg.len = reply.Length;
-            if (Environment.GetEnvironmentVariable("STANDIN_TRACE") != null) Console.Error.WriteLine("TRACE " + dev.Name + " sm=" + snd.statemachineref.ToString("X") + " " + (name ?? "?") + " len=" + len + "/" + snd.len_rcvd + " -> " + type + " " + reply.Length);
             Raise(new BlockingMessage(type, snd, rcv));
         }
 

@@ -479,7 +479,17 @@ namespace veltaVik.DataManager.StateMachine
                 case SyncDevPCState.ReturnAudioData:
                     if (bReply) MsgParser.Parse_GetAudioDataInfo(device.FWRevision, rcvd, len, device.devinfo.audio_settings,
                         ref device.genparams.bFIRAlign, ref device.genparams.bLimAlign, ref device.genparams.bLimHWAlign, device.genparams.source);
-                    state = (int)SyncDevPCState.ReqMasterGain;
+                    idx_ch = 0;
+                    state = (int)(device.NumPinOut > 0 ? SyncDevPCState.ReqAmpliList : SyncDevPCState.ReqMasterGain);
+                    Process();
+                    return;
+                case SyncDevPCState.ReqAmpliList:
+                    // each output pin's amplifier configuration (with its available amplifiers), as SyncPcDev writes it
+                    MsgFactory.Create_GetPinAmpliConfig(device.FWRevision, device.count_msg, ich, idx_ch, ref msg, ref msg_len, ref len_rcvd, ref ver);
+                    break;
+                case SyncDevPCState.ReturnAmpliList:
+                    if (bReply) MsgParser.Parse_GetPinAmpliConfig(device.FWRevision, rcvd, len, ref device.pin_amplifier[idx_ch]);
+                    state = (int)(++idx_ch < device.NumPinOut ? SyncDevPCState.ReqAmpliList : SyncDevPCState.ReqMasterGain);
                     Process();
                     return;
                 case SyncDevPCState.ReqMasterGain:

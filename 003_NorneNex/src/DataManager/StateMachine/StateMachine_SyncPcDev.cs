@@ -195,6 +195,7 @@ namespace veltaVik.DataManager.StateMachine
 			idx_out_ch = -1;
 			init_data = new InitData();
 			init_data.mode = mode;
+			group_msgs = null;
 			init_data.bRestartStreaming = device.IsStreaming;
 			init_data.bShowInEventView = bShowInEventView;
 			init_data.swlv = swlv;
@@ -1532,9 +1533,27 @@ namespace veltaVik.DataManager.StateMachine
 					break;
 
 				case SyncPCDevState.SendGroupData:		//Update Relative Level
-					GoToNextStep();
+					{
+						// the group messages name no level: the groups of the current level, one message a reply
+						if (group_msgs == null)
+						{
+							group_msgs = new Queue<Tuple<byte[], int>>();
+							if (idx_lv == nucore.CurrLiveMem)
+								foreach (GroupParams g in init_data.group_list)
+									GroupDataMsgs(g, g.live[idx_lv]);
+						}
+						if (group_msgs.Count == 0)
+						{
+							group_msgs = null;
+							GoToNextStep();
+							break;
+						}
+						Tuple<byte[], int> m = group_msgs.Dequeue();
+						nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, m.Item1, m.Item1.Length, m.Item2, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg));
+					}
 					break;
 				case SyncPCDevState.EndLoopLv_Data:	//Check if to cycle on all Live, return to first or end
+							if (group_msgs != null) { state = (int)SyncPCDevState.SendGroupData; Process(); break; }
 							if (++idx_lv < init_data.stopLive && init_data.mode != Shared.SyncDevPCMode.PRESET_RESTORE)
 							{
 								state = (int)SyncPCDevState.FirstEntryLoopLv_Data;
@@ -1977,6 +1996,27 @@ namespace veltaVik.DataManager.StateMachine
 		}
 
 		#region HELP FUNCTIONS
+		private Queue<Tuple<byte[], int>> group_msgs;
+
+		// a group's label, enables, gain, delay and PEQ bands, each with the length of its reply
+		private void GroupDataMsgs(GroupParams g, Shared.GroupPresetParams p)
+		{
+			byte[] msg; int len, len_rcvd;
+			MsgFactory.Create_SendGroupLabel(device.Protocol, g.ID, g.label, out msg, out len, out len_rcvd);
+			group_msgs.Enqueue(Tuple.Create(msg, len_rcvd));
+			MsgFactory.Create_SendGroupParamsEnable(device.Protocol, device.FWRevision, false, g.ID, p, out msg, out len, out len_rcvd);
+			group_msgs.Enqueue(Tuple.Create(msg, len_rcvd));
+			MsgFactory.Create_SendGroupGainDelay(device.Protocol, device.FWRevision, false, g.ID, p.group_gain.gain, true, out msg, out len, out len_rcvd);
+			group_msgs.Enqueue(Tuple.Create(msg, len_rcvd));
+			MsgFactory.Create_SendGroupGainDelay(device.Protocol, device.FWRevision, false, g.ID, p.group_delay.delay_time, false, out msg, out len, out len_rcvd);
+			group_msgs.Enqueue(Tuple.Create(msg, len_rcvd));
+			for (int b = 0; b < p.group_peq.Length; b++)
+			{
+				MsgFactory.Create_SendGroupEQ(device.Protocol, device.FWRevision, false, g.ID, b, p.group_peq[b], out msg, out len, out len_rcvd);
+				group_msgs.Enqueue(Tuple.Create(msg, len_rcvd));
+			}
+		}
+
 		private bool SyncBlockData(ApplicationTab tab)
 		{
 			GenericBlockParams block_params = device.GetBlock(tab);

@@ -138,9 +138,8 @@ namespace veltaVik
 
         public MessageBoxResult ShowMessageBox(Window hWnd, MessageBoxType type, MessageBoxButton button, string text, string caption = null, bool bDontShowAgain = false, MessageBoxResult? defres = null)
         {
-            string name = type.ToString().ToUpperInvariant();
-            MessageBoxImage image = name.Contains("ERR") ? MessageBoxImage.Error : name.Contains("WARN") ? MessageBoxImage.Warning
-                : name.Contains("QUESTION") ? MessageBoxImage.Question : MessageBoxImage.Information;
+            MessageBoxImage image = type == MessageBoxType.Error ? MessageBoxImage.Error : type == MessageBoxType.Warning ? MessageBoxImage.Warning
+                : type == MessageBoxType.Question || type == MessageBoxType.CONFIRMATION ? MessageBoxImage.Question : MessageBoxImage.Information;
             return MessageBox.Show(hWnd ?? this, text ?? string.Empty, caption ?? Title, button, image, defres ?? MessageBoxResult.None);
         }
 

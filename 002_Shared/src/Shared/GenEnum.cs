@@ -154,7 +154,7 @@ namespace Shared
         BAD_FILE_CORRUPTED = 10,
         BAD_FILE_SEARCH = 11,
         BAD_XOR_NODE = 12,
-        NO_ERROR = 13,
+        NO_ERROR = SUCCESS,
         READ_FILE_ERROR = 14,
         UNEXPECTED = 15
     }
@@ -269,9 +269,9 @@ namespace Shared
         feet,
         samples,
         unknown = -1,
-        MS = 5,
-        SAMPLE = 6,
-        milli_sec = 7,
+        MS = msec,
+        SAMPLE = samples,
+        milli_sec = msec,
         sec = 8
     }
 
@@ -319,11 +319,11 @@ namespace Shared
         Nope = 0,
         SetFix = 1,
         Check_n_setfix = 2,
-        CHECKHWFIX_MPDSP_QUEST = 3,
-        CHECK_THROUGH_DEVICE = 4,
-        CHECK_THROUGH_SERVER = 5,
-        ChangeHWFix = 6,
-        NoCheck = 7
+        CHECKHWFIX_MPDSP_QUEST = Check_n_setfix,
+        CHECK_THROUGH_DEVICE = SetFix,
+        CHECK_THROUGH_SERVER = Check_n_setfix,
+        ChangeHWFix = SetFix,
+        NoCheck = Nope
     }
 
     public enum UpdateFW_UpgradeRuleEnum
@@ -331,11 +331,11 @@ namespace Shared
         Nope = 0,
         OnlyUpgrade = 1,      
         ifVerDifferent = 2,
-        NONE = 3,
-        PERMIT_ONLY_DOWNGRADE = 4,
-        PERMIT_ONLY_UPGRADE = 5,
-        UPGRADE_DOWNGRADE_FWTYPE = 6,
-        UPGRADE_DOWNGRADE_FWTYPE_WITH_HWSYNCTO = 7
+        NONE = Nope,
+        PERMIT_ONLY_DOWNGRADE = ifVerDifferent,
+        PERMIT_ONLY_UPGRADE = OnlyUpgrade,
+        UPGRADE_DOWNGRADE_FWTYPE = ifVerDifferent,
+        UPGRADE_DOWNGRADE_FWTYPE_WITH_HWSYNCTO = ifVerDifferent
     }
 
     public enum ZoomOrMoveEnum
@@ -444,7 +444,7 @@ namespace Shared
         On,
         Disable,
         NA = 3,
-        UNSET = 4
+        UNSET = NA
     }
 
     public enum TestType

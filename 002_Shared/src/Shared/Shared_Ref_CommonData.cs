@@ -7,17 +7,17 @@ namespace Shared
         Information,
         Question,
         CONFIRMATION = 4,
-        Confirmation = 5,
+        Confirmation = CONFIRMATION,
         ERROR = Error,
-        ERROR_MESSAGE = 6,
+        ERROR_MESSAGE = Error,
         INFORMATION = Information,
-        Info = 7,
-        MB_ERROR = 8,
+        Info = Information,
+        MB_ERROR = Error,
         NORMAL = 9,
         OK = 10,
-        Question2 = 11,
+        Question2 = Question,
         SUCCESS = 12,
-        WARNING_MESSAGE = 13
+        WARNING_MESSAGE = Warning
     }
 
     public enum MsgHelpID
@@ -359,11 +359,11 @@ namespace Shared
         Finalize,
         Update,
         Standby,
-        OnlineFirmwareUpdate = 5,
-        SWITCH_ONLY = 6,
-        SWITCH_led = 7,
-        SWITCH_sleep = 8,
-        SWITCH_update = 9
+        OnlineFirmwareUpdate = Update,
+        SWITCH_ONLY = Finalize,
+        SWITCH_led = LED,
+        SWITCH_sleep = Standby,
+        SWITCH_update = Update
     }
 
     public enum LogoIconState
@@ -396,9 +396,9 @@ namespace Shared
         Unlocked = 0,
         FullLocked = 1,
         NONE = 2,
-        USER_EDITABLE = 3,
+        USER_EDITABLE = Unlocked,
         __NULL = 4,
-        locked = 5,
+        locked = FullLocked,
         unlocked = Unlocked
     }
 
@@ -431,7 +431,7 @@ namespace Shared
         ADC, //(A/D Converter)
         DAC, //(D/A Converter)
         PREMIC,
-        AMPLIFIER = 4
+        AMPLIFIER = Ampl
     }
 
     public enum MixerMatrixType

@@ -21,16 +21,17 @@ namespace NUCoreCommunication
         public byte[] IP, Mask, Gateway, MAC;
         public bool DHCP;
         public int ManID, ID;
-        public byte FWType, HWIn, HWOut, InMod, OutMod, Presets;
+        public byte FWType, HWIn, HWOut, InMod, OutMod, Presets, MCU, Interfaces;
         public ushort Major, Minor, Build, Revision;
         public string Name;
+        public string FactoryName;
+        public int FactoryID;
 
         public bool connected;
         public int href;
         public Timer keepalive;
         public bool paused;
         public bool streaming = true;       // the audio runs until the program stops it
-        public int fw_records;
         // what the setters stored, by message family (the opcode name without SET/GET/ACK), latest last
         public readonly Dictionary<string, List<byte[]>> memory = new Dictionary<string, List<byte[]>>();
         // the device's log: one 16-byte entry (id, time stamp, first bytes of the message) for each message it executed
@@ -58,8 +59,11 @@ namespace NUCoreCommunication
                     ID = (int)x.Attribute("ID"),
                     HWIn = (byte)(int)x.Attribute("HWIn"), HWOut = (byte)(int)x.Attribute("HWOut"),
                     InMod = (byte)(int)x.Attribute("InMod"), OutMod = (byte)(int)x.Attribute("OutMod"),
-                    Presets = (byte)(int)x.Attribute("Presets")
+                    Presets = (byte)(int)x.Attribute("Presets"),
+                    MCU = (byte)(int)x.Attribute("MCU"), Interfaces = Convert.ToByte((string)x.Attribute("Interfaces"), 16)
                 });
+                list[list.Count - 1].FactoryName = list[list.Count - 1].Name;
+                list[list.Count - 1].FactoryID = list[list.Count - 1].ID;
             }
             return list;
         }
@@ -83,7 +87,8 @@ namespace NUCoreCommunication
                 case "DEVINFO_BOARDINFO":
                     reply[3] = HWIn;
                     reply[4] = HWOut;
-                    reply[9] = 1 << 2;                          // ethernet
+                    reply[6] = MCU;
+                    reply[9] = Interfaces;                      // bit 0 RS232, 1 RS485, 2 ethernet, 3 USB, 4 bluetooth
                     BitConverter.GetBytes(SN).CopyTo(reply, 11);
                     BitConverter.GetBytes((ushort)ManID).CopyTo(reply, 19);
                     Encoding.ASCII.GetBytes(Name.Length > 20 ? Name.Substring(0, 20) : Name).CopyTo(reply, 21);
@@ -178,8 +183,8 @@ namespace NUCoreCommunication
                         DiscoveryMessage d = (DiscoveryMessage)msg;
                         DiscoveredIPMessage r = new DiscoveredIPMessage();
                         ulong sn = d.SN != null && d.SN.Length >= 8 ? BitConverter.ToUInt64(d.SN, 0) : 0;
-                        if (!cancelled)
-                            foreach (StandInDevice dev in devices.Where(x => sn == 0 || x.SN == sn))
+                        if (!cancelled)     // the devices of the manufacturer asked for (its high byte) answer
+                            foreach (StandInDevice dev in devices.Where(x => (sn == 0 || x.SN == sn) && (x.ManID & 0xFF00) == (d.manID & 0xFF00)))
                                 r.list.Add(new DiscoverdDeviceInfoMsgMan
                                 {
                                     address = (byte[])dev.IP.Clone(), port = CommonDef.DEFAULT_DEVPORT_COMM, SN = dev.SN,
@@ -229,7 +234,7 @@ namespace NUCoreCommunication
                         DeviceCommandMessage c = (DeviceCommandMessage)msg;
                         StandInDevice dev = Connected(c.href).FirstOrDefault();
                         ConnectionInfoMessage r = new ConnectionInfoMessage(GUIEventTypeEnum.EV_BOARD_DEVICE_CONNECT_RETURN, c.href);
-                        r.sm_opcode = 0xE023;
+                        r.sm_opcode = (uint)c.value;        // the machine the request names
                         r.err = dev == null ? (int)ErrorLog.NOT_CONNECTED : (int)ErrorLog.NoError;
                         if (dev != null) { r.SN = dev.SN; r.dstIP = (byte[])dev.IP.Clone(); r.port = CommonDef.DEFAULT_DEVPORT_COMM; r.handle_ret = new UIntPtr((uint)devices.IndexOf(dev) + 1); }
                         Raise(r);
@@ -276,6 +281,7 @@ namespace NUCoreCommunication
                         UpdateFWRecordsMessage u = (UpdateFWRecordsMessage)msg;
                         StandInDevice dev = Connected(u.href).FirstOrDefault();
                         UpdateFWParamsMessage r = new UpdateFWParamsMessage { handle = u.href, statemachineref = u.statemachineref, err = (int)ErrorLog.NoError };
+                        byte[] version = null;
                         if (dev == null) r.err = (int)ErrorLog.NOT_CONNECTED;
                         for (int i = 0; dev != null && i < u.records.Count; i++)
                         {
@@ -287,14 +293,23 @@ namespace NUCoreCommunication
                                 r.err = (int)ErrorLog.ChecksumFailed;
                                 break;
                             }
-                            dev.fw_records++;
+                            if (rec.type == 0 && rec.address == FW_VERSION_ADDRESS && rec.len >= 8)
+                                version = rec.data;
                             Raise(new ProcEventMessage { href = u.href, value = 100.0 * (i + 1) / u.records.Count });
+                        }
+                        if (r.err == (int)ErrorLog.NoError && version != null)
+                        {
+                            dev.Major = BitConverter.ToUInt16(version, 0); dev.Minor = BitConverter.ToUInt16(version, 2);
+                            dev.Build = BitConverter.ToUInt16(version, 4); dev.Revision = BitConverter.ToUInt16(version, 6);
                         }
                         Raise(r);
                         break;
                     }
             }
         }
+
+        // a firmware image states its version in a data record at this address (major, minor, build, revision)
+        private const ushort FW_VERSION_ADDRESS = 0xFFF8;
 
         // a request that MsgFactory built: a setter is stored and acknowledged, a getter answered from the device's state
         private void HandleBlocking(BlockingMessage bm)
@@ -358,6 +373,12 @@ namespace NUCoreCommunication
                 dev.AddLogEntry((sec ? 0x100 : 0) | req[o], req, o + 1);
                 if (name == "MISC_SEND_STOPSTREAMING" || name == "MISC_SEND_STARTSTREAMING")
                     dev.streaming = name == "MISC_SEND_STARTSTREAMING";
+                if (name == "MISC_SEND_FACTORYRESET")      // back to what it held when it left the factory
+                {
+                    dev.memory.Clear();
+                    dev.Name = dev.FactoryName;
+                    dev.ID = dev.FactoryID;
+                }
                 if (snd.len_rcvd == LenRcvd.MISC_SEND_ACKOK_HL)
                 {
                     reply = new byte[LenRcvd.MISC_SEND_ACKOK_HL];

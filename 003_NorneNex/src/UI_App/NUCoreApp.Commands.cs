@@ -25,7 +25,7 @@ namespace veltaVik
             switch (opcode)
             {
                 case CMD_RESET_COMM:
-                    if (nucom != null) nucom.Post(new DeviceCommandMessage(GUIEventTypeEnum.Request_RestartTCP, device.GetHashCode(), 0));
+                    if (nucom != null) nucom.Post(new DeviceCommandMessage(GUIEventTypeEnum.Request_RestartTCP, device.GetHashCode(), (int)Opcode.STATEMACHINE_RESTARTTCP));
                     return ErrorLog.OK;
                 case CMD_REMOVE_DEVICE:
                 case ObjectCode.Management_Remove_Device:

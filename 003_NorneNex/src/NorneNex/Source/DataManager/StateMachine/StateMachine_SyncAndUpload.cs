@@ -85,7 +85,7 @@ namespace veltaVik.DataManager.StateMachine
                         string target_devfile = device.GetTmpExportFileName();
 
                         nucore.SaveDeviceInFile(target_devfile, device.ID);
-                        nucore.UploadFileServer(ref_hWnd, ServerMsgType.UPLOAD_DEVICE_FILE, target_devfile, snstring);
+                        ErrorLog err_up = nucore.UploadFileServer(ref_hWnd, ServerMsgType.UPLOAD_DEVICE_FILE, target_devfile, snstring);
                         
                         // Delete tmp file after uploading
                         try
@@ -94,6 +94,11 @@ namespace veltaVik.DataManager.StateMachine
                         }
                         catch (Exception)
                         {
+                        }
+                        if (err_up != ErrorLog.TOPAS_NoError)      // the end reports the upload's result
+                        {
+                            End(err_up);
+                            break;
                         }
                     }
                     GoToNextStep();

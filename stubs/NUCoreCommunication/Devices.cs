@@ -32,6 +32,7 @@ namespace NUCoreCommunication
         public Timer keepalive;
         public bool paused;
         public bool streaming = true;       // the audio runs until the program stops it
+        public bool bootloader;             // it runs its bootloader (firmware type 0), not its firmware
         // what the setters stored, by message family (the opcode name without SET/GET/ACK), latest last
         public readonly Dictionary<string, List<byte[]>> memory = new Dictionary<string, List<byte[]>>();
         // the device's log: one 16-byte entry (id, time stamp, first bytes of the message) for each message it executed
@@ -78,7 +79,9 @@ namespace NUCoreCommunication
                     BitConverter.GetBytes(Build).CopyTo(reply, 3);
                     BitConverter.GetBytes(Minor).CopyTo(reply, 5);
                     BitConverter.GetBytes(Major).CopyTo(reply, 7);
-                    reply[9] = (byte)(FWType & 0x3F);
+                    reply[9] = (byte)(bootloader ? 0 : FWType & 0x3F);
+                    BitConverter.GetBytes(Revision).CopyTo(reply, 24);      // the image it runs: revision and type
+                    reply[26] = (byte)(FWType & 0x3F);
                     reply[13] = OutMod;
                     reply[14] = InMod;
                     reply[15] = OutMod;
@@ -232,7 +235,8 @@ namespace NUCoreCommunication
                 case GUIEventTypeEnum.Request_RestartTCP:
                     {
                         DeviceCommandMessage c = (DeviceCommandMessage)msg;
-                        StandInDevice dev = Connected(c.href).FirstOrDefault();
+                        StandInDevice dev = devices.Find(x => x.href == c.href);    // the connection of href opened again
+                        if (dev != null) dev.connected = true;
                         ConnectionInfoMessage r = new ConnectionInfoMessage(GUIEventTypeEnum.EV_BOARD_DEVICE_CONNECT_RETURN, c.href);
                         r.sm_opcode = (uint)c.value;        // the machine the request names
                         r.err = dev == null ? (int)ErrorLog.NOT_CONNECTED : (int)ErrorLog.NoError;
@@ -373,6 +377,8 @@ namespace NUCoreCommunication
                 dev.AddLogEntry((sec ? 0x100 : 0) | req[o], req, o + 1);
                 if (name == "MISC_SEND_STOPSTREAMING" || name == "MISC_SEND_STARTSTREAMING")
                     dev.streaming = name == "MISC_SEND_STARTSTREAMING";
+                if (name == "MISC_SET_FWMODE" && (req[1] & 7) != 0)     // 1 recovery (its bootloader), 2 its firmware
+                    dev.bootloader = (req[1] & 7) == 1;
                 if (name == "MISC_SEND_FACTORYRESET")      // back to what it held when it left the factory
                 {
                     dev.memory.Clear();

@@ -27,7 +27,7 @@ namespace CommonDefLibrary
         EB4000Plus = 14,
         FAKE = 15,
         FW2019 = 16,
-        FW_BACKUP = 17,
+        FW_BACKUP = BOOTLOADER,
         FW_CACHE = 18,
         FW_HI = 19,
         FW_HI_CACHE = 20,

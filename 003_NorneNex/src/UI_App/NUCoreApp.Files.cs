@@ -8,7 +8,7 @@ namespace veltaVik
 {
     // Device files: a header (the file revision the program writes, the manufacturer, the channels of the
     // legacy layout) followed by the device's setup as DeviceParams.SaveSystemSetup writes it and
-    // DeviceParams.LoadSystemSetup reads it.
+    // DeviceParams.LoadSystemSetup reads it, its blocks' data, HW presets and links, and the program's groups.
     public partial class NUCoreApp
     {
         private DeviceParams GetDeviceFromID(int devID)
@@ -19,20 +19,30 @@ namespace veltaVik
             return null;
         }
 
+        // the setup, then each block's data of each live memory, the blocks' HW presets and their links
         private void WriteDevice(BinaryWriter bw, DeviceParams device, bool bOnlyPrData)
         {
             bw.Write(SWCompVersion.GetSWRevChange(CompVersion.FILEDEVICE, man.ID));
             bw.Write(man.ID);
             bw.Write(CommonDef.NUMCHDSP_MAX);
             device.SaveSystemSetup(bw, man.ID, bOnlyPrData);
+            for (int lv = 0; lv < device.NumLiveMem; lv++)
+                device.SaveLiveMemDataInFile(bw, lv, GenericBlockParams.ALLCHANNELDEFINE);
+            device.SaveHWPresetDataInFile(bw, GenericBlockParams.ALLCHANNELDEFINE);
+            device.SaveLinkBlockInFile(bw);
         }
 
-        private void ReadDevice(BinaryReader br, DeviceParams device, bool bOnlyPrData)
+        private int ReadDevice(BinaryReader br, DeviceParams device, bool bOnlyPrData)
         {
             int rev = br.ReadInt32();
             int mainid = br.ReadInt32();
             int maxch_legacy = br.ReadInt32();
             device.LoadSystemSetup(br, rev, mainid, maxch_legacy, bOnlyPrData);
+            for (int lv = 0; lv < device.NumLiveMem; lv++)
+                device.LoadLiveMemDataFromFile(rev, br, lv, GenericBlockParams.ALLCHANNELDEFINE, device.NumModMax);
+            device.LoadHWPresetDataFromFile(rev, br, GenericBlockParams.ALLCHANNELDEFINE);
+            device.LoadLinkBlockFromFile(rev, br);
+            return rev;
         }
 
         public bool SaveDeviceInFile(string filename, int devID)
@@ -43,7 +53,10 @@ namespace veltaVik
             try
             {
                 using (BinaryWriter bw = new BinaryWriter(new FileStream(filename, FileMode.Create, FileAccess.Write)))
+                {
                     WriteDevice(bw, device, false);
+                    groups.SaveInFile(bw);
+                }
                 return true;
             }
             catch (Exception e)
@@ -53,7 +66,8 @@ namespace veltaVik
             }
         }
 
-        // loads a device file into the device devID (or into target); bOnlyPrData: only the presets' data
+        // loads a device file into the device devID (or into target); bOnlyPrData: only the presets' data, the device
+        // keeps its own identity (the whole file is read into a device of its own, then its presets' data copied)
         public ErrorLog LoadDeviceFromFile(string filename, int devID, DeviceParams target = null, Window hWnd = null,
             WaitingParamsInterface progress = null, int lv = 0, bool bOnlyPrData = false)
         {
@@ -65,8 +79,10 @@ namespace veltaVik
             try
             {
                 if (progress != null) progress.StartWaitBar();
+                DeviceParams file_dev = bOnlyPrData ? new DeviceParams(this, DeviceGender.NONE, 0) : device;
                 using (BinaryReader br = new BinaryReader(new FileStream(filename, FileMode.Open, FileAccess.Read)))
-                    ReadDevice(br, device, bOnlyPrData);
+                    groups.LoadFromFile(br, ReadDevice(br, file_dev, false));
+                if (bOnlyPrData) CopyDevice(file_dev, device, lv, true, false, false);
                 SetUnsaved();
                 return ErrorLog.OK;
             }

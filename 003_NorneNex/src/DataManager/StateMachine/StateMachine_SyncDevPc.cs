@@ -722,6 +722,7 @@ namespace veltaVik.DataManager.StateMachine
                         {
                             LoadBlock(ApplicationTab.GAIN_IN, tmp.gain.param, tmp.gain.bBypass);
                             LoadBlock(ApplicationTab.DELAY_IN, tmp.delay.param, tmp.delay.bBypass);
+                            device.SetLinkBlocks(lv, idx_ch, 0, tmp.link_list);      // the blocks' links, as the write sends them
                         }
                     }
                     GoToNextStep();
@@ -857,6 +858,7 @@ namespace veltaVik.DataManager.StateMachine
                             LoadBlock(ApplicationTab.PHASE_INVERT, tmp.phase.param, tmp.phase.bBypass);
                             LoadBlock(ApplicationTab.LIMITER, tmp.limiter.param, tmp.limiter.bBypass);
                             LoadBlock(ApplicationTab.COMPRESSOR, tmp.compressor.param, tmp.compressor.bBypass);
+                            device.SetLinkBlocks(lv, idx_ch, 1, tmp.link_list);
                         }
                     }
                     state = (int)SyncDevPCState.ReqEQOut1;

@@ -1122,7 +1122,7 @@ namespace veltaVik.DataManager.StateMachine
 						else
 						{
 							device.devinfo.IsSync = true;
-							nucore.LoadDeviceFromFile(filename_dev, device.ID);
+							nucore.LoadDeviceFromFile(filename_dev, device.ID, null, null, null, 0, true);
 							GoToNextStep();
 						}
 					}

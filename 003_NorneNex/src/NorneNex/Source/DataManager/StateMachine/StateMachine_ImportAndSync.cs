@@ -53,7 +53,7 @@ namespace veltaVik.DataManager.StateMachine
 
                         if (device.IsReal)
                         {
-                            err = nucore.LoadDeviceFromFile(filename, device.ID, null, null, null);
+                            err = nucore.LoadDeviceFromFile(filename, device.ID, null, null, null, 0, true);
                         }
 
                         if (err == 0)
@@ -96,7 +96,7 @@ namespace veltaVik.DataManager.StateMachine
 
                         if (device.IsReal)
                         {
-                            err = nucore.LoadDeviceFromFile(filename, device.ID, null, null, null);
+                            err = nucore.LoadDeviceFromFile(filename, device.ID, null, null, null, 0, true);
                         }
 
                         if (err == 0)

@@ -209,7 +209,14 @@ namespace veltaVik
         public void CloseAllChild(DeviceParams device, bool bFromRMA) { UpdateDeviceList(); }
         public bool GetSpeakerBlockView(int ch) { return false; }
         public void AddWorkspaceItem(DeviceParams device, bool saveAfterAdd) { UpdateDeviceList(); }
-        public bool SendNewParams(bool bAsk) { return true; }
+        // after a firmware update: the PC's parameters go to the current device if the user wants them there
+        public bool SendNewParams(bool bAsk)
+        {
+            if (bAsk && ShowMessageBox(this, MessageBoxType.Question, MessageBoxButton.YesNo, nucore.lang.GetMsg(MsgID.DOYOUWANTSYNCHDSP)) != MessageBoxResult.Yes)
+                return false;
+            nucore.CurrentDevice.StateMachine_SyncPCDev_Init(SyncDevPCMode.DEV_TO_PC, nucore.CurrLiveMem, nucore.CurrLiveMem, -1, -1, null, false);
+            return true;
+        }
         public void ShowAdminSettings(DeviceParams device) { Status("Admin settings: " + (nucore.admin.IsLoaded ? "loaded" : "not loaded")); }
         public void ShowEnterSpeakerSN(DeviceParams device) { Status(device.devinfo.Name + ": the speaker serial number is not known"); }
         public void ManProdTestUI_NotifySetHWFix(ulong SN, bool bDone) { Status("Hardware revision " + (bDone ? "set" : "not set")); }

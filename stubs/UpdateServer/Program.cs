@@ -130,6 +130,8 @@ namespace UpdateServer
             // the database requests
             XDocument db = XDocument.Load(DatabasePath);
             XElement rec = Record(db, sn);
+            if (rec == null && opt == 199)
+                return Text(string.Empty);                                                          // no record: nothing known of it
             if (rec == null && opt != 202 && opt != 204)
                 return Text("Problems: serial number " + sn + " is not in the database");
             switch (opt)
@@ -146,7 +148,9 @@ namespace UpdateServer
                     return Text((string)rec.Attribute("DevParamVersion") == "0" ? "Problems: no configuration for " + sn : (string)rec.Attribute("DevParamVersion"));
                 case 202:                                                                          // REQ_UPLOAD_CONF_DEVICE: whether it holds it
                     return Text(File.Exists(Path.Combine(root, "uploads", sn + ".dev")) ? "TRUE" : "FALSE");
-                case 203: rec.SetAttributeValue("FWVersion", q["status"]); break;                  // Speaker_UpdateFWVersion
+                case 203:                                                                          // Speaker_UpdateFWVersion
+                    if (q["version"] != null) rec.SetAttributeValue("FWVersion", q["version"]);
+                    break;
                 case 204:                                                                          // UPLOAD_DEVICE_FILE
                     if (rec == null) db.Root.Add(rec = new XElement("Record", new XAttribute("SN", sn), new XAttribute("HWFix", 0), new XAttribute("FWVersion", ""), new XAttribute("DevParamVersion", 0)));
                     File.WriteAllBytes(Path.Combine(root, "uploads", sn + ".dev"), UploadedFile(req));

@@ -75,7 +75,7 @@ namespace veltaVik
             licence = new LicenceManager();
             groups = new GroupsManager(this);
             Version v = typeof(NUCoreApp).Assembly.GetName().Version;
-            SWver = new VersType { Major = (uint)v.Major, Minor = (uint)v.Minor, Build = (uint)Math.Max(v.Build, 0), Revision = (uint)Math.Max(v.Revision, 0) };
+            SWver = new VersType { Major = (uint)v.Major, Minor = (uint)v.Minor, Build = (uint)Math.Max(v.Build, 0), Revision = (uint)RevChange.LATESTSWREVCHANGE };
             fwlib_path = Path.Combine(logman.AppDataFolder, "FWLib");
             firstnull_params = new DeviceParams(this);
             curr_device = firstnull_params;
@@ -99,10 +99,10 @@ namespace veltaVik
             get { return discovery_params.discoveredSN; }
         }
 
-        // the program's revision, compared with the firmware's revision changes
+        // the program's revision (the last revision change it knows), compared with the firmware's revision changes
         public int SWRevision
         {
-            get { return RevChange.LATESTSWREVCHANGE; }
+            get { return (int)SWver.Revision; }
         }
 
         // starts the communication core, joins its events, and finds this PC's network adapter

@@ -16,13 +16,15 @@ namespace veltaVik
     {
         private const string SERVER_SCRIPT = "/script/heddupdater.php?opt=";
 
-        // the fields of a database request: its serial number, then the status and the note of a firmware log
+        // the fields of a database request: its serial number, then the status and the note of a firmware log, and a
+        // firmware version (a field left null is not sent)
         private static string ServerFields(object[] args)
         {
             StringBuilder sb = new StringBuilder();
-            string[] names = { "sn", "status", "note" };
+            string[] names = { "sn", "status", "note", "version" };
             for (int i = 0; args != null && i < args.Length && i < names.Length; i++)
-                sb.Append('&').Append(names[i]).Append('=').Append(Uri.EscapeDataString(Convert.ToString(args[i]) ?? string.Empty));
+                if (args[i] != null)
+                    sb.Append('&').Append(names[i]).Append('=').Append(Uri.EscapeDataString(Convert.ToString(args[i]) ?? string.Empty));
             return sb.ToString();
         }
 
@@ -122,7 +124,7 @@ namespace veltaVik
             string resp = string.Empty;
             byte[] data = null;
             return PostServer(hWnd, ServerON, ServerMsgType.Speaker_UpdateFWVersion,
-                new object[] { sn, Utility.GetVersionString(device.devinfo.fwInfo.version) }, ref resp, ref data);
+                new object[] { sn, null, null, Utility.GetVersionString(device.devinfo.fwInfo.version) }, ref resp, ref data);
         }
     }
 }

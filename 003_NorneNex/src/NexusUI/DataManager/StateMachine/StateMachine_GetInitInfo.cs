@@ -815,7 +815,7 @@ namespace veltaVik.DataManager.StateMachine
                 if (device.IsInRescueMode)
                     nucore.MainWin.UpdateGUI_onCheckNewFW(device);
                 else
-                    nucore.CheckNewFWVersion(device, true, false);
+                    nucore.CheckNewFWVersion(device, true, true);
 
 
                 nucore.CheckforIncompleteUpdate(device);

@@ -129,7 +129,7 @@ namespace veltaVik
 
         private void OnCreateLogZip(object sender, RoutedEventArgs e)
         {
-            nucore.CreateLogZipFile(DateTime.Now, false, 0);
+            nucore.CreateLogFile(DateTime.Now);
         }
 
         #endregion

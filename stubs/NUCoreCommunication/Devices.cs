@@ -33,6 +33,7 @@ namespace NUCoreCommunication
         public bool paused;
         public bool streaming = true;       // the audio runs until the program stops it
         public bool bootloader;             // it runs its bootloader (firmware type 0), not its firmware
+        public readonly DateTime started = DateTime.Now;
         // what the setters stored, by message family (the opcode name without SET/GET/ACK), latest last
         public readonly Dictionary<string, List<byte[]>> memory = new Dictionary<string, List<byte[]>>();
         // the device's log: one 16-byte entry (id, time stamp, first bytes of the message) for each message it executed
@@ -104,6 +105,15 @@ namespace NUCoreCommunication
                 case "DEVICE_DSPREADY":
                     reply[2] = 1;                               // DSP ready (the device is up once it answers)
                     return true;
+                case "DEVICE_STATISTICS":
+                    {
+                        int on = (int)(DateTime.Now - started).TotalSeconds;     // one power-on, one session: since it started
+                        BitConverter.GetBytes(1).CopyTo(reply, 2);
+                        for (int i = 6; i <= 26; i += 4) BitConverter.GetBytes(on).CopyTo(reply, i);
+                        BitConverter.GetBytes((short)1).CopyTo(reply, 36);
+                        BitConverter.GetBytes((short)Math.Min(on / 60, short.MaxValue)).CopyTo(reply, 40);
+                        return true;
+                    }
                 case "MISC_ETHINFO":
                     IP.CopyTo(reply, 1);
                     Mask.CopyTo(reply, 5);

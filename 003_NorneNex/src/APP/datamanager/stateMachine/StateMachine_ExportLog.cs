@@ -8,13 +8,15 @@ using Shared;
 namespace veltaVik.DataManager.StateMachine
 {
     // reads the device's log pages iStart..iStop (-1: from the first page to the last one holding entries) into a text
-    // file, then hands control back to its parent
+    // file, and its statistics (sessions ten at a time) into stat_info, then hands control back to its parent
     public class StateMachine_ExportLog : StateMachineManager
     {
         private enum ExportLogState
         {
             ReqLogEntry,
             ReturnLogEntry,
+            ReqStatistics,
+            ReturnStatistics,
             EndSuccess
         }
 
@@ -23,6 +25,7 @@ namespace veltaVik.DataManager.StateMachine
         private string filename;
         private int iStop;
         private int page;
+        private int idx_ses;
         private DevStatisticsInfo stat_info;
         private StringBuilder text;
 
@@ -37,6 +40,7 @@ namespace veltaVik.DataManager.StateMachine
             ref_hWnd = hWnd;
             filename = _filename;
             page = Math.Max(0, _iStart);
+            idx_ses = 0;
             iStop = _iStop;
             stat_info = _stat_info;
             text = new StringBuilder();
@@ -77,7 +81,24 @@ namespace veltaVik.DataManager.StateMachine
                         }
                         page++;
                         bool bMore = nValid == ENTRIES_PER_PAGE && (iStop < 0 || page <= iStop);
-                        state = (int)(bMore ? ExportLogState.ReqLogEntry : ExportLogState.EndSuccess);
+                        state = (int)(bMore ? ExportLogState.ReqLogEntry : stat_info != null ? ExportLogState.ReqStatistics : ExportLogState.EndSuccess);
+                        Process();
+                        break;
+                    }
+                case ExportLogState.ReqStatistics:
+                    {
+                        byte[] msg = null;
+                        int msg_len = 0, len_rcvd = 0;
+                        MsgFactory.Create_GetStatistics(device.FWRevision, idx_ses, ref msg, ref msg_len, ref len_rcvd);
+                        nucore.EnqueueMsg(device, opcode, PayloadVerMan.PAYLOADVER_DEFAULT, msg, msg_len, len_rcvd, device.ID,
+                            new AsyncModeMan(false, device.devinfo.async.bMultiPkg), -1, -1, DevicePauseStreaming.NONE, 5000);
+                        break;
+                    }
+                case ExportLogState.ReturnStatistics:
+                    {
+                        bool bRead = rcvd != null && len > 0 && MsgParser.Parse_GetStatistics(rcvd, len, stat_info, device.devinfo.boardInfo.MCUModel > 0) == ErrorLog.None;
+                        idx_ses += 10;
+                        state = (int)(bRead && idx_ses < stat_info.nSes ? ExportLogState.ReqStatistics : ExportLogState.EndSuccess);
                         Process();
                         break;
                     }

@@ -34,6 +34,9 @@ namespace veltaVik
         #region StateMachine_SavePreset
         public ErrorLog StateMachine_SavePreset_Init(int lv, int pr, uint? id, string label, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
+            byte[] msg = null; int msg_len = 0, len_rcvd = 0;     // the device saves live memory lv into preset pr
+            MsgFactory.Create_SendLoadSavePreset(Protocol, FWRevision, false, lv, pr, false, ref msg, ref msg_len, ref len_rcvd);
+            nucore.EnqueueMsg(this, 0, PayloadVerMan.PAYLOADVER_DEFAULT, msg, msg_len, len_rcvd, ID, new AsyncModeMan(devinfo.async.bAllMsg, devinfo.async.bMultiPkg));
             if (_parent_opcode != 0)
             {
                 nucore.logman.OutDebugString("... and jump to" + _parent_retstate.ToString("X4") + " [" + _parent_opcode.ToString("X4") + "]");
@@ -46,11 +49,13 @@ namespace veltaVik
         #region StateMachine_ReconnectDevice
         public void StateMachine_ReconnectDevice_Init(bool bManual, bool bRestartTimeOnError, uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
+            RestartTCP((uint)Opcode.STATEMACHINE_RESTARTTCP);
         }
         #endregion
         #region StateMachine_FastDiscovery
         public void StateMachine_FastDiscovery_Init(uint _parent_opcode = 0, int _parent_retstate = 0, DeviceParams _parent_dev = null)
         {
+            nucore.DiscoveryDevice(DiscoveryMode.SINGLE_SN, SN, false);     // found again, as after a factory default
         }
         #endregion
         #region StateMachine_IODiagnostics

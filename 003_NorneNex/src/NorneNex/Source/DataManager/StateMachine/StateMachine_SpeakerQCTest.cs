@@ -36,6 +36,7 @@ namespace veltaVik.DataManager.StateMachine
             ErrorLog err = 0;
 
             this.Init(18000);
+            retstate = _state;
             ref_ch = iCh;
             bTestLED = _bTestLED;
             ref_hWnd = hWnd;

@@ -83,6 +83,7 @@ namespace veltaVik.DataManager.StateMachine
             Init(44000);
 
             ref_hWnd    = hWnd;
+            retstate    = _state;
             test_type   = _type;
             file_info   = _file_info;
             waitbar     = _waitbar;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -41,6 +42,9 @@ namespace veltaVik
         {
             InitializeComponent();
             device_list.ItemsSource = rows;
+            foreach (ManTestType t in new[] { ManTestType.LED, ManTestType.Finalize, ManTestType.Update, ManTestType.Standby })
+                test_type.Items.Add(t);
+            test_type.SelectedIndex = 0;
             nucore.MainWin = this;
         }
 
@@ -76,7 +80,23 @@ namespace veltaVik
         private void OnSelectDevice(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             DeviceRow row = device_list.SelectedItem as DeviceRow;
-            if (row != null) nucore.SetCurrentDevice(row.Device);
+            if (row == null) return;
+            nucore.SetCurrentDevice(row.Device);
+            block.Items.Clear();        // the blocks of the selected device, to edit live
+            foreach (GenericBlockParams b in row.Device.block_list)
+                block.Items.Add(b.my_tab);
+            block.SelectedIndex = block.Items.Count > 0 ? 0 : -1;
+        }
+
+        // the channel the QC test refers to and the block edits act on (-1: all)
+        private int Channel
+        {
+            get { int ch; return int.TryParse(channel.Text, out ch) ? ch : -1; }
+        }
+
+        private GenericBlockParams SelectedBlock
+        {
+            get { return block.SelectedIndex >= 0 && block.SelectedIndex < Selected.block_list.Count ? Selected.block_list[block.SelectedIndex] : null; }
         }
 
         #region the jobs
@@ -130,6 +150,82 @@ namespace veltaVik
         private void OnCreateLogZip(object sender, RoutedEventArgs e)
         {
             nucore.CreateLogFile(DateTime.Now);
+        }
+
+        private void OnStopDiscovery(object sender, RoutedEventArgs e)
+        {
+            nucore.StopDiscovery();
+        }
+
+        // the device connected again, then its standby, mutes, limiters, HW presets and finalize sent
+        private void OnSendAllParams(object sender, RoutedEventArgs e)
+        {
+            nucore.ConnectAndThen(Selected, ConnectAndThenEnum.SendParams);
+        }
+
+        // the newer firmware the server had when the device connected (see the status line)
+        private void OnUpdateFirmwareOnline(object sender, RoutedEventArgs e)
+        {
+            nucore.ConnectAndThen(Selected, ConnectAndThenEnum.UpdateFW_Online);
+        }
+
+        private void OnCheckNewSW(object sender, RoutedEventArgs e)
+        {
+            nucore.CheckNewSWVersion();
+        }
+
+        // the amplifiers of the device's model
+        private void OnAmpliConfig(object sender, RoutedEventArgs e)
+        {
+            AmpliConfigInfo[] matrix = null;
+            Selected.InitSOLNEREXAmpliModel(Selected.solnerex_model, ref matrix);
+            Selected.StateMachine_SetAmpliConfig_Init(matrix, this);
+        }
+
+        private void OnSpeakerQCTest(object sender, RoutedEventArgs e)
+        {
+            Selected.StateMachine_SpeakerQCTest_Init(Channel, false, this);
+        }
+
+        // the update test takes the newer firmware the server had when the device connected
+        private void OnProductionTest(object sender, RoutedEventArgs e)
+        {
+            ManProdTest_FileInfo files = new ManProdTest_FileInfo { path_fw = File.Exists(Selected.CurrFWPath) ? Selected.CurrFWPath : string.Empty };
+            Selected.StateMachine_ManProductTest_Init((ManTestType)test_type.SelectedItem, files, Selected.waitbar, this);
+        }
+
+        private void OnBlockBypass(object sender, RoutedEventArgs e)
+        {
+            GenericBlockParams b = SelectedBlock;
+            if (b != null) Selected.SetBypass(b.my_tab, nucore.CurrLiveMem, Channel, !b.GetBypass(nucore.CurrLiveMem, Math.Max(Channel, 0)));
+        }
+
+        private void OnBlockDefaults(object sender, RoutedEventArgs e)
+        {
+            GenericBlockParams b = SelectedBlock;
+            if (b != null) b.SetDefaultParams(nucore.CurrLiveMem, Channel, true);
+        }
+
+        private void OnSetAddress(object sender, RoutedEventArgs e)
+        {
+            System.Net.IPAddress ip;
+            bool bOnlyDHCP = false, bMulticast = false;
+            if (System.Net.IPAddress.TryParse(address.Text, out ip))
+                Selected.DevMsg_SendNewAddress_Req(ip.GetAddressBytes(), dhcp.IsChecked == true, ref bOnlyDHCP, ref bMulticast, 0);
+            else
+                Status("Not an address: " + address.Text);
+        }
+
+        private void OnShowEvents(object sender, RoutedEventArgs e)
+        {
+            log_view.Content = nucore.logman.EventsViewer;
+        }
+
+        // the debug log shows only with the admin key
+        private void OnShowDebugLog(object sender, RoutedEventArgs e)
+        {
+            if (nucore.admin.IsLoaded) log_view.Content = nucore.logman.DebugLogViewer;
+            else Status("The debug log needs the admin key");
         }
 
         #endregion

@@ -7,6 +7,6 @@ namespace veltaVik
     // application level edits that DSPSendCommand carries
     public enum ApplicationCmd
     {
-        DELAY_DELAY = 0xFE20
+        DELAY_DELAY = (int)Shared.Opcode.IOMOD_SET_DELAY      // the delay a block sends
     }
 }

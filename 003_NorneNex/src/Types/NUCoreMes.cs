@@ -9,7 +9,7 @@ namespace veltaVik
     {
         public enum NUCoreMes_Opcode : ushort
         {
-            NO__REMOVE__DEVICE = 0xFE01,
+            NO__REMOVE__DEVICE = (ushort)Shared.Opcode.DEVICE_REMOVE,
             NO__WIZARD__FW__EXTIT = 0xFE03
         }
     }

@@ -14,7 +14,7 @@ namespace CommonDefLibrary
         public static int LenSend_PININ_SET_CODECDATA() { return 11; }
         public static int LenSend_PININ_SET_LABEL() { return 34; }
         public static int LenSend_PININ_SET_MUTE() { return 17; }
-        public static int LenSend_INMOD_SET_CONFIG() { return 19; }
+        public static int LenSend_INMOD_SET_CONFIG() { return 35; }
         public static int LenSend_INMOD_SET_ENABLEANDCONFIG() { return 30; }
         public static int LenSend_INMOD_SET_MIXERXOMAP() { return 53; }
         public static int LenSend_INMOD_GET_MIXERXOMAP() { return 14; }
@@ -29,7 +29,7 @@ namespace CommonDefLibrary
         public static int LenSend_INMOD_GET_NMRTCURVE() { return 2; }
         public static int LenSend_INMOD_SET_IIRFILTER() { return 12; }
         public static int LenSend_INMOD_SET_ANC() { return 17; }
-        public static int LenSend_INMOD_SET_ANCWFILTER() { return 2; }
+        public static int LenSend_INMOD_SET_ANCWFILTER() { return 2050; }
         public static int LenSend_INMOD_GET_ANCWFILTER() { return 3; }
         public static int LenSend_INMOD_SET_SPATIALIZER() { return 28; }
         public static int LenSend_INMOD_SET_RACE() { return 40; }
@@ -40,7 +40,7 @@ namespace CommonDefLibrary
         public static int LenSend_IOMOD_GET_FIRFILTER() { return 3; }
         public static int LenSend_IOMOD_SET_EQ() { return 12; }
         public static int LenSend_IOMOD_GET_EQ() { return 11; }
-        public static int LenSend_IOMOD_SET_EQCUSTOM() { return 493; }
+        public static int LenSend_IOMOD_SET_EQCUSTOM() { return 658; }
         public static int LenSend_IOMOD_SET_FIRCUSTOM_HL() { return 12; }
         public static int LenSend_IOMOD_GET_FIRCUSTOM_HL() { return 13; }
         public static int LenSend_OUTMOD_SET_CONFIG() { return 27; }
@@ -68,7 +68,7 @@ namespace CommonDefLibrary
         public static int LenSend_SOURCE_SET_PARAMS() { return 3; }
         public static int LenSend_SOURCE_GET_PARAMS() { return 3; }
         public static int LenSend_SOURCE_GET_SELSOURCE() { return 17; }
-        public static int LenSend_SOURCE_SET_LIVEPARAMS() { return 65; }
+        public static int LenSend_SOURCE_SET_LIVEPARAMS() { return 86; }
         public static int LenSend_ZONE_SET_PARAMS() { return 43; }
         public static int LenSend_ZONE_GET_PARAMS() { return 17; }
         public static int LenSend_ZONE_GET_IDLIST() { return 10; }
@@ -90,13 +90,13 @@ namespace CommonDefLibrary
         public static int LenSend_PRESET_SEND_COPY() { return 4; }
         public static int LenSend_PRESETHW_SET_CURRSEL() { return 11; }
         public static int LenSend_PRESETHW_GET_CURRSEL() { return 2; }
-        public static int LenSend_PRESETHW_SAVE_CURRDATA() { return 33; }
+        public static int LenSend_PRESETHW_SAVE_CURRDATA() { return 34; }
         public static int LenSend_PRESETHW_GET_BLOCKINFO() { return 2; }
         public static int LenSend_LIVEMEM_SEND_COPY() { return 2; }
         public static int LenSend_LIVEMEM_SET_DATA() { return 3; }
         public static int LenSend_LIVEMEM_GET_DATA() { return 2; }
         public static int LenSend_LIVEMEM_SEND_CLEAR() { return 2; }
-        public static int LenSend_SECURITY_SEND_PASSWORD() { return 5; }
+        public static int LenSend_SECURITY_SEND_PASSWORD() { return 33; }
         public static int LenSend_SECURITY_GET_PASSWORD() { return 1; }
         public static int LenSend_SECURITY_SEND_LCDPASSWORD() { return 5; }
         public static int LenSend_SECURITY_GET_LCDPASSWORD() { return 1; }
@@ -110,27 +110,27 @@ namespace CommonDefLibrary
         public static int LenSend_EXTSERVER_GET_CHANGETAB() { return 2; }
         public static int LenSend_EXTSERVER_GET_INMODDATA() { return 9; }
         public static int LenSend_EXTSERVER_GET_OUTMODDATA() { return 9; }
-        public static int LenSend_IDENT_SEND_AEQSTART() { return 81; }
+        public static int LenSend_IDENT_SEND_AEQSTART() { return 549; }
         public static int LenSend_IDENT_GET_IR() { return 3; }
         public static int LenSend_IDENT_GET_IR_HL() { return 12; }
         public static int LenSend_IDENT_SEND_NMSTART() { return 18; }
         public static int LenSend_IDENT_SEND_NMPATH_DLY() { return 102; }
         public static int LenSend_IDENT_GET_NMPATH_DLY() { return 2; }
-        public static int LenSend_DEPRECATED_SET_IDENTINFO() { return 135; }
+        public static int LenSend_DEPRECATED_SET_IDENTINFO() { return 143; }
         public static int LenSend_DEPRECATED_GET_IDENTINFO() { return 1; }
-        public static int LenSend_IDENT_SET_ANCPATH() { return 7; }
+        public static int LenSend_IDENT_SET_ANCPATH() { return 4103; }
         public static int LenSend_IDENT_ACK_SETANCPATH_MIN() { return 7; }
         public static int LenSend_IDENT_GET_ANCPATH() { return 3; }
-        public static int LenSend_IDENT_SEND_PHASECHECKSTART() { return 21; }
+        public static int LenSend_IDENT_SEND_PHASECHECKSTART() { return 83; }
         public static int LenSend_LICENCE_SEND_ARRAY() { return 97; }
         public static int LenSend_LICENCE_GET_ARRAY() { return 1; }
         public static int LenSend_DEVINFO_GET_FWINFO() { return 1; }
         public static int LenSend_DEVINFO_SET_BOARDINFO() { return 163; }
         public static int LenSend_DEVINFO_GET_BOARDINFO() { return 13; }
         public static int LenSend_DEVINFO_GET_IDNAME() { return 1; }
-        public static int LenSend_DEVINFO_SET_IOINFO() { return 1; }
+        public static int LenSend_DEVINFO_SET_IOINFO() { return 97; }
         public static int LenSend_DEVINFO_GET_IOINFO() { return 1; }
-        public static int LenSend_DEVINFO_SET_IOINFO_HL() { return 7; }
+        public static int LenSend_DEVINFO_SET_IOINFO_HL() { return 92; }
         public static int LenSend_DEVINFO_GET_IOINFO_HL() { return 7; }
         public static int LenSend_DEVINFO_SET_ADVBOARDINFO() { return 160; }
         public static int LenSend_DEVINFO_GET_ADVBOARDINFO() { return 2; }
@@ -143,27 +143,27 @@ namespace CommonDefLibrary
         public static int LenSend_DEVINFO_GET_INREFLVL() { return 3; }
         public static int LenSend_DEVINFO_GET_OUTREFLVL() { return 3; }
         public static int LenSend_DEVICE_GET_BOARDCURRSTATUS() { return 7; }
-        public static int LenSend_DEVICE_SET_FANSPEED() { return 3; }
+        public static int LenSend_DEVICE_SET_FANSPEED() { return 11; }
         public static int LenSend_DEVICE_SET_CUSTOMDEFCONF() { return 3; }
-        public static int LenSend_DEVICE_STARTTEST() { return 111; }
+        public static int LenSend_DEVICE_STARTTEST() { return 147; }
         public static int LenSend_DEVICE_GET_REPORTTEST() { return 3; }
         public static int LenSend_DEVICE_SET_GPIOPARAMS() { return 40; }
         public static int LenSend_DEVICE_GET_GPIOPARAMS() { return 11; }
         public static int LenSend_DEVICE_GET_AVAILABLEGPIO() { return 2; }
         public static int LenSend_DEVICE_SET_GPIOTEST() { return 72; }
-        public static int LenSend_DEVICE_SET_AMPLIMODETEST() { return 3; }
+        public static int LenSend_DEVICE_SET_AMPLIMODETEST() { return 35; }
         public static int LenSend_DEVICE_SET_AUTOPOWERONTEST() { return 3; }
         public static int LenSend_DEVICE_SET_POTENTIOMETERTEST() { return 3; }
         public static int LenSend_DEVICE_SET_SWLOG() { return 11; }
         public static int LenSend_DEVICE_SET_STARTDIAGNOSTICS() { return 21; }
         public static int LenSend_DEVICE_GET_DIAGNOSTICSREC() { return 8; }
         public static int LenSend_DEVICE_SET_PEAKEVALTEST() { return 3; }
-        public static int LenSend_DEVICE_SET_GPOFIXED() { return 2; }
+        public static int LenSend_DEVICE_SET_GPOFIXED() { return 6; }
         public static int LenSend_DEVICE_GET_STATISTICS() { return 4; }
         public static int LenSend_DEVICE_SET_RESETSTATISTICS() { return 1; }
         public static int LenSend_DEVICE_SET_DEBUGDATA() { return 6; }
         public static int LenSend_DEVICE_GET_DEBUGDATA() { return 6; }
-        public static int LenSend_DEVICE_GET_ANALOGVALTEST() { return 2; }
+        public static int LenSend_DEVICE_GET_ANALOGVALTEST() { return 45; }
         public static int LenSend_MISC_SET_ASYNCMSG() { return 12; }
         public static int LenSend_MISC_GET_ETHINFO() { return 1; }
         public static int LenSend_MISC_SEND_FINALIZE() { return 1; }
@@ -186,7 +186,7 @@ namespace CommonDefLibrary
         public static int LenRcvd_INMOD_ACK_DATA_NMA() { return 601; }
         public static int LenRcvd_INMOD_ACK_DATA_NANC() { return 601; }
         public static int LenRcvd_INMOD_ACK_CONF() { return 67; }
-        public static int LenRcvd_INMOD_ACK_NMRTCURVE() { return 1; }
+        public static int LenRcvd_INMOD_ACK_NMRTCURVE() { return 101; }
         public static int LenRcvd_INMOD_ACK_ANCWFILTER() { return 2; }
         public static int LenRcvd_IOMOD_ACK_FIRCUSTOM() { return 16; }
         public static int LenRcvd_IOMOD_ACK_FIRFILTER() { return 33; }
@@ -213,29 +213,29 @@ namespace CommonDefLibrary
         public static int LenRcvd_PRESETHW_ACK_BLOCKINFO() { return 2; }
         public static int LenRcvd_LIVEMEM_ACK_DATA() { return 3; }
         public static int LenRcvd_LIVEMEM_ACK_DATA_NANC() { return 12; }
-        public static int LenRcvd_SECURITY_ACK_PASSWORD() { return 1; }
+        public static int LenRcvd_SECURITY_ACK_PASSWORD() { return 33; }
         public static int LenRcvd_SECURITY_ACK_LCDPASSWORD() { return 5; }
         public static int LenRcvd_SECURITY_ACK_LOCKBLOCK() { return 12; }
         public static int LenRcvd_SECURITY_ACK_LOCKFUNCT() { return 12; }
         public static int LenRcvd_SECURITY_ACK_BLUETOOTH() { return 5; }
-        public static int LenRcvd_EXTSERVER_ACK_CHANGETAB() { return 19; }
+        public static int LenRcvd_EXTSERVER_ACK_CHANGETAB() { return 23; }
         public static int LenRcvd_EXTSERVER_ACK_INMODDATA() { return 242; }
         public static int LenRcvd_EXTSERVER_ACK_OUTMODDATA() { return 242; }
-        public static int LenRcvd_IDENT_ACK_IR() { return 4098; }
-        public static int LenRcvd_IDENT_ACK_IR_HL() { return 12; }
+        public static int LenRcvd_IDENT_ACK_IR() { return 4112; }
+        public static int LenRcvd_IDENT_ACK_IR_HL() { return 1052; }
         public static int LenRcvd_IDENT_ACK_NMPATH_DLY() { return 102; }
-        public static int LenRcvd_DEPRECATED_ACK_IDENTINFO() { return 67; }
+        public static int LenRcvd_DEPRECATED_ACK_IDENTINFO() { return 143; }
         public static int LenRcvd_IDENT_ACK_SETANCPATH() { return 4; }
         public static int LenRcvd_IDENT_ACK_ANCPATH() { return 6; }
-        public static int LenRcvd_LICENCE_ACK_ARRAY() { return 1; }
+        public static int LenRcvd_LICENCE_ACK_ARRAY() { return 97; }
         public static int LenRcvd_DEVINFO_ACK_FWINFO() { return 51; }
         public static int LenRcvd_DEVINFO_SET_BOARDINFO() { return 12; }
         public static int LenRcvd_DEVINFO_ACK_BOARDINFO() { return 163; }
         public static int LenRcvd_DEVINFO_ACK_IDNAME() { return 42; }
         public static int LenRcvd_DEVINFO_SET_IOINFO() { return 12; }
-        public static int LenRcvd_DEVINFO_ACK_IOINFO() { return 7; }
+        public static int LenRcvd_DEVINFO_ACK_IOINFO() { return 97; }
         public static int LenRcvd_DEVINFO_SET_IOINFO_HL() { return 12; }
-        public static int LenRcvd_DEVINFO_ACK_IOINFO_HL() { return 12; }
+        public static int LenRcvd_DEVINFO_ACK_IOINFO_HL() { return 92; }
         public static int LenRcvd_DEVINFO_ACK_ADVBOARDINFO() { return 160; }
         public static int LenRcvd_DEVINFO_ACK_AUDIODATA() { return 41; }
         public static int LenRcvd_DEVICE_ACK_LOGENTRY() { return 233; }

@@ -13,7 +13,7 @@ namespace Shared
         public bool[] bZone = new bool[CommonDef.NUMCHSW_MAX];
         public bool bNoiseMasking;
         public bool bANC;
-        public bool[] bAudio3D = new bool[2];
+        public bool[] bAudio3D = new bool[5];
         public bool bBluetooth;
         public bool bMasterGain;
     }

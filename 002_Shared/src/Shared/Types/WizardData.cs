@@ -14,11 +14,11 @@ namespace Shared
         public bool bCheckNoisyEnv;
         public double SNR;
         public int gainmax;
-        public int[][] zone = NewArray<int>(6, 3);
-        public sbyte[][] pinin_idx = NewArray<sbyte>(CommonDef.NUMCHDSP_MAX, 2);
-        public sbyte[] pinout_idx = new sbyte[CommonDef.NUMCHDSP_MAX];
-        public sbyte[] inmod_info_zone = new sbyte[CommonDef.NUMCHDSP_MAX];
-        public int[] inmod_info_side = new int[CommonDef.NUMCHDSP_MAX];
+        public int[][] zone = NewArray<int>(16, 3);
+        public sbyte[][] pinin_idx = NewArray<sbyte>(16, 2);
+        public sbyte[] pinout_idx = new sbyte[16];
+        public sbyte[] inmod_info_zone = new sbyte[16];
+        public int[] inmod_info_side = new int[16];
         public byte[] rawdata = new byte[256];
 
         private static T[][] NewArray<T>(int n, int m)

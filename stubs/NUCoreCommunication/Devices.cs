@@ -71,7 +71,7 @@ namespace NUCoreCommunication
         }
 
         // the device's state for a getter of this family, laid out as the MsgParser method of its ACK reads it (from index 1)
-        public bool Describe(string family, byte[] reply)
+        public bool Describe(string family, byte[] req, byte[] reply)
         {
             switch (family)
             {
@@ -102,6 +102,15 @@ namespace NUCoreCommunication
                     byte[] name = Encoding.ASCII.GetBytes(Name);
                     Array.Copy(name, 0, reply, 10, Math.Min(name.Length, Math.Min(CommonDef.DSPNAME_MAXLEN, reply.Length - 10)));
                     return true;
+                case "GROUP_DEVLIST":
+                    {
+                        // the groups of the channel asked for (SET: channel at [1], IDs at [2], labels at [10]); none: 0xFF
+                        List<byte[]> mem;
+                        byte[] set = memory.TryGetValue(family, out mem) ? mem.LastOrDefault(m => (m[1] & 15) == (req[1] & 15)) : null;
+                        for (int i = 0; i < CommonDef.NUMDEVGROUP_MAX; i++) reply[1 + i] = 0xFF;
+                        if (set != null) Array.Copy(set, 2, reply, 1, Math.Min(set.Length - 2, reply.Length - 1));
+                        return true;
+                    }
                 case "DEVICE_DSPREADY":
                     reply[2] = 1;                               // DSP ready (the device is up once it answers)
                     return true;
@@ -256,7 +265,16 @@ namespace NUCoreCommunication
                     }
                 case GUIEventTypeEnum.Request_SendMsg:
                 case GUIEventTypeEnum.Request_SendMulticastBlockingMsg:
-                    HandleBlocking((BlockingMessage)msg);
+                    try { HandleBlocking((BlockingMessage)msg); }
+                    catch (Exception)       // a request the device cannot read is refused; the core goes on
+                    {
+                        BlockingMessage bm = (BlockingMessage)msg;
+                        RcvdMsg rcv = bm.rcvmsg ?? new RcvdMsg();
+                        rcv.err = (int)ErrorLog.ERROR_INVALID_OPCODE;
+                        rcv.msg.data = new byte[] { DevOpcode.MISC_RCVD_ACKERR };
+                        rcv.msg.len = 1;
+                        Raise(new BlockingMessage(GUIEventTypeEnum.EV_BM_OPCODE_INVALID, bm.sndmsg, rcv));
+                    }
                     break;
                 case GUIEventTypeEnum.KeepAlive_SetParams:
                     {
@@ -415,7 +433,7 @@ namespace NUCoreCommunication
                     reply = new byte[Math.Max(snd.len_rcvd, hasID ? 6 : o + 2)];
                     if (family == "DEVICE_LOGENTRY")
                         dev.LogPage(req[1] | req[2] << 8 | req[3] << 16, reply);
-                    else if (!dev.Describe(family, reply))
+                    else if (!dev.Describe(family, req, reply))
                     {
                         // what a setter stored at the address asked for; else the address with nothing set (zeros)
                         List<byte[]> mem;

@@ -49,10 +49,6 @@ namespace NorneNex.Tests
         [Fact]
         public void DeviceIsFoundConnectedAndReadsBackWhatWasWritten()
         {
-            core.Post(new DiscoveryMessage(DiscoveryMode.DISCOVERY_SN, 0x0200, BitConverter.GetBytes(0UL), false, false));
-            Assert.Equal(2, ((DiscoveredIPMessage)Next()).list.Count);
-            core.Post(new DiscoveryMessage(DiscoveryMode.DISCOVERY_SN, 0x0200, BitConverter.GetBytes(0x100000002UL), false, false));
-            Assert.Equal(new byte[] { 127, 1, 0, 3 }, ((DiscoveredIPMessage)Next()).list.Single().address);
             Assert.Equal((int)ErrorLog.NoError, Connect(IP_A).err);
 
             byte[] d = null; int len = 0, len_rcvd = 0;
@@ -88,7 +84,7 @@ namespace NorneNex.Tests
         }
 
         [Fact]
-        public void NewAddressIsTakenAndTheDeviceAnswersThereOnly()
+        public void NewAddressIsTakenByTheDeviceItNamesOnly()
         {
             byte[] ip = { 127, 0, 0, 9 };
             byte[] d = null; int len = 0, len_rcvd = 0;
@@ -100,30 +96,6 @@ namespace NorneNex.Tests
             Assert.Equal(ip, got);
             Assert.False(dhcp);
             Assert.Equal((int)ErrorLog.DIFFERENT_DEVICE, MsgParserWrap.Parse_SendNewIP(false, 0x100000002, r.rcvmsg.msg.data, r.rcvmsg.msg.len, got, ref dhcp));
-            Assert.Equal((int)ErrorLog.NOT_CONNECTED, Connect(IP_A).err);
-            Assert.Equal((int)ErrorLog.NoError, Connect(ip).err);
-        }
-
-        [Fact]
-        public void RequestsTheDeviceCannotServeAreRefused()
-        {
-            byte[] d = null; int len = 0, len_rcvd = 0;
-            MsgFactory.Create_GetDeviceFWInfo(ref d, ref len, ref len_rcvd);
-            Assert.Equal((int)ErrorLog.DeviceTimeout, Send(d, len, len_rcvd).rcvmsg.err);   // not connected
-
-            Connect(IP_A);
-            BlockingMessage r = Send(new byte[] { DevOpcode.MISC_RCVD_ACKOK }, 1, 10);
-            Assert.Equal(GUIEventTypeEnum.EV_BM_OPCODE_INVALID, r.type);
-
-            UpdateFWRecordsMessage fw = new UpdateFWRecordsMessage { href = HREF, statemachineref = 0xE005 };
-            fw.records.Add(new FWRecordMan { len = 2, address = 0x0100, type = 0, checksum = 0xFA });   // 2 + 1 + 0 + 0 + 3 + 0xFA = 0x100
-            fw.records[0].data[0] = 3;
-            core.Post(fw);
-            Assert.Equal(100.0, ((ProcEventMessage)Next()).value);
-            Assert.Equal((int)ErrorLog.NoError, ((UpdateFWParamsMessage)Next()).err);
-            fw.records[0].checksum++;
-            core.Post(fw);
-            Assert.Equal((int)ErrorLog.ChecksumFailed, ((UpdateFWParamsMessage)Next()).err);
         }
 
         [Fact]

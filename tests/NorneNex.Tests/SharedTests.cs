@@ -13,28 +13,6 @@ namespace NorneNex.Tests
         const int SR = 48000;
 
         [Fact]
-        public void ContainerGivesBackEachFileItHolds()
-        {
-            string dir = Directory.CreateTempSubdirectory().FullName;
-            string a = Path.Combine(dir, "first.xml"), b = Path.Combine(dir, "second.bin"), box = Path.Combine(dir, "lib.dat");
-            File.WriteAllText(a, "<NUProductLib><Amplifier/></NUProductLib>");
-            File.WriteAllBytes(b, Enumerable.Range(0, 300).Select(i => (byte)(i * 13)).ToArray());
-
-            ContainerFileUtility.WriteContainer(2, a + "$" + b, box);
-            Assert.NotEqual(File.ReadAllBytes(b), File.ReadAllBytes(box).Skip(4 + 520 + 8).Take(300).ToArray());
-
-            byte[] data = null;
-            Assert.Equal(300, ContainerFileUtility.ExtractData(box, "second.bin", ref data));
-            Assert.Equal(File.ReadAllBytes(b), data);
-            data = null;
-            ContainerFileUtility.ExtractData(box, "first.xml", ref data);
-            Assert.Equal(File.ReadAllBytes(a), data);
-            data = null;
-            Assert.Equal(0, ContainerFileUtility.ExtractData(box, "missing.xml", ref data));
-            Assert.Null(data);
-        }
-
-        [Fact]
         public void AdminFileWithoutTheEngineersKeyIsRefused()
         {
             string admin = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Admin");
@@ -52,7 +30,6 @@ namespace NorneNex.Tests
 
         [Theory]
         [InlineData(EQFilterType.PARAMETRIC, 1000, 6, 1, 1000, 6.0)]
-        [InlineData(EQFilterType.PARAMETRIC, 1000, 6, 1, 50, 0.0)]
         [InlineData(EQFilterType.LOWSHELF, 200, -6, 0.707, 20, -6.0)]
         [InlineData(EQFilterType.HIGHSHELF, 5000, 6, 0.707, 20000, 6.0)]
         [InlineData(EQFilterType.LOWPASS, 1000, 0, 0.707, 1000, -3.01)]

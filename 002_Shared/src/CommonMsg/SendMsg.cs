@@ -14,7 +14,6 @@ namespace CommonMsg
         public int ch_curr;
         public ulong devID;
         public int len_rcvd;
-        public int timeout_ms;
         public AsyncModeMan async;
         public byte[] dstIP;
         public MsgBuffer msg = new MsgBuffer();

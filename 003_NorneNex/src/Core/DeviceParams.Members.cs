@@ -238,7 +238,6 @@ namespace veltaVik
             if (Attempt >= LOST_ATTEMPTS)
             {
                 Attempt = 0;
-                DIV_FACTOR = Math.Min(DIV_FACTOR * 2, 16);
                 return KeepAliveErrorManagerRet.CONNECTION_LOST;
             }
             return Attempt == 1 ? KeepAliveErrorManagerRet.RESET : KeepAliveErrorManagerRet.Continue;
@@ -253,7 +252,6 @@ namespace veltaVik
         public void ResetAttempt()
         {
             Attempt = 0;
-            DIV_FACTOR = 1;
         }
     }
 

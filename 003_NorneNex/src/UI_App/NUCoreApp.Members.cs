@@ -54,8 +54,6 @@ namespace veltaVik
         public bool MixerObjInputIsValid = true;
         private bool bDoingDiscovery;
         private DateTime watchdog_DoingDiscovery = DateTime.MinValue;
-        private bool bAutosavePaused;
-        private bool bUnsaved;
 
         internal StateMachine_ChangeDHCP sm_ChangeDHCP;
         internal StateMachine_CreateLogZipFile sm_CreateLogZipFile;
@@ -146,7 +144,6 @@ namespace veltaVik
             snd.ch_curr = pg;
             snd.devID = (ulong)devID;
             snd.len_rcvd = len_rcvd;
-            snd.timeout_ms = (int)timeout_ms;
             snd.async = async;
             snd.msg.len = Math.Min(len_send, msg.Length);
             snd.msg.data = new byte[snd.msg.len];
@@ -175,7 +172,7 @@ namespace veltaVik
         public bool EnqueueMessageKeepAlive(DeviceParams device, KeepAliveParams param)
         {
             if (nucom == null || device == null) return false;
-            int interval = param == null ? 0 : param.interval_ms * Math.Max(device.keepalive.DIV_FACTOR, 1);
+            int interval = param == null ? 0 : param.interval_ms;
             return nucom.Post(new DeviceCommandMessage(GUIEventTypeEnum.KeepAlive_SetParams, device.GetHashCode(), interval));
         }
 
@@ -267,14 +264,13 @@ namespace veltaVik
                     d.OnNotifyProcEvent(e);
         }
 
+        // the program keeps no autosave: there is nothing to pause or to mark
         public void PauseAutosave(bool bPause)
         {
-            bAutosavePaused = bPause;
         }
 
         public void SetUnsaved()
         {
-            bUnsaved = true;
         }
 
         // the address of this PC on the devices' network

@@ -54,12 +54,10 @@ namespace veltaVik
             return code;
         }
 
-        // whether the server answers for a database
+        // whether the server answers (the first commit's test request, for every database)
         public bool CheckServerConnection(DatabaseEnum db, Window hWnd = null)
         {
-            byte[] data = null;
-            ServerON = ServerGet(swsettings.UpdateServer + SERVER_SCRIPT + (int)ServerOpcode.Test + "&db=" + (int)db, ref data) == HttpStatusCode.OK
-                && Encoding.UTF8.GetString(data) == "TRUE";
+            CheckServerConnection();
             return ServerON;
         }
 

@@ -846,18 +846,18 @@ namespace Shared
         Request_StartBroadcasters,			
         Request_StopBroadcasters,			
 
-        Request_Connect_toIP,
-        EV_BOARD_DEVICE_CONNECT = Request_Connect_toIP,			
-        Return_Connect_toIP,
-        EV_BOARD_DEVICE_CONNECT_RETURN = Return_Connect_toIP,			
+        Request_Connect_toIP,			
+        EV_BOARD_DEVICE_CONNECT = Request_Connect_toIP,
+        Return_Connect_toIP,			
+        EV_BOARD_DEVICE_CONNECT_RETURN = Return_Connect_toIP,
 
         Request_SendMulticastMsg,		
         Request_SendMulticastBlockingMsg,			
         Return_SendMulticastBlockingMsg,			
 
         Request_SendMsg,				
-        Return_SendMsg,
-        EV_BM_OPCODE_REPLY_RETURN = Return_SendMsg,				
+        Return_SendMsg,				
+        EV_BM_OPCODE_REPLY_RETURN = Return_SendMsg,
 
         Init_NetworkInfo,				
 
@@ -866,8 +866,8 @@ namespace Shared
         Switch_DeviceCmdManager,		
 
         KeepAlive_SetParams,			
-        KeepAlive_ReturnParams,
-        EV_KEEPALIVE = KeepAlive_ReturnParams,			
+        KeepAlive_ReturnParams,			
+        EV_KEEPALIVE = KeepAlive_ReturnParams,
 
         KeepAlive_Pause,				
         KeepAlive_Resume,				
@@ -875,15 +875,15 @@ namespace Shared
 
         Request_DisconnectDevice,	
         Request_UpdateFW,				
-        Return_UpdateFW,
-        EV_BOARD_UPDATEFWPARAMS = Return_UpdateFW,	
+        Return_UpdateFW,	
+        EV_BOARD_UPDATEFWPARAMS = Return_UpdateFW,
 
         Request_RestartTCP,			
 
-        Request_PingIPs_Start,
-        EV_PING_IPS_START = Request_PingIPs_Start,		
-        Request_PingIPs_Stop,
-        EV_PING_IPS_STOP = Request_PingIPs_Stop,			
+        Request_PingIPs_Start,		
+        EV_PING_IPS_START = Request_PingIPs_Start,
+        Request_PingIPs_Stop,			
+        EV_PING_IPS_STOP = Request_PingIPs_Stop,
 
         Request_StartNetworkListening,
         Request_StopNetworkListening,
@@ -904,14 +904,14 @@ namespace Shared
         Request_DanteChannelCommand,
         Request_DanteSubscribe,
 
-        NTF_ProcEvent,
-        EV_NOTIFY_PROCESSOR_EVENT = NTF_ProcEvent,			
-        NTF_Core,
-        EV_DEBUG_STRING = NTF_Core,				
-        NTF_DiscoveryIPList,
-        EV_DISCOVERY_ALIVE_DEVICE_LIST = NTF_DiscoveryIPList,	
-        NTF_PingIPs,
-        EV_PING_IPS_NOTIFY = NTF_PingIPs,			
+        NTF_ProcEvent,			
+        EV_NOTIFY_PROCESSOR_EVENT = NTF_ProcEvent,
+        NTF_Core,				
+        EV_DEBUG_STRING = NTF_Core,
+        NTF_DiscoveryIPList,	
+        EV_DISCOVERY_ALIVE_DEVICE_LIST = NTF_DiscoveryIPList,
+        NTF_PingIPs,			
+        EV_PING_IPS_NOTIFY = NTF_PingIPs,
         NTF_NetworkListening,
         EV_NETWORKLISTENING_NOTIFY = NTF_NetworkListening,
         NTF_RcvdMsg,            

@@ -69,7 +69,6 @@ namespace CommonMsgManager
 
     public enum UpDown
     {
-        UP,
-        DOWN
+        UP
     }
 }

@@ -79,9 +79,9 @@ namespace veltaVik.DataManager.StateMachine
                             param[2] = true;
                         }
 
-                        byte[] ctrlBuff = null;
-                        int ctrlBuffLen = 0, dataBuffLen = 0;
-                        PayloadVerMan ref_ver = PayloadVerMan.NONE;
+                        byte[] ctrlBuff;
+                        int ctrlBuffLen, dataBuffLen;
+                        PayloadVerMan ref_ver;
 
                         MsgFactory.Create_SendPinMute(device.Protocol, device.FWRevision, device.count_msg, 0, 1, param, out ctrlBuff, out ctrlBuffLen, out dataBuffLen, out ref_ver);
                         nucore.EnqueueMsg(device, opcode, ref_ver, ctrlBuff, ctrlBuffLen, dataBuffLen, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, nucore.CurrLiveMem, DevicePauseStreaming.PAUSE_ALL, 5000);
@@ -104,8 +104,8 @@ namespace veltaVik.DataManager.StateMachine
 
                     idx_ch = 0;
                     {
-                        byte[] ctrlBuff = null;
-                        int ctrlBuffLen = 0, dataBuffLen = 0;
+                        byte[] ctrlBuff;
+                        int ctrlBuffLen, dataBuffLen;
                         PayloadVerMan ref_ver = PayloadVerMan.NONE;
 
                         MsgFactory.Create_GetEQParams(device.FWRevision, device.count_msg, ApplicationTab.SPE_HANDHELD, idx_lv, idx_ch, out ctrlBuff, out ctrlBuffLen, out dataBuffLen, ref ref_ver);
@@ -235,9 +235,9 @@ namespace veltaVik.DataManager.StateMachine
                             param[2] = false;
                         }
 
-                        byte[] ctrlBuff = null;
-                        int ctrlBuffLen = 0, dataBuffLen = 0;
-                        PayloadVerMan ref_ver = PayloadVerMan.NONE;
+                        byte[] ctrlBuff;
+                        int ctrlBuffLen, dataBuffLen;
+                        PayloadVerMan ref_ver;
 
                         MsgFactory.Create_SendPinMute(device.Protocol, device.FWRevision, device.count_msg, 0, 1, param, out ctrlBuff, out ctrlBuffLen, out dataBuffLen, out ref_ver);
                         nucore.EnqueueMsg(device, opcode, ref_ver, ctrlBuff, ctrlBuffLen, dataBuffLen, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), -1, nucore.CurrLiveMem, DevicePauseStreaming.PAUSE_ALL, 5000);

@@ -94,4 +94,34 @@ namespace NorneNex.Tests
             Assert.True(overflow.Count == 0, string.Join("\n", overflow));
         }
     }
+
+    // names the first commit gives one value under, as the messages carry it
+    public class VocabularyTests
+    {
+        [Fact]
+        public void FirmwareSwitchRequestsCarryTheModeTheirNameMeans()
+        {
+            byte[] d = null; int len = 0, len_rcvd = 0;
+            foreach (var (mode, expected) in new[] { (FWSwitch.TO_BOOTLOADER, 1), (FWSwitch.BOOTLOADER, 1), (FWSwitch.ReqSwitchFirmwareForce, 1),
+                (FWSwitch.TO_TARGET, 2), (FWSwitch.TARGET, 2), (FWSwitch.ReqSwitchFirmware, 2) })
+            {
+                MsgFactory.Create_SendSwitchFWMode(ProtocolTypeMan.IN_DSP, 0, mode, 0, false, ref d, ref len, ref len_rcvd);
+                Assert.Equal(expected, d[1] & 7);
+            }
+        }
+
+        [Fact]
+        public void LogPageKeepsAllTwelveEntries()
+        {
+            byte[] d = null; int len = 0, len_rcvd = 0;
+            MsgFactory.Create_GetLogEntry(0, ref d, ref len, ref len_rcvd);
+            byte[] r = new byte[len_rcvd];
+            r[193] = 0xFF; r[194] = 0x0F;                    // the valid bits of entries 0-7 and 8-11
+            r[197 + 3 * 11] = 5;                             // the page of entry 11
+            DevLogEntryInfo[] log = Enumerable.Range(0, 12).Select(i => new DevLogEntryInfo()).ToArray();
+            MsgParser.Parse_GetLogEntry(r, len_rcvd, log);
+            Assert.All(log, e => Assert.True(e.bValid));
+            Assert.Equal(5u, log[11].idPage);
+        }
+    }
 }

@@ -111,6 +111,23 @@ namespace NUCoreCommunication
                         if (set != null) Array.Copy(set, 2, reply, 1, Math.Min(set.Length - 2, reply.Length - 1));
                         return true;
                     }
+                case "PININ_DATA":
+                    {
+                        // an input pin (channel at [7]): enabled unless set otherwise, unity gains; its flags and source as the
+                        // pin's setter wrote them (enable, mute, solo at bits 4-6 of [13]; [15-17]), its label as its label setter did
+                        int ch = BitConverter.ToInt16(req, 7);
+                        List<byte[]> mem;
+                        byte[] set = memory.TryGetValue(family, out mem) ? mem.LastOrDefault(m => m.Length > 13 && BitConverter.ToInt16(m, 7) == ch) : null;
+                        byte[] label = memory.TryGetValue("PININ_LABEL", out mem) ? mem.LastOrDefault(m => m[1] == (ch & 15)) : null;
+                        reply[13] = (byte)(set == null ? 1 : (set[13] >> 4) & 7);
+                        if (label != null) Array.Copy(label, 2, reply, 15, Math.Min(12, label.Length - 2));
+                        BitConverter.GetBytes(1f).CopyTo(reply, 27);
+                        BitConverter.GetBytes(1f).CopyTo(reply, 31);
+                        reply[36] = set == null ? (byte)0 : set[15];                       // its source: side, index (none: 0xFFFF)
+                        reply[37] = set == null ? (byte)0xFF : set[16];
+                        reply[38] = set == null ? (byte)0xFF : set[17];
+                        return true;
+                    }
                 case "DEVICE_DSPREADY":
                     reply[2] = 1;                               // DSP ready (the device is up once it answers)
                     return true;

@@ -70,6 +70,13 @@ namespace NUCoreCommunication
             return list;
         }
 
+        // the latest request a setter of this family stored at the address 'at' matches (null: none)
+        public byte[] Stored(string family, Func<byte[], bool> at)
+        {
+            List<byte[]> mem;
+            return memory.TryGetValue(family, out mem) ? mem.LastOrDefault(at) : null;
+        }
+
         // the device's state for a getter of this family, laid out as the MsgParser method of its ACK reads it (from index 1)
         public bool Describe(string family, byte[] req, byte[] reply)
         {
@@ -105,8 +112,7 @@ namespace NUCoreCommunication
                 case "GROUP_DEVLIST":
                     {
                         // the groups of the channel asked for (SET: channel at [1], IDs at [2], labels at [10]); none: 0xFF
-                        List<byte[]> mem;
-                        byte[] set = memory.TryGetValue(family, out mem) ? mem.LastOrDefault(m => (m[1] & 15) == (req[1] & 15)) : null;
+                        byte[] set = Stored(family, m => (m[1] & 15) == (req[1] & 15));
                         for (int i = 0; i < CommonDef.NUMDEVGROUP_MAX; i++) reply[1 + i] = 0xFF;
                         if (set != null) Array.Copy(set, 2, reply, 1, Math.Min(set.Length - 2, reply.Length - 1));
                         return true;
@@ -116,9 +122,8 @@ namespace NUCoreCommunication
                         // an input pin (channel at [7]): enabled unless set otherwise, unity gains; its flags and source as the
                         // pin's setter wrote them (enable, mute, solo at bits 4-6 of [13]; [15-17]), its label as its label setter did
                         int ch = BitConverter.ToInt16(req, 7);
-                        List<byte[]> mem;
-                        byte[] set = memory.TryGetValue(family, out mem) ? mem.LastOrDefault(m => m.Length > 13 && BitConverter.ToInt16(m, 7) == ch) : null;
-                        byte[] label = memory.TryGetValue("PININ_LABEL", out mem) ? mem.LastOrDefault(m => m[1] == (ch & 15)) : null;
+                        byte[] set = Stored(family, m => m.Length > 17 && BitConverter.ToInt16(m, 7) == ch);
+                        byte[] label = Stored("PININ_LABEL", m => m[1] == (ch & 15));
                         reply[13] = (byte)(set == null ? 1 : (set[13] >> 4) & 7);
                         if (label != null) Array.Copy(label, 2, reply, 15, Math.Min(12, label.Length - 2));
                         BitConverter.GetBytes(1f).CopyTo(reply, 27);
@@ -453,8 +458,7 @@ namespace NUCoreCommunication
                     else if (!dev.Describe(family, req, reply))
                     {
                         // what a setter stored at the address asked for; else the address with nothing set (zeros)
-                        List<byte[]> mem;
-                        byte[] src = dev.memory.TryGetValue(family, out mem) ? mem.LastOrDefault(m => SameAddress(m, req, o, len, hasID)) : null;
+                        byte[] src = dev.Stored(family, m => SameAddress(m, req, o, len, hasID));
                         src = src ?? req.Take(len).ToArray();
                         Array.Copy(src, o + 1, reply, o + 1, Math.Min(src.Length, reply.Length) - o - 1);
                     }

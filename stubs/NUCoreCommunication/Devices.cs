@@ -80,6 +80,8 @@ namespace NUCoreCommunication
         // the device's state for a getter of this family, laid out as the MsgParser method of its ACK reads it (from index 1)
         public bool Describe(string family, byte[] req, byte[] reply)
         {
+            if ((family.EndsWith("_DATA") || family == "IOMOD_EQ") && req.Length > 9)        // a channel's address: channel, level, bank
+                Array.Copy(req, 7, reply, 7, Math.Min(4, req.Length - 7));
             switch (family)
             {
                 case "DEVINFO_FWINFO":
@@ -131,6 +133,131 @@ namespace NUCoreCommunication
                         reply[36] = set == null ? (byte)0 : set[15];                       // its source: side, index (none: 0xFFFF)
                         reply[37] = set == null ? (byte)0xFF : set[16];
                         reply[38] = set == null ? (byte)0xFF : set[17];
+                        return true;
+                    }
+                case "PINOUT_DATA":
+                    {
+                        // an output pin (channel at [7]) as its data setter (flags at [13]: mute 7, limiter 5, enable 4, solo 0;
+                        // its module at [14]), label setter and HW limiter setter (floats from [13]) wrote it; unity codec gain
+                        int ch = BitConverter.ToInt16(req, 7);
+                        byte[] set = Stored(family, m => m.Length > 15 && BitConverter.ToInt16(m, 7) == ch);
+                        byte[] label = Stored("PINOUT_LABEL", m => m[1] == (ch & 15));
+                        byte[] lim = Stored("PINOUT_LIMITERHW", m => m.Length > 32 && BitConverter.ToInt16(m, 7) == ch);
+                        reply[13] = (byte)(set == null ? 16 : (set[13] & 32) << 1 | set[13] & 16 | (set[13] >> 7) << 1 | (set[13] & 1) << 2);
+                        if (label != null) Array.Copy(label, 2, reply, 15, Math.Min(12, label.Length - 2));
+                        if (lim != null) Array.Copy(lim, 13, reply, 27, 12);                    // peak, release, look-ahead
+                        if (lim != null) Array.Copy(lim, 25, reply, 43, 4);                     // attack
+                        BitConverter.GetBytes(1f).CopyTo(reply, 39);
+                        BitConverter.GetBytes((short)(set == null ? ch : BitConverter.ToInt16(set, 14))).CopyTo(reply, 47);
+                        if (lim != null) Array.Copy(lim, 29, reply, 50, 4);                     // RMS threshold
+                        return true;
+                    }
+                case "INMOD_DATA":
+                case "OUTMOD_DATA":
+                    {
+                        // a module (channel at [7]): its gain (linear, below 0: phase inverted) and delay as the gain/delay setter
+                        // wrote them for its channel ([1] channel mask, [2] 1: gain, [3] value), unity and none when unset; its
+                        // enables, zone (none: -1) and links as its enable setter wrote them; an output's limiter as its setter did
+                        bool output = family == "OUTMOD_DATA";
+                        int ch = BitConverter.ToInt16(req, 7), at = output ? 71 : 14;
+                        string prefix = output ? "OUTMOD_" : "INMOD_";
+                        byte[] gain = Stored(prefix + "GAINDELAY", m => m[2] == 1 && (m[1] >> ch % 8 & 1) == 1);
+                        byte[] delay = Stored(prefix + "GAINDELAY", m => m[2] == 0 && (m[1] >> ch % 8 & 1) == 1);
+                        byte[] en = Stored(prefix + (output ? "ENABLE" : "ENABLEANDCONFIG"), m => m.Length > 29 && BitConverter.ToInt16(m, 7) == ch);
+                        BitConverter.GetBytes(gain == null ? 1f : BitConverter.ToSingle(gain, 3)).CopyTo(reply, at);
+                        if (delay != null) Array.Copy(delay, 3, reply, at + 4, 4);
+                        for (int i = 0; i < 4; i++) reply[(output ? 318 : 22) + i] = 0xFF;
+                        if (!output)
+                        {
+                            // enable setter: gain at bit 7 and delay at bit 6 of [13], zone from [15], links from [20]
+                            reply[13] = (byte)(en == null ? 0x18 : (en[13] >> 7 & 1) << 3 | (en[13] >> 6 & 1) << 4);
+                            if (en != null) Array.Copy(en, 15, reply, 22, 15);
+                            return true;
+                        }
+                        // enable setter: the same bits at [14] (crossover 0, gain 2, delay 3, limiter 4, compressor 5), the
+                        // multiband limiter at bit 6 of [13], zone from [17], links from [23]
+                        reply[13] = (byte)(en == null ? 0x0C : en[14]);
+                        if (en != null)
+                        {
+                            reply[16] = (byte)((en[13] >> 6 & 1) << 7);
+                            Array.Copy(en, 17, reply, 318, 16);
+                        }
+                        byte[] lim = Stored("OUTMOD_LIMITER", m => m.Length > 21 && (m[1] & 15) == ch % 8);
+                        BitConverter.GetBytes(1f).CopyTo(reply, 59);
+                        BitConverter.GetBytes(1f).CopyTo(reply, 165);
+                        if (lim != null)
+                        {
+                            Array.Copy(lim, 2, reply, 59, 12);         // peak threshold, release, look-ahead
+                            Array.Copy(lim, 14, reply, 165, 8);        // RMS threshold, attack
+                        }
+                        return true;
+                    }
+                case "IOMOD_EQ":
+                    {
+                        // an EQ bank (channel at [7]; [10]: bit 7 input, bit 3 second bank) as the multi-band setter wrote it
+                        // ([1] channel mask, [2-5] bands, [5] bit 7 second bank, [6] bit 7 input and type, 13 bytes a band from
+                        // [31]: type and enable, gain, Q, frequency); its type PEQ10 (4) or PEQ (0); on unless its enable says off
+                        int ch = BitConverter.ToInt16(req, 7);
+                        bool input = (req[10] & 128) != 0, second = (req[10] & 8) != 0;
+                        byte[] set = Stored("IOMOD_EQMULTI", m => m.Length > 30 && (m[1] >> ch % 8 & 1) == 1 && (m[6] & 128) == (req[10] & 128) && (m[5] >> 7 == 1) == second);
+                        byte[] en = Stored(input ? "INMOD_ENABLEANDCONFIG" : "OUTMOD_ENABLE", m => m.Length > 29 && BitConverter.ToInt16(m, 7) == ch);
+                        bool on = en == null || (input ? (second ? en[14] >> 5 : en[13] >> 5) : (second ? en[14] >> 6 : en[14] >> 1)) % 2 == 1;
+                        reply[13] = (byte)((set == null || (set[6] & 7) == 4 ? 2 : 1) | (on ? 8 : 0));
+                        for (int b = 0; b < CommonDef.NUMBAND_EQDSP; b++) BitConverter.GetBytes(1f).CopyTo(reply, 48 + 4 * b);  // flat
+                        for (int b = 0, k = 0; set != null && b < CommonDef.NUMBAND_EQDSP; b++)
+                        {
+                            if ((set[2 + b / 8] >> b % 8 & 1) == 0) continue;
+                            int tap = LenSend.IOMOD_SET_EQMULTI_HEADER + LenSend.IOMOD_SET_EQMULTI_TAPS * k++;
+                            if (tap + 13 > set.Length) break;
+                            reply[14 + b / 8] |= (byte)((set[tap] >> 6 & 1) << b % 8);
+                            reply[18 + b] = (byte)(set[tap] & 63);
+                            Array.Copy(set, tap + 1, reply, 48 + 4 * b, 4);
+                            Array.Copy(set, tap + 5, reply, 168 + 4 * b, 4);
+                            Array.Copy(set, tap + 9, reply, 288 + 4 * b, 4);
+                        }
+                        return true;
+                    }
+                case "IOMOD_FIRFILTER":
+                    {
+                        // a FIR filter (channel at [1], [2] bit 7: input) as its setter wrote it ([1] channel mask, [4] bit 7:
+                        // input); its settings one byte further on, on once written
+                        byte[] set = Stored(family, m => m.Length > 4 && (m[1] >> req[1] % 8 & 1) == 1 && (m[4] & 128) == (req[2] & 128));
+                        reply[1] = req[1];
+                        reply[2] = (byte)(req[2] & 128 | (set == null ? 0 : 1));
+                        if (set != null) Array.Copy(set, 2, reply, 3, Math.Min(set.Length - 2, reply.Length - 3));
+                        return true;
+                    }
+                case "PINOUT_AMPLICONFIG":
+                    {
+                        // an output pin's amplifier (channel at [7]) as its setter wrote it: gain, maximum voltage, mode and
+                        // resistance one byte earlier, then its impedance, then its flags (power mute, enable, power down)
+                        int ch = BitConverter.ToInt16(req, 7);
+                        byte[] set = Stored(family, m => m.Length > 26 && BitConverter.ToInt16(m, 7) == ch);
+                        BitConverter.GetBytes(1f).CopyTo(reply, 13);
+                        if (set == null) return true;
+                        Array.Copy(set, 14, reply, 13, 10);
+                        Array.Copy(set, 25, reply, 23, 2);
+                        reply[25] = (byte)(set[24] & 7);
+                        return true;
+                    }
+                case "INMOD_CONF":
+                case "OUTMOD_CONF":
+                    {
+                        // the modules' configuration (mutes, mixer inputs; an output's crossover band, 0xFF: none) as its setter
+                        // wrote it, the same layout
+                        byte[] set = Stored(family, m => true);
+                        for (int i = 3; family == "OUTMOD_CONF" && i < 19; i++) reply[i] = 0xFF;
+                        if (set != null) Array.Copy(set, 1, reply, 1, Math.Min(set.Length, reply.Length) - 1);
+                        return true;
+                    }
+                case "INMOD_MIXERXOMAP":
+                    {
+                        // the mixer (or crossover) lines of a module (channel at [7]) from the line at [10] ([12]: crossover), as
+                        // the setter wrote them for that module and line: values from [13], inputs from [45], subtractions from [49]
+                        byte[] set = Stored(family, m => m.Length > 52 && BitConverter.ToInt16(m, 7) == BitConverter.ToInt16(req, 7)
+                            && BitConverter.ToInt16(m, 10) == BitConverter.ToInt16(req, 10) && m[12] == req[12]);
+                        Array.Copy(req, 10, reply, 10, 3);
+                        if (set != null) Array.Copy(set, 13, reply, 13, Math.Min(set.Length, reply.Length) - 13);
                         return true;
                     }
                 case "DEVICE_DSPREADY":
@@ -204,7 +331,7 @@ namespace NUCoreCommunication
 
         private static string Family(string name)
         {
-            return name.Replace("_SET_", "_").Replace("_SEND_", "_").Replace("_GET_", "_").Replace("_ACK_", "_");
+            return name.Replace("_SET_", "_").Replace("_SEND_", "_").Replace("_GET_", "_").Replace("_ACK_", "_").Replace("_CONFIG", "_CONF");
         }
 
         // the devices connected to the program under this href

@@ -164,6 +164,36 @@ namespace NorneNex.Tests
             Assert.Equal(ErrorLog.EQ_TYPE_CUSTOM, MsgParser.Parse_GetEQParams(rev, 1, 3, 48000, r, r.Length, ref eq_in, ref eq_out, ref bypass));
             r[0] = DevOpcode.IOMOD_ACK_EQ == 0 ? (byte)1 : (byte)0;
             Assert.Equal(ErrorLog.WRONG_MSG, MsgParser.Parse_GetEQParams(rev, 1, 3, 48000, r, r.Length, ref eq_in, ref eq_out, ref bypass));
+
+            r = Reply(3, 1, true);
+            foreach (var (type, eqtype) in new[] { (1, EQType.PEQ5), (2, EQType.PEQ10), (3, EQType.PhEQ), (4, EQType.HYBRID) })
+            {
+                r[13] = (byte)(1 << 3 | type);
+                Assert.Equal(ErrorLog.OK, MsgParser.Parse_GetEQParams(rev, 1, 3, 48000, r, r.Length, ref eq_in, ref eq_out, ref bypass));
+                Assert.Equal(eqtype, eq_in.curr_eq);
+            }
+        }
+
+        [Fact]
+        public void OutModuleReplyWithoutCrossoverGivesItsGainAndLimiter()
+        {
+            uint rev = (uint)RevChange.PERCEPTBLOCKwFIR;
+            byte[] r = new byte[LenRcvd.OUTMOD_ACK_DATA];
+            r[0] = DevOpcode.OUTMOD_ACK_DATA;
+            BitConverter.GetBytes((short)2).CopyTo(r, 7);
+            r[13] = 1 << 2 | 1 << 4;                          // gain and limiter on, no crossover slopes
+            BitConverter.GetBytes(-0.5f).CopyTo(r, 71);
+            BitConverter.GetBytes(0.5f).CopyTo(r, 59);
+            ParseOutMod_TmpData tmp = new ParseOutMod_TmpData(48000);
+            XOVERBandParams xo = new XOVERBandParams();
+            bool xo_bypass = false;
+            Assert.Equal(ErrorLog.NoError, MsgParser.Parse_GetOutModuleDataFromDSP(rev, FWType.NUCORE, 0, 2, r, r.Length, ref tmp, ref xo, ref xo_bypass));
+            Assert.Equal(FilterShape.FILTER_SHAPE_THROUGH, xo.shape);
+            Assert.True(xo_bypass && !tmp.gain.bBypass && tmp.delay.bBypass && !tmp.limiter.bBypass);
+            Assert.Equal(-6.02, tmp.gain.param.gain, 2);
+            Assert.True(tmp.gain.param.bPhaseInv);
+            Assert.Equal(-6.02, tmp.limiter.param.thPeak, 2);
+            Assert.Equal(ErrorLog.ERROR_UNSUITABLE_PARAM, MsgParser.Parse_GetOutModuleDataFromDSP(rev, FWType.NUCORE, 0, 3, r, r.Length, ref tmp, ref xo, ref xo_bypass));
         }
 
         [Fact]
@@ -179,7 +209,8 @@ namespace NorneNex.Tests
             {
                 MsgFactory.Create_GetEQParams(rev, 1, tab, 0, 0, out msg, out len_send, out len_rcvd, ref ver);
                 Assert.Equal((bInput ? 0x80 : 0) | (bSecond ? 0x08 : 0), msg[10] & 0x88);
-                MsgFactory.Create_SendMultiEQFilter(ProtocolTypeMan.HL, rev, new bool[8], 8, new bool[CommonDef.NUMBAND_EQDSP], CommonDef.NUMBAND_EQDSP, tab, EQType.PEQ10, eq, ref msg, ref len_send, ref len_rcvd);
+                bool[] bands = Enumerable.Repeat(true, CommonDef.NUMBAND_EQDSP).ToArray();   // every band, as the device write sends
+                MsgFactory.Create_SendMultiEQFilter(ProtocolTypeMan.HL, rev, new bool[8], 8, bands, bands.Length, tab, EQType.PEQ10, eq, ref msg, ref len_send, ref len_rcvd);
                 Assert.Equal(bSecond, (msg[5] & 0x80) != 0);
                 Assert.Equal(bInput, (msg[6] & 0x80) != 0);
             }

@@ -15,7 +15,7 @@ namespace CommonDefLibrary
         public const int NUMBAND_PEQ10 = 10;
         public const int NUMBAND_PhEQ = 6;
         public const int NUMBAND_GEQ30 = 30;
-        public const int NUMBAND_EQDSP = 32;
+        public const int NUMBAND_EQDSP = 30;    // the bands an EQ reply holds (GEQ30); bit 7 of the 4th band-mask byte flags the second bank
         public const int NUMBAND_PEQGROUP = 5;
         public const int NUMBAND_EQDYN = 4;
         public const int NUMBAND_LIMITER = 4;

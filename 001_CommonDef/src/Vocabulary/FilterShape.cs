@@ -30,8 +30,8 @@ namespace CommonDefLibrary
         BOTH_SHAPE1_2 = 9,
         BOTH_SHAPE2 = 10,
         BUTTERworth = 11,
-        FILTER_SHAPE_HLP = 12,
-        FILTER_SHAPE_THROUGH = 13,
+        FILTER_SHAPE_HLP = BandPass,        // a band with both its high- and low-pass edges (the parsers read shapes 0-5)
+        FILTER_SHAPE_THROUGH = AllPass,     // a band that passes all
         FLAT = 14,
         LINKwitz = 15,
         LR = 16,

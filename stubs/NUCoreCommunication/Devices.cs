@@ -556,6 +556,8 @@ namespace NUCoreCommunication
                     dev.streaming = name == "MISC_SEND_STARTSTREAMING";
                 if (name == "MISC_SET_FWMODE" && (req[1] & 7) != 0)     // 1 recovery (its bootloader), 2 its firmware
                     dev.bootloader = (req[1] & 7) == 1;
+                if (name == "MISC_SEND_CLEARPRESETS" && sec)      // its memories' data back to the factory's (it keeps its name)
+                    dev.memory.Clear();
                 if (name == "MISC_SEND_FACTORYRESET")      // back to what it held when it left the factory
                 {
                     dev.memory.Clear();

@@ -260,6 +260,12 @@ namespace NUCoreCommunication
                         if (set != null) Array.Copy(set, 13, reply, 13, Math.Min(set.Length, reply.Length) - 13);
                         return true;
                     }
+                case "DEVICE_BOARDGAIN":
+                    {
+                        byte[] set = Stored(family, m => m.Length > 2);
+                        reply[2] = set == null ? (byte)192 : set[2];        // gain * 2 + 192: 0 dB unless set
+                        return true;
+                    }
                 case "DEVICE_DSPREADY":
                     reply[2] = 1;                               // DSP ready (the device is up once it answers)
                     return true;

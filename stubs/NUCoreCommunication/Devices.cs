@@ -227,6 +227,15 @@ namespace NUCoreCommunication
                         if (set != null) Array.Copy(set, 2, reply, 3, Math.Min(set.Length - 2, reply.Length - 3));
                         return true;
                     }
+                case "IOMOD_FIRCUSTOM":
+                    {
+                        // a packet of custom FIR taps (page at [6], channel at [7], packet and path at [11], perceptual block at
+                        // bit 7 of [12]) as its setter wrote it for a mask of channels at [7]: flags, length and taps from [13]
+                        byte[] set = Stored(family, m => m.Length > 16 && m[6] == req[6] && (m[7] >> req[7] % 8 & 1) == 1 && m[11] == req[11] && (m[12] & 128) == (req[12] & 128));
+                        Array.Copy(req, 6, reply, 6, 7);
+                        if (set != null) Array.Copy(set, 13, reply, 13, Math.Min(set.Length, reply.Length) - 13);
+                        return true;
+                    }
                 case "PINOUT_AMPLICONFIG":
                     {
                         // an output pin's amplifier (channel at [7]) as its setter wrote it: gain, maximum voltage, mode and
@@ -550,9 +559,9 @@ namespace NUCoreCommunication
                     dev.ID = req[9];
                     dev.Name = Encoding.ASCII.GetString(req, 10, Math.Min(CommonDef.DSPNAME_MAXLEN, len - 10)).TrimEnd('\0');
                 }
-                // a getter of the family asks with its first bytes (its length): they are the address of what is stored
+                // a getter of the family asks with its first bytes (its length, or its high-level request's): they are the address of what is stored
                 string getter = opcodes.SelectMany(g => g).FirstOrDefault(n => n.Contains("_GET_") && Family(n) == family);
-                int addr = getter == null ? len : Math.Max(Len(typeof(LenSend), getter), o + 1);
+                int addr = getter == null ? len : Math.Max(Math.Max(Len(typeof(LenSend), getter), Len(typeof(LenSend), getter + "_HL")), o + 1);
                 byte[] stored = req.Take(len).ToArray();
                 if (!dev.memory.ContainsKey(family)) dev.memory[family] = new List<byte[]>();
                 dev.memory[family].RemoveAll(m => SameAddress(m, stored, o, addr, hasID));

@@ -77,6 +77,18 @@ namespace NUCoreCommunication
             return memory.TryGetValue(family, out mem) ? mem.LastOrDefault(at) : null;
         }
 
+        // the latest setter of this family stored for the channel at [7] (high-level layout), of at least 'length' bytes
+        public byte[] StoredAt(string family, int ch, int length)
+        {
+            return Stored(family, m => m.Length >= length && BitConverter.ToInt16(m, 7) == ch);
+        }
+
+        // channel ch is in a mask of channels (a bit each, 8 a byte)
+        private static bool InMask(byte mask, int ch)
+        {
+            return (mask >> ch % 8 & 1) == 1;
+        }
+
         // the device's state for a getter of this family, laid out as the MsgParser method of its ACK reads it (from index 1)
         public bool Describe(string family, byte[] req, byte[] reply)
         {
@@ -124,7 +136,7 @@ namespace NUCoreCommunication
                         // an input pin (channel at [7]): enabled unless set otherwise, unity gains; its flags and source as the
                         // pin's setter wrote them (enable, mute, solo at bits 4-6 of [13]; [15-17]), its label as its label setter did
                         int ch = BitConverter.ToInt16(req, 7);
-                        byte[] set = Stored(family, m => m.Length > 17 && BitConverter.ToInt16(m, 7) == ch);
+                        byte[] set = StoredAt(family, ch, 18);
                         byte[] label = Stored("PININ_LABEL", m => m[1] == (ch & 15));
                         reply[13] = (byte)(set == null ? 1 : (set[13] >> 4) & 7);
                         if (label != null) Array.Copy(label, 2, reply, 15, Math.Min(12, label.Length - 2));
@@ -140,9 +152,9 @@ namespace NUCoreCommunication
                         // an output pin (channel at [7]) as its data setter (flags at [13]: mute 7, limiter 5, enable 4, solo 0;
                         // its module at [14]), label setter and HW limiter setter (floats from [13]) wrote it; unity codec gain
                         int ch = BitConverter.ToInt16(req, 7);
-                        byte[] set = Stored(family, m => m.Length > 15 && BitConverter.ToInt16(m, 7) == ch);
+                        byte[] set = StoredAt(family, ch, 16);
                         byte[] label = Stored("PINOUT_LABEL", m => m[1] == (ch & 15));
-                        byte[] lim = Stored("PINOUT_LIMITERHW", m => m.Length > 32 && BitConverter.ToInt16(m, 7) == ch);
+                        byte[] lim = StoredAt("PINOUT_LIMITERHW", ch, 33);
                         reply[13] = (byte)(set == null ? 16 : (set[13] & 32) << 1 | set[13] & 16 | (set[13] >> 7) << 1 | (set[13] & 1) << 2);
                         if (label != null) Array.Copy(label, 2, reply, 15, Math.Min(12, label.Length - 2));
                         if (lim != null) Array.Copy(lim, 13, reply, 27, 12);                    // peak, release, look-ahead
@@ -161,9 +173,9 @@ namespace NUCoreCommunication
                         bool output = family == "OUTMOD_DATA";
                         int ch = BitConverter.ToInt16(req, 7), at = output ? 71 : 14;
                         string prefix = output ? "OUTMOD_" : "INMOD_";
-                        byte[] gain = Stored(prefix + "GAINDELAY", m => m[2] == 1 && (m[1] >> ch % 8 & 1) == 1);
-                        byte[] delay = Stored(prefix + "GAINDELAY", m => m[2] == 0 && (m[1] >> ch % 8 & 1) == 1);
-                        byte[] en = Stored(prefix + (output ? "ENABLE" : "ENABLEANDCONFIG"), m => m.Length > 29 && BitConverter.ToInt16(m, 7) == ch);
+                        byte[] gain = Stored(prefix + "GAINDELAY", m => m[2] == 1 && InMask(m[1], ch));
+                        byte[] delay = Stored(prefix + "GAINDELAY", m => m[2] == 0 && InMask(m[1], ch));
+                        byte[] en = StoredAt(prefix + (output ? "ENABLE" : "ENABLEANDCONFIG"), ch, 30);
                         BitConverter.GetBytes(gain == null ? 1f : BitConverter.ToSingle(gain, 3)).CopyTo(reply, at);
                         if (delay != null) Array.Copy(delay, 3, reply, at + 4, 4);
                         for (int i = 0; i < 4; i++) reply[(output ? 318 : 22) + i] = 0xFF;
@@ -199,8 +211,8 @@ namespace NUCoreCommunication
                         // [31]: type and enable, gain, Q, frequency); its type PEQ10 (4) or PEQ (0); on unless its enable says off
                         int ch = BitConverter.ToInt16(req, 7);
                         bool input = (req[10] & 128) != 0, second = (req[10] & 8) != 0;
-                        byte[] set = Stored("IOMOD_EQMULTI", m => m.Length > 30 && (m[1] >> ch % 8 & 1) == 1 && (m[6] & 128) == (req[10] & 128) && (m[5] >> 7 == 1) == second);
-                        byte[] en = Stored(input ? "INMOD_ENABLEANDCONFIG" : "OUTMOD_ENABLE", m => m.Length > 29 && BitConverter.ToInt16(m, 7) == ch);
+                        byte[] set = Stored("IOMOD_EQMULTI", m => m.Length > 30 && InMask(m[1], ch) && (m[6] & 128) == (req[10] & 128) && (m[5] >> 7 == 1) == second);
+                        byte[] en = StoredAt(input ? "INMOD_ENABLEANDCONFIG" : "OUTMOD_ENABLE", ch, 30);
                         bool on = en == null || (input ? (second ? en[14] >> 5 : en[13] >> 5) : (second ? en[14] >> 6 : en[14] >> 1)) % 2 == 1;
                         reply[13] = (byte)((set == null || (set[6] & 7) == 4 ? 2 : 1) | (on ? 8 : 0));
                         for (int b = 0; b < CommonDef.NUMBAND_EQDSP; b++) BitConverter.GetBytes(1f).CopyTo(reply, 48 + 4 * b);  // flat
@@ -221,7 +233,7 @@ namespace NUCoreCommunication
                     {
                         // a FIR filter (channel at [1], [2] bit 7: input) as its setter wrote it ([1] channel mask, [4] bit 7:
                         // input); its settings one byte further on, on once written
-                        byte[] set = Stored(family, m => m.Length > 4 && (m[1] >> req[1] % 8 & 1) == 1 && (m[4] & 128) == (req[2] & 128));
+                        byte[] set = Stored(family, m => m.Length > 4 && InMask(m[1], req[1]) && (m[4] & 128) == (req[2] & 128));
                         reply[1] = req[1];
                         reply[2] = (byte)(req[2] & 128 | (set == null ? 0 : 1));
                         if (set != null) Array.Copy(set, 2, reply, 3, Math.Min(set.Length - 2, reply.Length - 3));
@@ -231,7 +243,7 @@ namespace NUCoreCommunication
                     {
                         // a packet of custom FIR taps (page at [6], channel at [7], packet and path at [11], perceptual block at
                         // bit 7 of [12]) as its setter wrote it for a mask of channels at [7]: flags, length and taps from [13]
-                        byte[] set = Stored(family, m => m.Length > 16 && m[6] == req[6] && (m[7] >> req[7] % 8 & 1) == 1 && m[11] == req[11] && (m[12] & 128) == (req[12] & 128));
+                        byte[] set = Stored(family, m => m.Length > 16 && m[6] == req[6] && InMask(m[7], req[7]) && m[11] == req[11] && (m[12] & 128) == (req[12] & 128));
                         Array.Copy(req, 6, reply, 6, 7);
                         if (set != null) Array.Copy(set, 13, reply, 13, Math.Min(set.Length, reply.Length) - 13);
                         return true;
@@ -241,7 +253,7 @@ namespace NUCoreCommunication
                         // an output pin's amplifier (channel at [7]) as its setter wrote it: gain, maximum voltage, mode and
                         // resistance one byte earlier, then its impedance, then its flags (power mute, enable, power down)
                         int ch = BitConverter.ToInt16(req, 7);
-                        byte[] set = Stored(family, m => m.Length > 26 && BitConverter.ToInt16(m, 7) == ch);
+                        byte[] set = StoredAt(family, ch, 27);
                         BitConverter.GetBytes(1f).CopyTo(reply, 13);
                         if (set == null) return true;
                         Array.Copy(set, 14, reply, 13, 10);

@@ -56,9 +56,8 @@ namespace veltaVik
                 EQChannelParams p = (EQChannelParams)data[1];
                 MsgFactory.Create_SendMultiEQFilter(device.Protocol, device.FWRevision, vch, vch.Length, bands, bands.Length, (ApplicationTab)wParam, p.curr_eq, p, ref msg, ref len_send, ref len_rcvd);
             }
-            else if (opcode == (uint)Opcode.IOMOD_SET_GAIN && value is GainChannelParams)     // linear, below 0: phase inverted (as the write sends it)
-                MsgFactory.Create_SendGainDelay(device.Protocol, vch, vch.Length, (((GainChannelParams)value).bPhaseInv ? -1 : 1) * Math.Pow(10, ((GainChannelParams)value).gain / 20),
-                    true, dir, ref msg, ref len_send, ref len_rcvd);
+            else if (opcode == (uint)Opcode.IOMOD_SET_GAIN && value is GainChannelParams g)     // linear, below 0: phase inverted (as the write sends it)
+                MsgFactory.Create_SendGainDelay(device.Protocol, vch, vch.Length, (g.bPhaseInv ? -1 : 1) * Math.Pow(10, g.gain / 20), true, dir, ref msg, ref len_send, ref len_rcvd);
             else if (opcode == (uint)Opcode.IOMOD_SET_DELAY && value is double)
                 MsgFactory.Create_SendGainDelay(device.Protocol, vch, vch.Length, (double)value, false, dir, ref msg, ref len_send, ref len_rcvd);
             else if ((opcode == DSP_AudioFilter.COMPCHANGE || opcode == DSP_AudioFilter.COMPCHANGE2 || opcode == DSP_AudioFilter.CENTERDELAYLOCATIONCHANGE)

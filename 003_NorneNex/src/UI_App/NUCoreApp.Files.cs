@@ -36,6 +36,8 @@ namespace veltaVik
         {
             int rev = br.ReadInt32();
             int mainid = br.ReadInt32();
+            if (mainid != man.ID || rev > SWCompVersion.GetSWRevChange(CompVersion.FILEDEVICE, man.ID))
+                throw new InvalidDataException("not a device file of this program");     // LoadDeviceFromFile: WRONGFILE
             int maxch_legacy = br.ReadInt32();
             device.LoadSystemSetup(br, rev, mainid, maxch_legacy, bOnlyPrData);
             for (int lv = 0; lv < device.NumLiveMem; lv++)

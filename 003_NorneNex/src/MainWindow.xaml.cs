@@ -29,6 +29,7 @@ namespace veltaVik
 
         private readonly ObservableCollection<DeviceRow> rows = new ObservableCollection<DeviceRow>();
         private bool bFinalizingOnClosing;
+        private DeviceParams prodtest_ended;     // a production test ends with the firmware update's end operations: its own line stays
 
         public bool IsHWPresetAutoSave { get; set; }
         public bool ManProdTestUI_IsVisible { get { return false; } }
@@ -244,6 +245,10 @@ namespace veltaVik
 
         private void Status(string text) { status.Text = text; }
 
+        // a job's result as the program words it: success as such, an error with its code
+        private static string Result(ErrorLog err) { return err == ErrorLog.NONE ? "done" : Code((int)err); }
+        private static string Code(int code) { return "Code [0x" + code.ToString("X4") + "]"; }
+
         public void UpdateDeviceList()
         {
             rows.Clear();
@@ -257,7 +262,8 @@ namespace veltaVik
                     Name = d.devinfo.Name,
                     SerialNumber = sn,
                     Firmware = Utility.GetVersionString(d.devinfo.fwInfo.version),
-                    State = d.devinfo.Gender + (d.devinfo.Inconsistent != 0 ? " / " + d.devinfo.Inconsistent : string.Empty)
+                    State = d.IsReal ? "connected" : d.IsInRescueMode ? "rescue mode" : d.IsInStandBy ? "standby"
+                        : d.Inconsistent != 0 ? "inconsistent, " + Code((int)d.Inconsistent) : "not connected"
                 });
             }
             device_list.Items.Refresh();
@@ -287,19 +293,24 @@ namespace veltaVik
 
         public void UpdateGUI_onKeepAlive(int ID, bool bCurrent, RealTimeInfoMan state, bool bTemp, bool bStandBy)
         {
-            if (bCurrent) Status("Device " + ID + (state.bStreaming ? " streaming" : string.Empty) + (bStandBy ? " in standby" : string.Empty) + (bTemp ? ", " + state.curr_temp + " °C" : string.Empty));
+            if (bCurrent) keepalive.Text = "Device " + ID + (state.bStreaming ? " streaming" : string.Empty) + (bStandBy ? " in standby" : string.Empty) + (bTemp ? ", " + state.curr_temp + " °C" : string.Empty);
         }
 
         public void UpdateGUI_onUpdateFirmwareStart(DeviceParams device) { Status("Updating the firmware of " + device.devinfo.Name); }
-        public void UpdateGUI_onUpdateFirmwareEnd(DeviceParams device, ErrorLog err) { Status("Firmware update of " + device.devinfo.Name + ": " + err); UpdateDeviceList(); }
+        public void UpdateGUI_onUpdateFirmwareEnd(DeviceParams device, ErrorLog err)
+        {
+            if (device != prodtest_ended) Status("Firmware update of " + device.devinfo.Name + ": " + Result(err));
+            prodtest_ended = null;
+            UpdateDeviceList();
+        }
         public void UpdateGUI_onCheckNewFW(DeviceParams device, bool? bNew = null) { if (bNew == true) Status("A new firmware is available for " + device.devinfo.Name); }
         public void UpdateGUI_onCheckHWFix(DeviceParams device, bool bUpdated) { if (bUpdated) Status("Hardware revision of " + device.devinfo.Name + " updated"); }
         public void UpdateGUI_onIncompleteStatus(DeviceParams device) { Status(device.devinfo.Name + ": the last update did not complete"); }
         public void UpdateGUI_onModuleMuteChange(ApplicationTab tab, int direction, int mod) { UpdateDeviceList(); }
-        public void UpdateUI_onDevConnectionError(DeviceParams device, ErrorLog err) { Status(device.devinfo.Name + ": " + err); UpdateDeviceList(); }
-        public void UpdateUI_onDevSyncAndExportEnds(ErrorLog err) { Status("Export: " + err); }
-        public void ReportDelayWarning(bool bCurrent, WarningDelayFlagMan warning) { if (bCurrent && (warning.delay_in.bMaxOutRange || warning.delay_out.bMaxOutRange)) Status("A delay is out of its range"); }
-        public void ResetReportDelayWarning() { Status(string.Empty); }
+        public void UpdateUI_onDevConnectionError(DeviceParams device, ErrorLog err) { Status(device.devinfo.Name + ": " + Result(err)); UpdateDeviceList(); }
+        public void UpdateUI_onDevSyncAndExportEnds(ErrorLog err) { Status("Export: " + Result(err)); }
+        public void ReportDelayWarning(bool bCurrent, WarningDelayFlagMan warning) { if (bCurrent && (warning.delay_in.bMaxOutRange || warning.delay_out.bMaxOutRange)) keepalive.Text = "A delay is out of its range"; }
+        public void ResetReportDelayWarning() { keepalive.Text = string.Empty; }
         public void ShowStreamingParamsWarning() { Status("The device cannot take these parameters while streaming"); }
         public void NotifyNetworkElement(NetworkListeningParamMsgMan element) { UpdateDeviceList(); }
         public void CloseAllChild(DeviceParams device, bool bFromRMA) { UpdateDeviceList(); }
@@ -316,7 +327,7 @@ namespace veltaVik
         public void ShowAdminSettings(DeviceParams device) { Status("Admin settings: " + (nucore.admin.IsLoaded ? "loaded" : "not loaded")); }
         public void ShowEnterSpeakerSN(DeviceParams device) { Status(device.devinfo.Name + ": the speaker serial number is not known"); }
         public void ManProdTestUI_NotifySetHWFix(ulong SN, bool bDone) { Status("Hardware revision " + (bDone ? "set" : "not set")); }
-        public void ManProdTestUI_SendEndTest(DeviceParams device, ManTestType type, ErrorLog err, string path) { Status("Production test " + type + ": " + err); }
+        public void ManProdTestUI_SendEndTest(DeviceParams device, ManTestType type, ErrorLog err, string path) { Status("Production test " + type + ": " + Result(err)); prodtest_ended = device; }
         public void ProductionTest_SendEndTest() { Status("Production test ended"); }
         public void WizardIdent_SendSyncEnd() { UpdateDeviceList(); }
 

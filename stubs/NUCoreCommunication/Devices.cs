@@ -33,6 +33,7 @@ namespace NUCoreCommunication
         public bool paused;
         public bool streaming = true;       // the audio runs until the program stops it
         public bool bootloader;             // it runs its bootloader (firmware type 0), not its firmware
+        public DateTime standby_until;      // in standby until then (the auto power-on test)
         public readonly DateTime started = DateTime.Now;
         // what the setters stored, by message family (the opcode name without SET/GET/ACK), latest last
         public readonly Dictionary<string, List<byte[]>> memory = new Dictionary<string, List<byte[]>>();
@@ -350,6 +351,12 @@ namespace NUCoreCommunication
             return p == null ? -1 : (int)p.GetValue(null);
         }
 
+        // the acknowledgment of a getter or setter: its name with ACK
+        private static string Ack(string name)
+        {
+            return name.Replace("_GET_", "_ACK_").Replace("_SET_", "_ACK_");
+        }
+
         private static byte? Opcode(string name)
         {
             PropertyInfo p = typeof(DevOpcode).GetProperty(name, BindingFlags.Public | BindingFlags.Static);
@@ -468,6 +475,7 @@ namespace NUCoreCommunication
                         RealTimeInfoMessage r = new RealTimeInfoMessage();
                         r.info.hRef = dev.href;
                         r.info.bStreaming = dev.streaming;
+                        r.info.bStandBy = DateTime.Now < dev.standby_until;
                         Raise(r);
                         break;
                     }
@@ -516,6 +524,9 @@ namespace NUCoreCommunication
             }
         }
 
+        // the auto power-on test's standby: over before the program connects again (5 s after its request)
+        private const int STANDBY_TEST_SECONDS = 2;
+
         // a firmware image states its version in a data record at this address (major, minor, build, revision)
         private const ushort FW_VERSION_ADDRESS = 0xFFF8;
 
@@ -546,10 +557,11 @@ namespace NUCoreCommunication
             bool hasID = snd.payload_ver == PayloadVerMan.PAYLOAD_VER_1 && len >= 6;
             bool ackOnly = snd.len_rcvd <= LenRcvd.MISC_SEND_ACKOK || snd.len_rcvd == LenRcvd.MISC_SEND_ACKOK_HL;
 
-            // the opcode's name: the candidate whose lengths fit the request best
+            // the opcode's name: the candidate whose lengths fit the request best (a setter whose own acknowledgment is the
+            // length asked for, as a getter would be)
             string name = opcodes[req[o]].Where(n => !n.Contains("_ACK") && !n.StartsWith("SECONDARY_MSG"))
                 .OrderByDescending(n => (n.Contains("_GET_") != ackOnly ? 2 : 0) + (Len(typeof(LenSend), n) == len ? 1 : 0)
-                    + (Len(typeof(LenRcvd), n.Replace("_GET_", "_ACK_")) == snd.len_rcvd ? 1 : 0)).FirstOrDefault();
+                    + (Len(typeof(LenRcvd), Ack(n)) == snd.len_rcvd ? (n.Contains("_GET_") ? 1 : 2) : 0)).FirstOrDefault();
             byte[] reply = null;
             if (name == null) { }
             else if (name == "BROADCAST_SET_ETHINFO")
@@ -585,6 +597,8 @@ namespace NUCoreCommunication
                     dev.bootloader = (req[1] & 7) == 1;
                 if (name == "MISC_SEND_CLEARPRESETS" && sec)      // its memories' data back to the factory's (it keeps its name)
                     dev.memory.Clear();
+                if (name == "DEVICE_SET_AUTOPOWERONTEST" && (req[o + 1] & 1) == 1)   // the test: standby, then on again by itself
+                    dev.standby_until = DateTime.Now.AddSeconds(STANDBY_TEST_SECONDS);
                 if (name == "MISC_SEND_FACTORYRESET")      // back to what it held when it left the factory
                 {
                     dev.memory.Clear();
@@ -598,6 +612,12 @@ namespace NUCoreCommunication
                     reply[7] = req[0];
                     reply[8] = sec ? req[1] : (byte)0;
                     rcv.protocol_type = ProtocolTypeMan.PROTOCOL_TYPE_HL;
+                }
+                else if (snd.len_rcvd > LenRcvd.MISC_SEND_ACKOK && Len(typeof(LenRcvd), Ack(name)) == snd.len_rcvd)
+                {
+                    reply = new byte[snd.len_rcvd];     // its own acknowledgment
+                    reply[0] = sec ? DevOpcode.SECONDARY_MSG_ACK : Opcode(Ack(name)).Value;
+                    if (sec) reply[1] = Opcode(Ack(name)).Value;
                 }
                 else
                     reply = new byte[] { DevOpcode.MISC_RCVD_ACKOK };

@@ -638,7 +638,7 @@ namespace veltaVik
             {
                 if (bConnect)
                 {
-                    device.StateMachine_GetInitInfo_Init(isNew, sm_opcode == 0);
+                    device.StateMachine_GetInitInfo_Init(isNew, sm_opcode == 0, false, 0, sm_opcode, 0, device);    // then back to the machine that connected
                     err = ErrorLog.NoError;
                 }
                 else

@@ -167,7 +167,8 @@ namespace veltaVik
         // the newer firmware the server had when the device connected (see the status line)
         private void OnUpdateFirmwareOnline(object sender, RoutedEventArgs e)
         {
-            nucore.ConnectAndThen(Selected, ConnectAndThenEnum.UpdateFW_Online);
+            if (File.Exists(Selected.CurrFWPath)) nucore.ConnectAndThen(Selected, ConnectAndThenEnum.UpdateFW_Online);
+            else Status("No newer firmware for " + Selected.devinfo.Name);
         }
 
         private void OnCheckNewSW(object sender, RoutedEventArgs e)

@@ -615,16 +615,17 @@ namespace NUCoreCommunication
                 }
                 else if (snd.len_rcvd > LenRcvd.MISC_SEND_ACKOK && Len(typeof(LenRcvd), Ack(name)) == snd.len_rcvd)
                 {
-                    reply = new byte[snd.len_rcvd];     // its own acknowledgment
-                    reply[0] = sec ? DevOpcode.SECONDARY_MSG_ACK : Opcode(Ack(name)).Value;
-                    if (sec) reply[1] = Opcode(Ack(name)).Value;
+                    byte own = Opcode(Ack(name)).Value;     // its own acknowledgment
+                    reply = new byte[snd.len_rcvd];
+                    reply[0] = sec ? DevOpcode.SECONDARY_MSG_ACK : own;
+                    if (sec) reply[1] = own;
                 }
                 else
                     reply = new byte[] { DevOpcode.MISC_RCVD_ACKOK };
             }
             else
             {
-                byte? ack = Opcode(name.Replace("_GET_", "_ACK_"));
+                byte? ack = Opcode(Ack(name));
                 if (ack != null)
                 {
                     string family = Family(name);

@@ -86,14 +86,14 @@ namespace Shared
                 }
                 if (src.taps_iircascade_channel != null)
                 {
-                    taps_iircascade_channel = new float[copyoflen];
+                    taps_iircascade_channel = new float[6 * nSOS];
                     Utility.InitSOS(taps_iircascade_channel);
                     copyoflen = Math.Min(taps_iircascade_channel.Length, src.taps_iircascade_channel.Length);
                     Array.Copy(src.taps_iircascade_channel, taps_iircascade_channel, copyoflen);
                 }
                 if (src.taps_iirparallel != null)
                 {
-                    taps_iirparallel = new float[copyoflen];
+                    taps_iirparallel = new float[6 * nSOS];
                     copyoflen = Math.Min(taps_iirparallel.Length, src.taps_iirparallel.Length);
                     Array.Copy(src.taps_iirparallel, taps_iirparallel, copyoflen);
                 }
@@ -131,7 +131,7 @@ namespace Shared
 
             if (nSOS > 0 && taps_iircascade_front != null)
             {
-                fp.Write(nSOS);
+                fp.Write(taps_iircascade_front.Length / 6);
                 for (int b = 0; b < taps_iircascade_front.Length; b++)
                 {
                     fp.Write(taps_iircascade_front[b]);
@@ -144,7 +144,7 @@ namespace Shared
 
             if (nSOS > 0 && taps_iircascade_channel != null)
             {
-                fp.Write(nSOS);
+                fp.Write(taps_iircascade_channel.Length / 6);
                 for (int b = 0; b < taps_iircascade_channel.Length; b++)
                 {
                     fp.Write(taps_iircascade_channel[b]);
@@ -157,7 +157,7 @@ namespace Shared
 
             if (nSOS > 0 && taps_iirparallel != null)
             {
-                fp.Write(nSOS);
+                fp.Write(taps_iirparallel.Length / 6);
                 for (int b = 0; b < taps_iirparallel.Length; b++) 
                 {
                     fp.Write(taps_iirparallel[b]);

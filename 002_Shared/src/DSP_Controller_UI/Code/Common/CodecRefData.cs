@@ -163,6 +163,11 @@ namespace Shared
             }
 
             int length;
+            if (this.gain_list.Count != src.gain_list.Count)
+            {
+                errstr += LogManager.MemberInfoGetting.GetMemberName(() => this.gain_list);
+                return false;
+            }
             length = Math.Min(this.gain_list.Count, src.gain_list.Count);
             for (i = 0; i < length; i++)
             {
@@ -195,6 +200,11 @@ namespace Shared
             if (this.bGainPhUseList != src.bGainPhUseList)
             {
                 errstr += LogManager.MemberInfoGetting.GetMemberName(() => this.bGainPhUseList);
+                return false;
+            }
+            if (this.gainPh_list.Count != src.gainPh_list.Count)
+            {
+                errstr += LogManager.MemberInfoGetting.GetMemberName(() => this.gainPh_list);
                 return false;
             }
             length = Math.Min(this.gainPh_list.Count, src.gainPh_list.Count);

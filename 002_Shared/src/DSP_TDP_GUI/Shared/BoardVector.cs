@@ -625,48 +625,62 @@ namespace Shared
             this.model_name = new string(cb); this.model_name = this.model_name.Trim('\0');
             index += 4;
 
+            this.pin_amplifier = new LibraryElemInfo[16];
             for (i = 0; i < 16; i++)
             {
+                this.pin_amplifier[i] = new LibraryElemInfo();
                 this.pin_amplifier[i].IDtype = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_amplifier[i].idx = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_amplifier[i].ch = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_amplifier[i].mode = BitConverter.ToInt32(data, index); index += 4;
             }
+            this.pin_adc = new LibraryElemInfo[16];
             for (i = 0; i < 16; i++)
             {
+                this.pin_adc[i] = new LibraryElemInfo();
                 this.pin_adc[i].IDtype = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_adc[i].idx = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_adc[i].ch = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_adc[i].mode = BitConverter.ToInt32(data, index); index += 4;
             }
+            this.pin_dac = new LibraryElemInfo[16];
             for (i = 0; i < 16; i++)
             {
+                this.pin_dac[i] = new LibraryElemInfo();
                 this.pin_dac[i].IDtype = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_dac[i].idx = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_dac[i].ch = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_dac[i].mode = BitConverter.ToInt32(data, index); index += 4;
             }
 
+            this.pin_premic = new LibraryElemInfo[16];
             for (i = 0; i < 16; i++)
             {
+                this.pin_premic[i] = new LibraryElemInfo();
                 this.pin_premic[i].IDtype = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_premic[i].idx = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_premic[i].ch = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_premic[i].mode = BitConverter.ToInt32(data, index); index += 4;
             }
 
+            this.pin_aux_in = new PinAuxInfo[16];
             for (i = 0; i < 16; i++)
             {
+                this.pin_aux_in[i] = new PinAuxInfo();
                 this.pin_aux_in[i].IDtype = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_aux_in[i].ch = BitConverter.ToInt32(data, index); index += 4;
             }
+            this.pin_aux_out = new PinAuxInfo[16];
             for (i = 0; i < 16; i++)
             {
+                this.pin_aux_out[i] = new PinAuxInfo();
                 this.pin_aux_out[i].IDtype = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_aux_out[i].ch = BitConverter.ToInt32(data, index); index += 4;
             }
+            this.pin_aux_ad = new PinAuxInfo[16];
             for (i = 0; i < 16; i++)
             {
+                this.pin_aux_ad[i] = new PinAuxInfo();
                 this.pin_aux_ad[i].IDtype = BitConverter.ToInt32(data, index); index += 4;
                 this.pin_aux_ad[i].ch = BitConverter.ToInt32(data, index); index += 4;
             }
@@ -923,7 +937,7 @@ namespace Shared
             this.SN = BitConverter.ToUInt64(data, index); index += 8;
             this.manufacturer_id = BitConverter.ToInt32(data, index); index += 4;
             char[] cb = new char[21];
-            for (i = 0; i < 20; i++)
+            for (i = 0; i < 21; i++)
             {
                 cb[i] = (char)data[index++];
             }

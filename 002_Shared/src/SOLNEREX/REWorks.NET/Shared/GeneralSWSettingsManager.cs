@@ -179,12 +179,12 @@ namespace Shared
             else if (manID == MANID.DEMO)
             {
                 if (bAutoDiscovery_IsInitializedNow)
-                    bAutoDiscovery_atLoad = false;
+                    this.AutoDiscovery_atLoad = false;
             }
             else if (manID == MANID.SOLNEREX)
             {
                 if (bRTAEnable_IsInitializedNow)
-                    rta_enable = false;
+                    this.RTAenable = false;
             }
 
             if (!Directory.Exists(SpeakerPresetPath))

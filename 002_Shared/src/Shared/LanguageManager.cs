@@ -233,7 +233,7 @@ namespace Shared
 						XmlDocument xmlDoc = new XmlDocument();
 						xmlDoc.XmlResolver = null;
 
-						byte[] tmp = new byte[bdata.Length - i];
+						byte[] tmp = new byte[(int)file_size - 2];
 						Array.Copy(bdata, i, tmp, 0, tmp.Length);
 
 						StringReader sr = new StringReader(Encoding.Unicode.GetString(tmp).Trim('\0'));

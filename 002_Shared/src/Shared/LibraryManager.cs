@@ -219,9 +219,9 @@ namespace Shared
 		public void LoadIn(CodecRefData dst)
 		{
 			dst.bValidData = true;
-			dst.bBoost = (lineboost == -1)? (bool?)null : (bool?)(lineboost == 1);
-			dst.bBalUnbal = (balunbal == -1) ? (bool?)null : (bool?)(balunbal == 1);
-			dst.bGain = (gain.flag== -1) ? (bool?)null : (bool?)(gain.flag == 1);
+			dst.bBoost = (lineboost == -1)? (bool?)null : (bool?)(lineboost >= 0);
+			dst.bBalUnbal = (balunbal == -1) ? (bool?)null : (bool?)(balunbal >= 0);
+			dst.bGain = (gain.flag== -1) ? (bool?)null : (bool?)(gain.flag >= 0);
 
 			dst.gain_max = this.gain.range.max;
 			dst.gain_min = this.gain.range.min;
@@ -265,9 +265,9 @@ namespace Shared
 		public void LoadIn(CodecRefData dst)
 		{
 			dst.bValidData = true;
-			dst.bPhantom = (phantom == -1) ? (bool?)null : (bool?)(phantom == 1);
-			dst.bPadPhantom = (phred == -1) ? (bool?)null : (bool?)(phred == 1);
-			dst.bGainPhantom = (phgain.flag == -1) ? (bool?)null : (bool?)(phgain.flag == 1);
+			dst.bPhantom = (phantom == -1) ? (bool?)null : (bool?)(phantom >= 0);
+			dst.bPadPhantom = (phred == -1) ? (bool?)null : (bool?)(phred >= 0);
+			dst.bGainPhantom = (phgain.flag == -1) ? (bool?)null : (bool?)(phgain.flag >= 0);
 
 			dst.gainPh_max = this.phgain.range.max;
 			dst.gainPh_min = this.phgain.range.min;
@@ -313,8 +313,8 @@ namespace Shared
 		public void LoadIn(CodecRefData dst)
 		{
 			dst.bValidData = true;
-			dst.bBalUnbal = (balunbal == -1) ? (bool?)null : (bool?)(balunbal == 1);
-			dst.bGain = (gain.flag== -1) ? (bool?)null : (bool?)(gain.flag == 1);
+			dst.bBalUnbal = (balunbal == -1) ? (bool?)null : (bool?)(balunbal >= 0);
+			dst.bGain = (gain.flag== -1) ? (bool?)null : (bool?)(gain.flag >= 0);
 
 			dst.gain_max = this.gain.range.max;
 			dst.gain_min = this.gain.range.min;

@@ -577,6 +577,9 @@ namespace Shared
             else
                 return;
 
+            if (eventsUI == null)
+                return;
+
             // UI access
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() =>
             {

@@ -112,6 +112,7 @@ namespace Shared
         public static Int32 WriteContainer(Int32 counter, String _file_list, String out_file)
         {
             UInt64 tot = 4;
+            Int32 written = 0;
 		
             String[] file_list = _file_list.Split('$');
 
@@ -124,13 +125,14 @@ namespace Shared
                     tmp += (16-mod);
 			
                     tot += (UInt64)tmp;
+                    written++;
                 }
             }
 
             if(tot>0)
             {
                 byte[] data = new byte[(Int32)tot];
-                Array.Copy(BitConverter.GetBytes(counter), 0, data, 0, 4);
+                Array.Copy(BitConverter.GetBytes(written), 0, data, 0, 4);
 
                 Int32 idx = 4;
 

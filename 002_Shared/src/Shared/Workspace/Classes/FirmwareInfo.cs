@@ -167,12 +167,12 @@ namespace Shared
 			out_level_deprecated  = src.out_level_deprecated;
 
 			InitAllocVect();
-			int count = Math.Min( incodec_ref.Length, src.incodec_ref.Length );
+			int count = Math.Min( incodec_ref.Length, src.incodec_ref?.Length ?? 0 );
 			for( int i = 0; i < count; i++ )
 			{
 				incodec_ref[i].CopyFrom( src.incodec_ref[i] );
 			}
-			count = Math.Min( outcodec_ref.Length, src.outcodec_ref.Length );
+			count = Math.Min( outcodec_ref.Length, src.outcodec_ref?.Length ?? 0 );
 			for( int i = 0; i < count; i++ )
 			{
 				outcodec_ref[i].CopyFrom( src.outcodec_ref[i] );

@@ -240,6 +240,9 @@ namespace Shared
 
             foreach (XmlNode node in parent.ChildNodes)
             {
+                if (node.NodeType != XmlNodeType.Element)
+                    continue;
+
                 ComboItem item = new ComboItem();
                 
                 String s = node.Attributes[@"String"] != null ? node.Attributes[@"String"].InnerText : null;

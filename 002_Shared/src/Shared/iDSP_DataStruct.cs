@@ -90,7 +90,7 @@ namespace Shared
             freq           = src.freq;
             Q              = src.Q;
             shape          = src.shape;
-            taps           = new double[6];
+            taps           = (double[])src.taps.Clone();
         }
     }
 
@@ -264,6 +264,7 @@ namespace Shared
             }
 
             DSPComponent.DSPWrapper.DesignXOVERFilter_Wrapper(shape, freq1, prot1, (int)slope1, freq2, prot2, (int)slope2, phase_inv, ref numSez, taps, SR);
+            nSez = numSez;
         }
 
         //===========================================================================

@@ -305,7 +305,7 @@ namespace Shared
 			pswd_adminlvl = pswd_unlockdev;
 		}
 
-		public string GetFolderName_Language()
+		public override string GetFolderName_Language()
 		{
 			return @"\Language_AutoInit";
 		}

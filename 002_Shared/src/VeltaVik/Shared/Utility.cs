@@ -1181,7 +1181,7 @@ namespace Shared
                 else if (um_in == UMType.meter)
                     return (val);
                 else if (um_in == UMType.feet)
-                    return (val / 0.3048);
+                    return (val * 0.3048);
                 else if (um_in == UMType.samples)
                 {
                     if (SR != 0)
@@ -1217,7 +1217,7 @@ namespace Shared
                 else if (um_in == UMType.meter)
                     return (val * 1000 / 343.7);
                 else if (um_in == UMType.feet)
-                    return (val * 1000 / 343.7 / 0.3048);
+                    return (val * 1000 * 0.3048 / 343.7);
                 else if (um_in == UMType.samples)
                 {
                     if (SR != 0)
@@ -1848,7 +1848,7 @@ namespace Shared
             if (bUTF16)
             {
                 byte[] vect = new byte[n];
-                System.Text.Encoding.Unicode.GetBytes(label, 0, label.Length, vect, 0);
+                System.Text.Encoding.Unicode.GetBytes(label, 0, Math.Min(label.Length, n / 2), vect, 0);
                 for (int i = 0; i < n; i++)
                 {
                     strLabel[i] = (char)vect[i];

@@ -121,6 +121,12 @@ namespace Shared
                     DSPWrapper.DesignParametric_Wrapper(group_peq[b].type, group_peq[b].freq, group_peq[b].gain, group_peq[b].Q, group_peq[b].ripple, 0f, 0f, local_coefs, Utility.SRenum2SRval(SampleRateEnum._48000));
                     Array.Copy(local_coefs, 0, taps, 6 * b, 6);
                 }
+                else
+                {
+                    Array.Clear(taps, 6 * b, 6);
+                    taps[b * 6] = 1.0;
+                    taps[b * 6 + 3] = 1.0;
+                }
             }
         }
         /// <summary>
@@ -226,6 +232,12 @@ namespace Shared
                         group_peq[jj].Q, group_peq[jj].ripple, 0, 0, ptaps,
                         Utility.SRenum2SRval(Shared.SampleRateEnum._48000));
                     Array.Copy(ptaps, 0, taps, 6 * jj, 6);
+                }
+                else
+                {
+                    Array.Clear(taps, 6 * jj, 6);
+                    taps[jj * 6] = 1.0;
+                    taps[jj * 6 + 3] = 1.0;
                 }
             }
         }

@@ -104,6 +104,7 @@ namespace veltaVik.DataManager.StateMachine
                                 if ((microSec_Wrapper - tStart_powerstatus) / 1000.0 > 120000.0)
                                 {
                                     End(ErrorLog.NOT_CONNECTED);
+                                    return;
                                 }
                                 else
                                 {

@@ -467,7 +467,7 @@ namespace veltaVik.DataBlocks
                     if(lv >= 0 && kk < NumMod)
                         LoadParams(lv, kk, -1, par, false);
                 }
-                else
+                else if (lv >= 0)
                 {
                     SetDefaultParams(lv, kk, false);
                 }
@@ -735,7 +735,7 @@ namespace veltaVik.DataBlocks
                         XOVERBandParams xb = new XOVERBandParams();
                         LoadBandFromFile(rev, fp, xb);
                     }
-                    if (hwpreset != null && hwpreset.channel[ii] != null)
+                    if (hwpreset != null && ii < hwpreset.channel.Length && hwpreset.channel[ii] != null)
                     {
                         if(jj < hwpreset.channel[ii].Length)
                             LoadHWPreset(ii, jj, -1, par);

@@ -592,7 +592,7 @@ namespace veltaVik.DataBlocks
                     if (lv >= 0 && i < NumMod)
                         LoadParams(lv, i, (int)eqtype, tmp, false);
                 }
-                else
+                else if (lv >= 0)
                 {
                     SetDefaultParams(lv, i, false);
                 }
@@ -690,7 +690,7 @@ namespace veltaVik.DataBlocks
         public override void SetDefaultHWPreset(int ch, int hwpr)
         {
             if (ch >= NumMod) return;
-            if (hwpreset.channel[ch] == null) return;
+            if (ch >= 0 && hwpreset.channel[ch] == null) return;
 
             bool[] ch_mask = new bool[NumMod];
 
@@ -708,7 +708,7 @@ namespace veltaVik.DataBlocks
                 foreach (int mych in selchannels)
                 {
                     if (mych == -1) continue;
-                    if (hwpr < hwpreset.channel[mych].Length)
+                    if (hwpreset.channel[mych] != null && hwpr < hwpreset.channel[mych].Length)
                     {
                         // ディフォルト値を設定
                         hwpreset.channel[mych][hwpr] = new EQChannelParams(device.GetSampleRate(), GetDefaultEQType(device.FWType));

@@ -212,7 +212,7 @@ namespace veltaVik
             if (!bAllLiveInfo)
                 _preset = devinfo.live_info[dstlv].preset;
 
-            devinfo.live_info[srclv].Copy(devinfo.live_info[dstlv]);
+            devinfo.live_info[dstlv].Copy(devinfo.live_info[srclv]);
             if (!bAllLiveInfo)
             {
                 devinfo.live_info[dstlv].preset = _preset;
@@ -275,7 +275,7 @@ namespace veltaVik
             int lv = 0;
             if (msg.sndmsg.coderef == DevOpcode.DEVINFO_SET_AUDIODATA)
                 lv = msg.sndmsg.msg.data[1];
-            else if (bSuccess && msg.rcvmsg.protocol_type == ProtocolTypeMan.PROTOCOL_TYPE_HL && msg.rcvmsg.msg.len >= 9)
+            else if (bSuccess && msg.rcvmsg.protocol_type == ProtocolTypeMan.PROTOCOL_TYPE_HL && msg.rcvmsg.msg.len > 9)
                 lv = msg.rcvmsg.msg.data[9];
             nucore.logman.Log(msg.sndmsg.coderef, (int)SN, (uint)msg.rcvmsg.err, 0, msg.sndmsg.lv_curr, msg.sndmsg.ch_curr, lv);
 

@@ -96,7 +96,7 @@ namespace veltaVik
             else if (rev < CommonDef.GetFWRevChange(RevChange.LINKWITZTRANSFORM)) offset = 11;
             else if (rev < CommonDef.GetFWRevChange(RevChange.EQIN2)) offset = 31;
             ExtractDataFromEqStrucutre(eq, eqtype, 0, ref enabled, ref freq, ref gain, ref qFactor, ref filterType, ref rippleMode, ref ripple, ref linkFreq, ref linkQ);
-            if (!(rev < CommonDef.GetFWRevChange(RevChange.LINKWITZTRANSFORM)))
+            if (!(rev < CommonDef.GetFWRevChange(RevChange.PROTnRIPPLE)))
             {
                 send_data[6] += (byte)((rippleMode & 3) << 3);
                 byte[] bytes = BitConverter.GetBytes(ripple);
@@ -364,7 +364,7 @@ namespace veltaVik
                     int bit = nSOS % 8;
                     send_data[14 + index] += (byte)(1 << bit);
                     bytes = BitConverter.GetBytes(extra_coeff.Value);
-                    Array.Copy(bytes, 0, send_data, offset + nSOS * 5 * 4, 4);
+                    Array.Copy(bytes, 0, send_data, offset, 4);
                 }
             }
             return ErrorLog.NO_ERROR;

@@ -206,7 +206,7 @@ namespace veltaVik.DataManager.StateMachine
 			if (swlv == -1)
 			{
 				init_data.startLive = 0;
-				init_data.stopLive = device.NumLiveMem - 1;
+				init_data.stopLive = device.NumLiveMem;
 			}
 			else
 			{
@@ -1634,7 +1634,7 @@ namespace veltaVik.DataManager.StateMachine
 							int iCh = ch % CommonDef.NUMCHDSP_MAX;
 
 							Shared.FIRChannelParams hwParams = device.GetCurrentHWPreset(ch, hwpreset_curr_sel, ApplicationTab.FIR_IN) as Shared.FIRChannelParams;
-							if (hwParams != null && hwParams.bUseCustom.HasValue && hwParams.custom.len > 0)
+							if (hwParams != null && hwParams.bUseCustom == true && hwParams.custom.len > 0)
 							{
 								bool[] w_channels = new bool[ch + 1];
 								w_channels[ch] = true;
@@ -1886,19 +1886,20 @@ namespace veltaVik.DataManager.StateMachine
 							if (idx_out_ch >= 0)
 							{
 								int mod_ch = idx_out_ch / CommonDef.NUMCHDSP_MAX;
+								int iCh = idx_out_ch % CommonDef.NUMCHDSP_MAX;
 
 								bool[] w_channels = new bool[CommonDef.NUMCHDSP_MAX];
-								w_channels[idx_out_ch] = true;
+								w_channels[iCh] = true;
 
 								Shared.XOVERChannelParams hwParams = device.GetCurrentHWPreset(idx_ch, hwpreset_curr_sel, ApplicationTab.SPK_MAP) as Shared.XOVERChannelParams;
 								if (hwParams != null)
 								{
 									byte[] msg38 = null; int msg38_len = 0, noack38 = 0;
 									MsgFactory.Create_SendXOVERFilter(device.Protocol,
-									idx_out_ch, idx_iBand,
+									iCh, idx_iBand,
 									hwParams.bands[idx_iBand],
 									ref msg38, ref msg38_len, ref noack38);
-									if (idx_out_ch != 0) mod_ch = -1;
+									if (iCh != 0) mod_ch = -1;
 									nucore.EnqueueMsg(device, opcode, PayloadVerMan.PV_DEFINED, msg38, msg38_len, noack38, device.ID, new AsyncModeMan(device.devinfo.async.bAllMsg, device.devinfo.async.bMultiPkg), mod_ch, -1);	
 								}
 								else GoToNextStep();

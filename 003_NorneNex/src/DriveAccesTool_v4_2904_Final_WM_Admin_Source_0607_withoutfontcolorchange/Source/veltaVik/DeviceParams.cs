@@ -202,7 +202,7 @@ namespace veltaVik
                         if (srcmap != null && dstmap != null)
                             dstmap.Copy(srcmap, false);
 
-                        int[] srclist = srcdev.mixer.GetGroupList(idx, m);
+                        int[] srclist = srcdev.mixer != null ? srcdev.mixer.GetGroupList(idx, m) : null;
                         int[] dstlist = mixer.GetGroupList(idx, m);
 
                         if (srclist != null && dstlist != null)
@@ -277,14 +277,16 @@ namespace veltaVik
             bool bOK = true;
 
             if (!devinfo.fwInfo.DataCompare(srcdev.devinfo.fwInfo, ref msg))
-            { }
+            { bOK = false; }
             else if (devinfo.Name != srcdev.devinfo.Name)
             {
                 msg = "Device Name";
+                bOK = false;
             }
             else if (devinfo.master_gain != srcdev.devinfo.master_gain)
             {
                 msg = "Master Gain";
+                bOK = false;
             }
             else
             {
@@ -294,13 +296,14 @@ namespace veltaVik
                     for (int p = 0; p < NumPinOut; p++)
                     {
                         if (!pin_amplifier[p].DataCompare(srcdev.pin_amplifier[p], ref msg))
-                        { isFound = true; break; }
+                        { isFound = true; bOK = false; break; }
                     }
-                    if (!isFound) gpio.DataCompare(srcdev.gpio, ref msg);
+                    if (!isFound && !gpio.DataCompare(srcdev.gpio, ref msg)) bOK = false;
                 }
+                else bOK = false;
             }
 
-            if (bOK) nucore.ShowMessageBox(MessageBoxType.Error, MessageBoxButton.OK, "Differences!\n\n" + msg);
+            if (!bOK) nucore.ShowMessageBox(MessageBoxType.Error, MessageBoxButton.OK, "Differences!\n\n" + msg);
             else nucore.ShowMessageBox(MessageBoxType.OK, MessageBoxButton.OK, "NO Differences!");
 
             return true;
@@ -428,7 +431,7 @@ namespace veltaVik
                         }
                     }
 
-                    gbp.SetBypass(dstlv, dstch, gbp.GetBypass(srclv, srcch));
+                    gbp.SetBypass(dstlv, dstch, srcdev.GetBypass(tab, srclv, srcch));
 
                     if (bSendDSP)
                     {

@@ -246,7 +246,7 @@ namespace veltaVik.DataBlocks
                     if (lv >= 0 && i < NumMod)
                         LoadParams(lv, i, 0, tmp, false);
                 }
-                else
+                else if (lv >= 0)
                 {
                     SetDefaultParams(lv, i, false);
                 }
@@ -323,7 +323,7 @@ namespace veltaVik.DataBlocks
         public override void SetDefaultHWPreset(int ch, int hwpr)
         {
             if (ch >= NumMod) return;
-            if (hwpreset.channel[ch] == null) return;
+            if (ch >= 0 && hwpreset.channel[ch] == null) return;
 
             bool[] ch_v = new bool[NumMod];
             if (ch >= 0)
@@ -339,7 +339,7 @@ namespace veltaVik.DataBlocks
                 foreach (int i in part)
                 {
                     if (i == ALLCHANNELDEFINE) continue;
-                    if (hwpr < hwpreset.channel[i].Length)
+                    if (hwpreset.channel[i] != null && hwpr < hwpreset.channel[i].Length)
                     {
                         hwpreset.channel[i][hwpr] = new GainChannelParams(direction);
                         ch_v[i] = true; // 채널 활성화

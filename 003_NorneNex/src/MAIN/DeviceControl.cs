@@ -459,7 +459,7 @@ namespace veltaVik
                     Array.Clear(devinfo.fwInfo.availableFS, 0, 20);
                     devinfo.fwInfo.availableFS[(int)FrameSizeEnum.SAMPLES_64] = true;
                     Array.Clear(devinfo.fwInfo.availableSR, 0, 20);
-                    devinfo.fwInfo.availableFS[(int)FrameSizeEnum.SAMPLES_64] = true;
+                    devinfo.fwInfo.availableSR[(int)devinfo.audio_settings.SampleRate] = true;
                     if (devinfo.boardInfo.clock == (int)BoardClock.BOARD_HAVE_84)
                         devinfo.fwInfo.availableFS[(int)FrameSizeEnum.SAMPLES_128] = true;
                 }

@@ -247,7 +247,7 @@ namespace veltaVik
         private void Status(string text) { status.Text = text; }
 
         // a job's result as the program words it: success as such, an error with its code
-        private static string Result(ErrorLog err) { return err == ErrorLog.NONE ? "done" : Code((int)err); }
+        private static string Result(ErrorLog err) { return err == ErrorLog.NO_ERROR ? "done" : Code((int)err); }
         private static string Code(int code) { return "Code [0x" + code.ToString("X4") + "]"; }
 
         public void UpdateDeviceList()

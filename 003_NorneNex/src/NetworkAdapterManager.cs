@@ -227,10 +227,12 @@ namespace veltaVik
                     }
                 }
 
-                if (ip.GatewayAddresses.Count > 0)
+                foreach (GatewayIPAddressInformation gw in ip.GatewayAddresses)
                 {
-                    byte[] gateway = ip.GatewayAddresses[0].Address.GetAddressBytes();
+                    if (gw.Address.AddressFamily != AddressFamily.InterNetwork) continue;
+                    byte[] gateway = gw.Address.GetAddressBytes();
                     info.gateway = gateway;
+                    break;
                 }
 
                 if (ip.DhcpServerAddresses.Count > 0)

@@ -615,7 +615,7 @@ namespace veltaVik.DataManager.StateMachine
 
                         if (bgoto_lastentry)
                         {
-                            state = (int)GetInitInfoState.HWPreset_LastEntry;
+                            state = (int)GetInitInfoState.HWPreset_EndLoop;
                             Process();
                         }
                         else

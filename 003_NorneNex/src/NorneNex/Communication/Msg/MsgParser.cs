@@ -149,7 +149,7 @@ namespace veltaVik
             {
                 int matrix_sz = 32;
                 if (rev < CommonDef.GetFWRevChange(RevChange._16CHANNEL)) matrix_sz = 8;
-                if (rev < CommonDef.GetFWRevChange(RevChange._32CHANNEL)) matrix_sz = 16;
+                else if (rev < CommonDef.GetFWRevChange(RevChange._32CHANNEL)) matrix_sz = 16;
                 int c = Math.Min(matrix_sz, tmp_data.mixer.param.map.mixer_val.Length - offsetGroup * CommonDef.NUMCHDSP_MAX);
                 for (int i = 0; i < c; i++)
                 {
@@ -161,7 +161,7 @@ namespace veltaVik
             {
                 int matrix_sz = 32;
                 if (rev < CommonDef.GetFWRevChange(RevChange._16CHANNEL)) matrix_sz = 8;
-                if (rev < CommonDef.GetFWRevChange(RevChange._32CHANNEL)) matrix_sz = 16;
+                else if (rev < CommonDef.GetFWRevChange(RevChange._32CHANNEL)) matrix_sz = 16;
                 int c = Math.Min(matrix_sz, xoinmap.mixer_val.Length - offsetGroup * CommonDef.NUMCHDSP_MAX);
                 for (int i = 0; i < c; i++)
                 {

@@ -284,8 +284,11 @@ namespace veltaVik
             int w = iCh / CommonDef.NUMCHDSP_MAX;
             int b = iCh % CommonDef.NUMCHDSP_MAX;
             send_data[2 + w] = (byte)(1 << b);
-            send_data[14] = 4;//GAIN
-            send_data[17] = (byte)(bBypass ? 0 : 1);
+            if (rev >= CommonDef.GetFWRevChange(RevChange.ARCHCUSTOM2))
+            {
+                send_data[14] = 4;//GAIN
+                send_data[17] = (byte)(bBypass ? 0 : 1);
+            }
             return ErrorLog.OK;
         }
         public static ErrorLog Create_SetPowerStateManager(ProtocolTypeMan protocol, uint rev, int idMsg, bool bStandBy, bool bLowRTInfo, bool bStreaming, bool bMuteHW, ref byte[] send_data, ref int len_send, ref int len_rcvd, ref PayloadVerMan msg_ver)

@@ -257,7 +257,10 @@ namespace veltaVik.DataManager.StateMachine
             base.End(err);
 
             if (bTestLED)
+            {
+                bTestLED = false;
                 device.StateMachine_ManProductTest_Init(ManTestType.LED, null, null, ref_hWnd, opcode, (int)SpeakerQCTest.EndSuccess, device);
+            }
             return 0;
         }
     }

@@ -47,7 +47,7 @@ namespace veltaVik.DataManager.StateMachine
                         bNoSync = false;
                     }
 
-                    if (bNoSync)
+                    if (!bNoSync)
                         device.StateMachine_SyncDevPC_Init(SyncDevPCMode.DEV_TO_PC, nucore.CurrLiveMem, nucore.CurrLiveMem, false, true, true, false, opcode, (int)SyncAndExport.Export, null);
                     else
                     {

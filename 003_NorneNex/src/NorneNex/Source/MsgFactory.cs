@@ -498,6 +498,7 @@ namespace veltaVik
 
                 BArray = BitConverter.GetBytes((short)first_idx);
                 Array.Copy(BArray, 0, send_data, 10, 2);
+                send_data[12] = (byte)(lv);
 
                 BArray = BitConverter.GetBytes(ID);
                 Array.Copy(BArray, 0, send_data, 13, 4);

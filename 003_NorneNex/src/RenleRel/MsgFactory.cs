@@ -547,7 +547,7 @@ namespace veltaVik
             send_data[1] += (byte)(((bEqin ? 1 : 0) & 1) << 7);
 
             // <1.7
-            if (rev >= CommonDef.GetFWRevChange(RevChange.HWPRESET))
+            if (rev >= CommonDef.GetFWRevChange(RevChange.HWPRESET) && rev >= CommonDef.GetFWRevChange(RevChange.MIXOVER))
                 send_data[38] += (byte)(((bEqin2 ? 1 : 0) & 1) << 4);
 
 
@@ -557,7 +557,7 @@ namespace veltaVik
                 len_enable_mute = 8;
 
             // <1.6
-            if (rev < CommonDef.GetFWRevChange(RevChange._32CHANNEL))
+            else if (rev < CommonDef.GetFWRevChange(RevChange._32CHANNEL))
                 len_enable_mute = 16;
 
 
@@ -620,6 +620,7 @@ namespace veltaVik
 
             if (rev >= CommonDef.GetFWRevChange(RevChange.MIXER_SUBTRACT_andMORE))
             {
+                if (mixer != null)
                 for (int lp = 0; lp < Math.Min(len_enable_mute, mixer.mixer_sub.Length); lp++)
                 {
                     int byte_idx = lp / 8;
@@ -627,6 +628,7 @@ namespace veltaVik
                     send_data[80 + byte_idx] += (byte)((mixer.mixer_sub[lp] ? 1 : 0) << idx_inByte);
                 }
 
+                if (xoverin != null)
                 for (int lp = 0; lp < Math.Min(len_enable_mute, xoverin.mixer_sub.Length); lp++)
                 {
                     int byte_idx = lp / 8;

@@ -234,14 +234,14 @@ namespace veltaVik
                             int _mem = br.ReadInt32();
                             list_mem.Add(_mem);
                         }
-                        if (i < nGr)
+                        if (i < nGr && iL < nLv)
                         {
                             grouplink[iL, i].Clear();
                             foreach (int mem in list_mem)
                                 grouplink[iL, i].Add(mem);
                         }
                     }
-                    for (int i = num_gr_in_file; i < nGr; i++)
+                    for (int i = num_gr_in_file; iL < nLv && i < nGr; i++)
                         grouplink[iL, i].Clear();
                 }
                 for (int iL = num_lv_in_file; iL < nLv; iL++)

@@ -193,7 +193,7 @@ namespace veltaVik.DataBlocks
                     if (lv >= 0 && i < NumMod)
                         LoadParams(lv, i, 0, ch_data, false);
                 }
-                else
+                else if (lv >= 0)
                 {
                     SetDefaultParams(lv, i, false);
                 }
@@ -504,7 +504,7 @@ namespace veltaVik.DataBlocks
                     if (lv >= 0 && i < NumMod)
                         LoadParams(lv, i, 0, ch_data, false);
                 }
-                else
+                else if (lv >= 0)
                 {
                     SetDefaultParams(lv, i, false);
                 }

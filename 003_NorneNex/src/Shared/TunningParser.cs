@@ -228,7 +228,7 @@ namespace veltaVik
 
                         if (i < CommonDef.NUMBAND_PEQ10)
                         {
-                            param.peq10[i].enable = (((ret_data[baseidx + 1] >> idx2) & 1) == 1) ? true : false;
+                            param.peq10[i].enable = (((ret_data[baseidx + 1 + idx1] >> idx2) & 1) == 1) ? true : false;
                             param.peq10[i].type = (EQFilterType)(ret_data[baseidx + 5 + i] & 0x3f);
                             val = BitConverter.ToSingle(ret_data, baseidx + 35 + i * 4);
                             if (param.peq10[i].type == EQFilterType.LOWPASS || param.peq10[i].type == EQFilterType.PASS || param.peq10[i].type == EQFilterType.HIGHPASS || param.peq10[i].type == EQFilterType.HIGHSHELF || param.peq10[i].type == EQFilterType.LOWSHELF || param.peq10[i].type == EQFilterType.NOTCH)
@@ -555,7 +555,7 @@ namespace veltaVik
                     param.taps_iirparallel = null;
                     if (eqTailAdded == true)
                     {
-                        float val = BitConverter.ToSingle(ret_data, 18 + nsos * 5);
+                        float val = BitConverter.ToSingle(ret_data, 18 + nsos * 20);
 
                         param.taps_firparallel = new float[CommonDef.PERCEPT_LENFIR_FIRpIIR];
                         param.taps_firparallel[0] = val;

@@ -66,8 +66,8 @@ namespace veltaVik.DataBlocks
 					target_ch[i] = true;
 				}
 
-				if (bSendDSP && ch < NumMod) {
-					nucore.DSPSendCommand(device.ID, false, (int)ApplicationCmd.DELAY_DELAY, lv, target_ch, (int)my_tab, live[lv].channel[_ch[0]].delay_time);
+				if (bSendDSP && ch < NumMod && _ch.Any(x => x != -1)) {
+					nucore.DSPSendCommand(device.ID, false, (int)ApplicationCmd.DELAY_DELAY, lv, target_ch, (int)my_tab, live[lv].channel[_ch.First(x => x != -1)].delay_time);
 				}
 			}
 		}
@@ -156,7 +156,7 @@ namespace veltaVik.DataBlocks
 					LoadFromFile(rev, fp, tmp);
 					if (lv >= 0 && _ch < NumMod) LoadParams(lv, _ch, 0, tmp, false);
 				}
-				else {
+				else if (lv >= 0) {
 					SetDefaultParams(lv, _ch, false);
 				}
 			}
@@ -242,7 +242,7 @@ namespace veltaVik.DataBlocks
 				foreach (int i in _ch) {
 					if (i == -1) continue;
 
-					if (hwpr < hwpreset.channel[i].Length) {
+					if (hwpreset.channel[i] != null && hwpr < hwpreset.channel[i].Length) {
 						hwpreset.channel[i][hwpr] = new Shared.DelayChannelParams();
 						target_ch[i] = true;
 					}

@@ -406,8 +406,8 @@ namespace veltaVik
             tmp_data.mixer.bUse = true;
 
             int max_num_from_fw = 32;
-            if (rev < CommonDef.GetFWRevChange(RevChange._16CHANNEL)) max_num_from_fw = 8;
             if (rev < CommonDef.GetFWRevChange(RevChange._32CHANNEL)) max_num_from_fw = 16;
+            if (rev < CommonDef.GetFWRevChange(RevChange._16CHANNEL)) max_num_from_fw = 8;
 
             int dsub_off = 482;
             if (fw_type == FWType.V15B) dsub_off = 550;

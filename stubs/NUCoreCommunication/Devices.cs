@@ -162,7 +162,7 @@ namespace NUCoreCommunication
                         if (lim != null) Array.Copy(lim, 25, reply, 43, 4);                     // attack
                         BitConverter.GetBytes(1f).CopyTo(reply, 39);
                         BitConverter.GetBytes((short)(set == null ? ch : BitConverter.ToInt16(set, 14))).CopyTo(reply, 47);
-                        if (lim != null) Array.Copy(lim, 29, reply, 50, 4);                     // RMS threshold
+                        if (lim != null) Array.Copy(lim, 29, reply, 51, 4);                     // RMS threshold
                         return true;
                     }
                 case "INMOD_DATA":

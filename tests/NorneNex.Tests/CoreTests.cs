@@ -197,6 +197,21 @@ namespace NorneNex.Tests
         }
 
         [Fact]
+        public void OutputPinReplyKeepsItsPassThroughIndexApartFromItsRmsThreshold()
+        {
+            byte[] r = new byte[LenRcvd.PINOUT_ACK_DATA];
+            r[0] = DevOpcode.PINOUT_ACK_DATA;
+            r[14] = 1 << 7;                                   // pass-through in use
+            BitConverter.GetBytes((short)0x0102).CopyTo(r, 49);
+            BitConverter.GetBytes(0.25f).CopyTo(r, 51);
+            PinOutInfo pin = new PinOutInfo(0);
+            PinAmpliConfig ampli = new PinAmpliConfig();
+            Assert.Equal(ErrorLog.SUCCESS, MsgParser.Parse_GetPinOutputDataFromDSP(1139, 0, r, r.Length, ref pin, ref ampli));
+            Assert.Equal(0x0102, pin.pt_index);
+            Assert.Equal(0.25, pin.ampl.limiter.thRMS);
+        }
+
+        [Fact]
         public void EqRequestsNameTheBankOfTheirTab()
         {
             uint rev = (uint)RevChange.PERCEPTBLOCKwFIR;

@@ -208,7 +208,7 @@ namespace veltaVik
 
                     if (rev >= CommonDef.GetFWRevChange(RevChange.RMSTH_inHWLIM))
                     {
-                        ftmp = BitConverter.ToSingle(ret_data, 50);
+                        ftmp = BitConverter.ToSingle(ret_data, 51);
                         pinout.ampl.limiter.thRMS = ftmp;
                     }
                 }
@@ -245,7 +245,7 @@ namespace veltaVik
                     if (rev < CommonDef.GetFWRevChange(RevChange._32CHANNEL)) maxchnum = 16;
                     if (rev < CommonDef.GetFWRevChange(RevChange._16CHANNEL)) maxchnum = 8;
 
-                    int sizemix = Math.Min(maxchnum, mixermap[j].input.Length);
+                    int sizemix = (mixermap[j] != null) ? Math.Min(maxchnum, mixermap[j].input.Length) : 0;
                     for (int k = 0; k < sizemix; k++)
                     {
                         int m = k / CommonDef.NUMCHDSP_MAX;
@@ -630,7 +630,7 @@ namespace veltaVik
                     Array.Clear(param.available_ampli.list, 0, 49);
                     for (int i = 0; i < 49; i++)
                     {
-                        ushort us = BitConverter.ToUInt16(ret_data, 41 + 2 * i);
+                        ushort us = BitConverter.ToUInt16(ret_data, 42 + 2 * i);
                         param.available_ampli.list[i] = us;
                     }
                 }

@@ -616,22 +616,25 @@ namespace veltaVik.DataManager.StateMachine
 										nucore.logman.OutDebugString(exc.Message);
 									}
 
-									device.devinfo.boardInfo.model_name = custom_data.device.devinfo.boardInfo.model_name;
+									if (bIsCustomFW)
+									{
+										device.devinfo.boardInfo.model_name = custom_data.device.devinfo.boardInfo.model_name;
 
-									for (int i = 0; i < device.devinfo.boardInfo.pin_aux_ad.Length; i++)
-										device.devinfo.boardInfo.pin_aux_ad[i].Copy(custom_data.device.devinfo.boardInfo.pin_aux_ad[i]);
+										for (int i = 0; i < device.devinfo.boardInfo.pin_aux_ad.Length; i++)
+											device.devinfo.boardInfo.pin_aux_ad[i].Copy(custom_data.device.devinfo.boardInfo.pin_aux_ad[i]);
 
-									for (int i = 0; i < device.devinfo.boardInfo.pin_aux_in.Length; i++)
-										device.devinfo.boardInfo.pin_aux_in[i].Copy(custom_data.device.devinfo.boardInfo.pin_aux_in[i]);
+										for (int i = 0; i < device.devinfo.boardInfo.pin_aux_in.Length; i++)
+											device.devinfo.boardInfo.pin_aux_in[i].Copy(custom_data.device.devinfo.boardInfo.pin_aux_in[i]);
 
-									for (int i = 0; i < device.devinfo.boardInfo.pin_aux_out.Length; i++)
-										device.devinfo.boardInfo.pin_aux_out[i].Copy(custom_data.device.devinfo.boardInfo.pin_aux_out[i]);
+										for (int i = 0; i < device.devinfo.boardInfo.pin_aux_out.Length; i++)
+											device.devinfo.boardInfo.pin_aux_out[i].Copy(custom_data.device.devinfo.boardInfo.pin_aux_out[i]);
 
-									for (int i = 0; i < device.devinfo.boardInfo.pin_amplifier.Length; i++)
-										device.devinfo.boardInfo.pin_amplifier[i].Copy(custom_data.device.devinfo.boardInfo.pin_amplifier[i]);
+										for (int i = 0; i < device.devinfo.boardInfo.pin_amplifier.Length; i++)
+											device.devinfo.boardInfo.pin_amplifier[i].Copy(custom_data.device.devinfo.boardInfo.pin_amplifier[i]);
 
-									device.devinfo.security.lock_functions_manlvl.CopyFrom(custom_data.device.devinfo.security.lock_functions_pswdlvl);
-									device.devinfo.security.lock_functions_pswdlvl = new LockStruct();
+										device.devinfo.security.lock_functions_manlvl.CopyFrom(custom_data.device.devinfo.security.lock_functions_pswdlvl);
+										device.devinfo.security.lock_functions_pswdlvl = new LockStruct();
+									}
 								}
 								Init(74000);
 								init_data.bHasMicro = bHasMicro;

@@ -66,7 +66,7 @@ namespace veltaVik
             swsettings = GeneralSWSettingsManager.Instance;
             admin = AdminSettingsManager.Instance;
             man = Manufacturer.Instance;
-            man.ID = MANID.SOLNEREX;        // this program is the SOLNEREX access tool (app-tools/solnerex-access-tool)
+            man.ID = MANID.SOLNEREX;        // this program is the SOLNEREX access tool
             swsettings.CustomizeDefault(man.ID);
             mock = MockManager.Instance;
             lang = LanguageManager.Instance;

@@ -12,8 +12,8 @@ namespace veltaVik
         // get in module external data change
         public static ErrorLog Create_GetInModuleExternalChange(uint rev, int idMsg, int iPg, int ch, ref byte[] send_data, ref int len_send, ref int len_rcvd, ref PayloadVerMan msg_ver)
         {
-            len_send = (int)LenSend.EXTSERVER_GET_INMODDATA;
-            len_rcvd = (int)LenRcvd.EXTSERVER_ACK_INMODDATA;
+            len_send = LenSend.EXTSERVER_GET_INMODDATA;
+            len_rcvd = LenRcvd.EXTSERVER_ACK_INMODDATA;
             msg_ver = PayloadVerMan.MODDATA_PER_CHANNEL;
             if (rev < CommonDef.GetFWRevChange(RevChange.HLMSG))
             {
@@ -42,8 +42,8 @@ namespace veltaVik
         public static ErrorLog Create_GetOutModuleExternalChange(uint rev, int idMsg, int ch, ref byte[] send_data, ref int len_send, ref int len_rcvd, ref PayloadVerMan msg_ver)
         {
             msg_ver = PayloadVerMan.MODDATA_PER_CHANNEL;
-            len_send = (int)LenSend.EXTSERVER_GET_OUTMODDATA;
-            len_rcvd = (int)LenRcvd.EXTSERVER_ACK_OUTMODDATA;
+            len_send = LenSend.EXTSERVER_GET_OUTMODDATA;
+            len_rcvd = LenRcvd.EXTSERVER_ACK_OUTMODDATA;
             if (rev < CommonDef.GetFWRevChange(RevChange.HLMSG))
             {
                 msg_ver = PayloadVerMan.MODDATA_IN_BLOCK;
@@ -69,8 +69,8 @@ namespace veltaVik
         // enable custom device config
         public static ErrorLog Create_SendEnableCustomDeviceConf(ProtocolTypeMan protocol, bool bEnable, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_SET_CUSTOMDEFCONF;
-            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? (int)LenRcvd.MISC_SEND_ACKOK_HL : (int)LenRcvd.MISC_SEND_ACKOK;
+            len_send = LenSend.DEVICE_SET_CUSTOMDEFCONF;
+            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? LenRcvd.MISC_SEND_ACKOK_HL : LenRcvd.MISC_SEND_ACKOK;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_SET_CUSTOMDEFCONF;
@@ -81,8 +81,8 @@ namespace veltaVik
         // set ID of hardware preset to load on power up
         public static ErrorLog Create_SendCurrSelHWPreset(ProtocolTypeMan protocol, int[] pos, bool bTmpLoad, bool bOnlyUnmemData, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.PRESETHW_SET_CURRSEL;
-            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? (int)LenRcvd.MISC_SEND_ACKOK_HL : (int)LenRcvd.MISC_SEND_ACKOK;
+            len_send = LenSend.PRESETHW_SET_CURRSEL;
+            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? LenRcvd.MISC_SEND_ACKOK_HL : LenRcvd.MISC_SEND_ACKOK;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.PRESETHW_SET_CURRSEL;
@@ -96,8 +96,8 @@ namespace veltaVik
         // get ID of power up hardware preset
         public static ErrorLog Create_GetCurrSelHWPreset(ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.PRESETHW_GET_CURRSEL;
-            len_rcvd = (int)LenRcvd.PRESETHW_ACK_CURRSEL;
+            len_send = LenSend.PRESETHW_GET_CURRSEL;
+            len_rcvd = LenRcvd.PRESETHW_ACK_CURRSEL;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.PRESETHW_GET_CURRSEL;
@@ -107,8 +107,8 @@ namespace veltaVik
         // get hardware preset block info
         public static ErrorLog Create_GetBlockInfoHWPreset(ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.PRESETHW_GET_BLOCKINFO;
-            len_rcvd = (int)LenRcvd.PRESETHW_ACK_BLOCKINFO;
+            len_send = LenSend.PRESETHW_GET_BLOCKINFO;
+            len_rcvd = LenRcvd.PRESETHW_ACK_BLOCKINFO;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.PRESETHW_GET_BLOCKINFO;
@@ -118,8 +118,8 @@ namespace veltaVik
         // save hardware preset
         public static ErrorLog Create_SendSaveHWPreset(ProtocolTypeMan protocol, uint rev, int[] pos, bool[] vch_fir, bool[] vch_eqin, bool[] vch_eqout1, bool[] vch_delayout, bool[] vch_gainin, bool[] vch_xover, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.PRESETHW_SAVE_CURRDATA;
-            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? (int)LenRcvd.MISC_SEND_ACKOK_HL : (int)LenRcvd.MISC_SEND_ACKOK;
+            len_send = LenSend.PRESETHW_SAVE_CURRDATA;
+            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? LenRcvd.MISC_SEND_ACKOK_HL : LenRcvd.MISC_SEND_ACKOK;
             if (rev < CommonDef.GetFWRevChange(RevChange.XOVER_HWPRESET))
                 len_send = 33;
             send_data = new byte[len_send];
@@ -150,8 +150,8 @@ namespace veltaVik
         // set connection flag between model and device
         public static ErrorLog Create_SendConnectionFlag(ProtocolTypeMan protocol, uint rev, bool bDisconnectExt, bool bSetSync, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.MISC_SEND_CONNFLAG;
-            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? (int)LenRcvd.MISC_SEND_ACKOK_HL : (int)LenRcvd.MISC_SEND_ACKOK;
+            len_send = LenSend.MISC_SEND_CONNFLAG;
+            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? LenRcvd.MISC_SEND_ACKOK_HL : LenRcvd.MISC_SEND_ACKOK;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.MISC_SEND_CONNFLAG;
@@ -166,8 +166,8 @@ namespace veltaVik
         // get Noise masking user real time curves
         public static ErrorLog Create_GetNoiseMaskingRealTimeCurve(NMRealTimeCurve type, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.INMOD_GET_NMRTCURVE;
-            len_rcvd = (int)LenRcvd.INMOD_ACK_NMRTCURVE;
+            len_send = LenSend.INMOD_GET_NMRTCURVE;
+            len_rcvd = LenRcvd.INMOD_ACK_NMRTCURVE;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.INMOD_GET_NMRTCURVE;
             send_data[1] = (byte)((int)type & 0x7);
@@ -177,8 +177,8 @@ namespace veltaVik
         // get path dlys between each channel and the mic
         public static ErrorLog Create_GetNMIdentPath(int lv, int ch, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.IDENT_GET_NMPATH_DLY;
-            len_rcvd = (int)LenRcvd.IDENT_ACK_NMPATH_DLY;
+            len_send = LenSend.IDENT_GET_NMPATH_DLY;
+            len_rcvd = LenRcvd.IDENT_ACK_NMPATH_DLY;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.IDENT_GET_NMPATH_DLY;
             send_data[1] = (byte)(((lv & 0x7) << 4) + (ch & 0xf));
@@ -188,8 +188,8 @@ namespace veltaVik
         // start auto test
         public static ErrorLog Create_StartAutoTest(ProtocolTypeMan protocol, uint rev, int idMsg, List<int> pin_in, List<int> pin_out, double? outlevel, bool bOutLvl_dB, ref byte[] send_data, ref int len_send, ref int len_rcvd, ref PayloadVerMan msg_ver)
         {
-            len_send = (int)LenSend.DEVICE_STARTTEST;
-            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? (int)LenRcvd.MISC_SEND_ACKOK_HL : (int)LenRcvd.MISC_SEND_ACKOK;
+            len_send = LenSend.DEVICE_STARTTEST;
+            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? LenRcvd.MISC_SEND_ACKOK_HL : LenRcvd.MISC_SEND_ACKOK;
             msg_ver = PayloadVerMan.MODDATA_PER_CHANNEL;
             if (rev < CommonDef.GetFWRevChange(RevChange.NEWTESTHEDD))
             {
@@ -276,8 +276,8 @@ namespace veltaVik
         // get auto test report
         public static ErrorLog Create_GetTestReport(int iPath, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_GET_REPORTTEST;
-            len_rcvd = (int)LenRcvd.DEVICE_ACK_REPORTTEST;
+            len_send = LenSend.DEVICE_GET_REPORTTEST;
+            len_rcvd = LenRcvd.DEVICE_ACK_REPORTTEST;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_GET_REPORTTEST;
@@ -288,8 +288,8 @@ namespace veltaVik
         // start GPIO Test
         public static ErrorLog Create_StartGPIOTest(uint rev, List<int> pin_in, List<int> pin_out, int[] fixed_val, int fixed_time, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_SET_GPIOTEST;
-            len_rcvd = (int)LenRcvd.DEVICE_ACK_GPIOTEST;
+            len_send = LenSend.DEVICE_SET_GPIOTEST;
+            len_rcvd = LenRcvd.DEVICE_ACK_GPIOTEST;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_SET_GPIOTEST;
@@ -335,8 +335,8 @@ namespace veltaVik
         // start LED & GPIO combined test
         public static ErrorLog Create_StartLEDwGPIOTest(int time, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_SET_GPIOTEST;
-            len_rcvd = (int)LenRcvd.DEVICE_ACK_GPIOTEST;
+            len_send = LenSend.DEVICE_SET_GPIOTEST;
+            len_rcvd = LenRcvd.DEVICE_ACK_GPIOTEST;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_SET_GPIOTEST;
@@ -350,8 +350,8 @@ namespace veltaVik
         // start amplifier mode test
         public static ErrorLog Create_StartAmpliModeTest(List<int> pin_out, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_SET_AMPLIMODETEST;
-            len_rcvd = (int)LenRcvd.DEVICE_ACK_AMPLIMODETEST;
+            len_send = LenSend.DEVICE_SET_AMPLIMODETEST;
+            len_rcvd = LenRcvd.DEVICE_ACK_AMPLIMODETEST;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_SET_AMPLIMODETEST;
@@ -371,8 +371,8 @@ namespace veltaVik
         // start Auto power on test
         public static ErrorLog Create_StartAutoPowerOn(bool bStartTest, bool bAutoRestart, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_SET_AUTOPOWERONTEST;
-            len_rcvd = (int)LenRcvd.DEVICE_ACK_AUTOPOWERONTEST;
+            len_send = LenSend.DEVICE_SET_AUTOPOWERONTEST;
+            len_rcvd = LenRcvd.DEVICE_ACK_AUTOPOWERONTEST;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_SET_AUTOPOWERONTEST;
@@ -385,8 +385,8 @@ namespace veltaVik
         // start Peak evaluation
         public static ErrorLog Create_StartPeakEval(bool bStart, bool bReset, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_SET_PEAKEVALTEST;
-            len_rcvd = (int)LenRcvd.DEVICE_ACK_PEAKEVALTEST;
+            len_send = LenSend.DEVICE_SET_PEAKEVALTEST;
+            len_rcvd = LenRcvd.DEVICE_ACK_PEAKEVALTEST;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_SET_PEAKEVALTEST;
@@ -398,8 +398,8 @@ namespace veltaVik
         // start potentiometer test
         public static ErrorLog Create_StartPotentiometerTest(bool bStartTest, bool bStopTest, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_SET_POTENTIOMETERTEST;
-            len_rcvd = (int)LenRcvd.DEVICE_ACK_POTENTIOMETERTEST;
+            len_send = LenSend.DEVICE_SET_POTENTIOMETERTEST;
+            len_rcvd = LenRcvd.DEVICE_ACK_POTENTIOMETERTEST;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_SET_POTENTIOMETERTEST;
@@ -411,8 +411,8 @@ namespace veltaVik
         // fixed GPO state
         public static ErrorLog Create_SendGPOFixedState(ProtocolTypeMan protocol, int[] state, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_SET_GPOFIXED;
-            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? (int)LenRcvd.MISC_SEND_ACKOK_HL : (int)LenRcvd.MISC_SEND_ACKOK;
+            len_send = LenSend.DEVICE_SET_GPOFIXED;
+            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? LenRcvd.MISC_SEND_ACKOK_HL : LenRcvd.MISC_SEND_ACKOK;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_SET_GPOFIXED;
@@ -429,8 +429,8 @@ namespace veltaVik
         // save device data in external end server log
         public static ErrorLog Create_SendSWLog(ProtocolTypeMan protocol, int logid, byte[] logdata, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_SET_SWLOG;
-            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? (int)LenRcvd.MISC_SEND_ACKOK_HL : (int)LenRcvd.MISC_SEND_ACKOK;
+            len_send = LenSend.DEVICE_SET_SWLOG;
+            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? LenRcvd.MISC_SEND_ACKOK_HL : LenRcvd.MISC_SEND_ACKOK;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_SET_SWLOG;
@@ -448,8 +448,8 @@ namespace veltaVik
         {
             msg_ver = PayloadVerMan.MODDATA_PER_CHANNEL;
 
-            len_send = (int)LenSend.DEVICE_SET_STARTDIAGNOSTICS;
-            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? (int)LenRcvd.MISC_SEND_ACKOK_HL : (int)LenRcvd.MISC_SEND_ACKOK;
+            len_send = LenSend.DEVICE_SET_STARTDIAGNOSTICS;
+            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? LenRcvd.MISC_SEND_ACKOK_HL : LenRcvd.MISC_SEND_ACKOK;
             if (rev < CommonDef.GetFWRevChange(RevChange.HLMSG))
             {
                 len_send = 21;
@@ -491,8 +491,8 @@ namespace veltaVik
         // get IO startup eval data
         public static ErrorLog Create_GetDiagnosticsRec(int track_idx, int rec_idx, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_GET_DIAGNOSTICSREC;
-            len_rcvd = (int)LenRcvd.DEVICE_ACK_DIAGNOSTICSREC;
+            len_send = LenSend.DEVICE_GET_DIAGNOSTICSREC;
+            len_rcvd = LenRcvd.DEVICE_ACK_DIAGNOSTICSREC;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_GET_DIAGNOSTICSREC;
@@ -506,8 +506,8 @@ namespace veltaVik
         // get Performance Monitoring data
         public static ErrorLog Create_GetStatistics(uint rev, int idx_ses, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_GET_STATISTICS;
-            len_rcvd = (int)LenRcvd.DEVICE_ACK_STATISTICS;
+            len_send = LenSend.DEVICE_GET_STATISTICS;
+            len_rcvd = LenRcvd.DEVICE_ACK_STATISTICS;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_GET_STATISTICS;
@@ -522,8 +522,8 @@ namespace veltaVik
         // resets stats data
         public static ErrorLog Create_ResetStatistics(ProtocolTypeMan protocol, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_SET_RESETSTATISTICS;
-            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? (int)LenRcvd.MISC_SEND_ACKOK_HL : (int)LenRcvd.MISC_SEND_ACKOK;
+            len_send = LenSend.DEVICE_SET_RESETSTATISTICS;
+            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? LenRcvd.MISC_SEND_ACKOK_HL : LenRcvd.MISC_SEND_ACKOK;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.DEVICE_SET_RESETSTATISTICS;
             return ErrorLog.None;
@@ -532,8 +532,8 @@ namespace veltaVik
         // send debug data
         public static ErrorLog Create_SendDebugData(ProtocolTypeMan protocol, byte[] data, ref byte[] send_data, ref int len_send, ref int len_rcvd)
         {
-            len_send = (int)LenSend.DEVICE_SET_DEBUGDATA;
-            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? (int)LenRcvd.MISC_SEND_ACKOK_HL : (int)LenRcvd.MISC_SEND_ACKOK;
+            len_send = LenSend.DEVICE_SET_DEBUGDATA;
+            len_rcvd = protocol == ProtocolTypeMan.HLMSG ? LenRcvd.MISC_SEND_ACKOK_HL : LenRcvd.MISC_SEND_ACKOK;
             send_data = new byte[len_send];
             send_data[0] = DevOpcode.SECONDARY_MSG_SET;
             send_data[1] = DevOpcode.DEVICE_SET_DEBUGDATA;

@@ -555,7 +555,7 @@ namespace veltaVik
                     param.taps_iirparallel = null;
                     if (eqTailAdded == true)
                     {
-                        float val = BitConverter.ToSingle(ret_data, 18 + nsos * 20);
+                        float val = BitConverter.ToSingle(ret_data, data_pos2);
 
                         param.taps_firparallel = new float[CommonDef.PERCEPT_LENFIR_FIRpIIR];
                         param.taps_firparallel[0] = val;

@@ -250,7 +250,7 @@ namespace veltaVik
                     {
                         int m = k / CommonDef.NUMCHDSP_MAX;
                         int n = k % CommonDef.NUMCHDSP_MAX;
-                        if (mixermap[j] != null) mixermap[j].input[k] = ((ret_data[(3 + m * CommonDef.NUMCHDSP_MAX) + i] >> n) & 1) == 1;
+                        mixermap[j].input[k] = ((ret_data[(3 + m * CommonDef.NUMCHDSP_MAX) + i] >> n) & 1) == 1;
                     }
 
 

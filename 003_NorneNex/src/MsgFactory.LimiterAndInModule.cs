@@ -547,7 +547,7 @@ namespace veltaVik
             send_data[1] += (byte)(((bEqin ? 1 : 0) & 1) << 7);
 
             // <1.7
-            if (rev >= CommonDef.GetFWRevChange(RevChange.HWPRESET) && rev >= CommonDef.GetFWRevChange(RevChange.MIXOVER))
+            if (rev >= CommonDef.GetFWRevChange(RevChange.HWPRESET))
                 send_data[38] += (byte)(((bEqin2 ? 1 : 0) & 1) << 4);
 
 

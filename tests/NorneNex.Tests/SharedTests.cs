@@ -126,5 +126,16 @@ namespace NorneNex.Tests
             Assert.Equal(0.0, Response.dB(Response.FIR(eigen.system.taps_dec, 0, SR)), 3);
             Assert.True(Response.dB(Response.FIR(eigen.system.taps_dec, 8000, SR)) < -40);
         }
+
+        [Fact]
+        public void CopiedFirmwareInfoKeepsItsOwnTargets()
+        {
+            FirmwareInfo src = new FirmwareInfo();
+            src.target[0].rev = 1139;
+            FirmwareInfo copy = new FirmwareInfo();
+            copy.Copy(src);
+            copy.target[0].rev = 1140;
+            Assert.Equal(1139u, src.target[0].rev);
+        }
     }
 }

@@ -190,7 +190,10 @@ namespace Shared
 			available_HLProtocol        = src.available_HLProtocol;
 			dspclock                    = src.dspclock;
 			lock_features.CopyFrom( src.lock_features );
-			Array.Copy( src.target, target, target.Length );
+			for( int i = 0; i < target.Length; i++ )
+			{
+				target[i].CopyFrom( src.target[i] );
+			}
 			multifw.Copy( src.multifw );
 			minSW_rev              = src.minSW_rev;
 			delaymax_in            = src.delaymax_in;

@@ -12,6 +12,15 @@ namespace Shared
         public int nModIN;  //board's mod IN configuration
         public int nModOUT; //board's mod OUT configuration
 
+        public void CopyFrom(TargetFWInfo src)
+        {
+            type = src.type;
+            rev = src.rev;
+            memmap_rev = src.memmap_rev;
+            nModIN = src.nModIN;
+            nModOUT = src.nModOUT;
+        }
+
         public bool DataCompare(TargetFWInfo src, ref string errstr)
         {
             errstr += "TargetFWInfo - ";

@@ -61,12 +61,11 @@ namespace veltaVik
                     param.group_peq[i].type = (EQFilterType)(ret_data[10 + i] & 0x3F);
 
                     g = BitConverter.ToSingle(ret_data, 15 + i*4);
-                    if (param.group_peq[i].type == EQFilterType.PARAMETRIC ||
-                        param.group_peq[i].type == EQFilterType.PARAMETRIC_DRC ||
-                        param.group_peq[i].type == EQFilterType.LINKWITZ_D2 ||
-                        param.group_peq[i].type == EQFilterType.LINKWITZ_FREQ ||
-                        param.group_peq[i].type == EQFilterType.LINK_DEPEND ||
-                        param.group_peq[i].type == EQFilterType.ORFINB)
+                    if (param.group_peq[i].type == EQFilterType.LOWSHELF ||
+                        param.group_peq[i].type == EQFilterType.LOWSHELF_timedomain ||
+                        param.group_peq[i].type == EQFilterType.HIGHSHELF ||
+                        param.group_peq[i].type == EQFilterType.HIGHSHELF_timedomain ||
+                        param.group_peq[i].type == EQFilterType.NOTCH)
                     {
                         tmp_ripple = (float)(20 * (Math.Log10(g)));
                     }

@@ -733,6 +733,8 @@ namespace veltaVik
             {
                 // link list
                 int link_off = 524;
+                if (fw_type == FWType.V15B) link_off = 592;
+                else if (fw_type == FWType.LITE) link_off = 549;
 
                 for (int _i = 0; _i < 16; _i++)
                 {
@@ -746,7 +748,7 @@ namespace veltaVik
                 
                 if(rev >= CommonDef.GetFWRevChange(RevChange.HIDDENBLOCKS))
                 {
-                    link_off = 532;
+                    link_off += 8;
                     for (int _i = 0; _i < 16; _i++)
                     {
                         int _j = _i / 8;

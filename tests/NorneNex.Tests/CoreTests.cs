@@ -247,6 +247,7 @@ namespace NorneNex.Tests
                 BitConverter.GetBytes(1.0f).CopyTo(r, 35 + i * 4);
                 BitConverter.GetBytes(1000f).CopyTo(r, 55 + i * 4);
             }
+            BitConverter.GetBytes(2.0f).CopyTo(r, 15);        // the first (parametric) band: +6 dB
             r[75] = 0x02;                                     // muted
             BitConverter.GetBytes(2.0f).CopyTo(r, 76);        // ripple
             GroupPresetParams param = new GroupPresetParams();
@@ -254,6 +255,21 @@ namespace NorneNex.Tests
             Assert.True(param.bEnableGAIN && param.bEnableDELAY && !param.bEnableEQ && param.bMute);
             Assert.Equal(-6.02, (double)param.group_gain.gain, 2);
             Assert.Equal(3.5, param.group_delay.delay_time, 3);
+            Assert.Equal(6.02, param.group_peq[0].gain, 2);
+        }
+
+        [Fact]
+        public void OldInModuleReplyOfALiteFirmwareHasItsLinksAfterItsZone()
+        {
+            byte[] r = new byte[LenRcvd.INMOD_ACK_DATA];
+            r[0] = DevOpcode.INMOD_ACK_DATA;
+            r[549] = 0x21;                                    // links of channels 1 and 2
+            r[557] = 0x01;                                    // channel 1 hidden
+            ParseInMod_TmpData tmp = new ParseInMod_TmpData(48000);
+            MixerMap[] xoinmap = { new MixerMap(CommonDef.NUMCHDSP_MAX), new MixerMap(CommonDef.NUMCHDSP_MAX) };
+            MsgParser.Parse_GetInModuleDataFromDSP_decrated((uint)CommonDef.GetFWRevChange(RevChange.HIDDENBLOCKS), FWType.LITE, 0, 0, r, r.Length, ref tmp, xoinmap);
+            Assert.Equal(new[] { 1, 2, 0 }, tmp.link_list.Take(3));
+            Assert.Equal(new[] { true, false }, tmp.hidden_list.Take(2));
         }
 
         // a custom FIR packet of the reply length the request expects: 100 taps, packet 0 of 64 then the last of 36

@@ -402,7 +402,7 @@ namespace veltaVik
                     }
                     break;
                 }
-            return false;
+            return bFlag;
         }
 
         private void OnNotifyKeepAliveRestored()

@@ -145,6 +145,8 @@ namespace veltaVik
             snd.devID = (ulong)devID;
             snd.len_rcvd = len_rcvd;
             snd.async = async;
+            snd.pause = pause;
+            snd.timeout_ms = timeout_ms;
             snd.msg.len = Math.Min(len_send, msg.Length);
             snd.msg.data = new byte[snd.msg.len];
             Array.Copy(msg, snd.msg.data, snd.msg.len);

@@ -3,7 +3,8 @@ using CommonDefLibrary;
 
 namespace CommonMsg
 {
-    // a request to a device: the device it goes to (href), the state machine waiting for it, what it carries
+    // a request to a device: the device it goes to (href), the state machine waiting for it, how long to wait for its reply
+    // and whether streaming pauses meanwhile, what it carries
     public class SendMsg
     {
         public int href;
@@ -15,6 +16,8 @@ namespace CommonMsg
         public ulong devID;
         public int len_rcvd;
         public AsyncModeMan async;
+        public Shared.DevicePauseStreaming pause;
+        public uint timeout_ms;
         public byte[] dstIP;
         public MsgBuffer msg = new MsgBuffer();
     }
